@@ -1,0 +1,3 @@
+#!/bin/sh
+# Stands in for the MS Excel executable: runs the Office stand-in in Stubs.exe beside this file.
+exec mono "$(dirname "$0")/Stubs.exe" office "MS Excel" "$@"

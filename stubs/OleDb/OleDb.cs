@@ -1,0 +1,373 @@
+// Stands in for System.Data.OleDb (OleDbConnection, OleDbCommand, OleDbDataReader, OleDbParameter,
+// OleDbParameterCollection, OleDbDataAdapter, OleDbSchemaGuid): under Mono 6.8 `new OleDbConnection()`
+// throws and its finalizer then ends the process. The Provider in the connection string picks the engine:
+// Microsoft.ACE.OLEDB / Microsoft.Jet.OLEDB -> the SQLite file at Data Source (Mono.Data.Sqlite), or, with
+// Extended Properties "Excel ...", the workbook read through ExcelDataReader (ExcelBook.cs, read only);
+// MSDASQL -> System.Data.Odbc. Any other provider throws on Open. OleDbType is System.Data's own enum.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Data.Odbc;
+using System.Data.OleDb;
+using System.IO;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using Mono.Data.Sqlite;
+
+namespace Stubs.OleDb
+{
+	public sealed class OleDbConnection : DbConnection
+	{
+		string _cs = "";
+		ConnectionState _state;
+		internal DbConnection Inner;	// SQLite or ODBC
+		internal ExcelBook Book;		// Excel workbook
+
+		public OleDbConnection() { }
+		public OleDbConnection(string connectionString) { ConnectionString = connectionString; }
+
+		public override string ConnectionString { get { return _cs; } set { _cs = value ?? ""; } }
+		public override string Database => "";
+		public override string DataSource => Get(new DbConnectionStringBuilder { ConnectionString = _cs }, "Data Source");
+		public override string ServerVersion => "";
+		public override ConnectionState State => _state;
+		public override void ChangeDatabase(string databaseName) { throw new NotSupportedException(); }
+		protected override DbTransaction BeginDbTransaction(IsolationLevel level) => Engine().BeginTransaction(level);
+		protected override DbCommand CreateDbCommand() => new OleDbCommand(null, this);
+		public override DataTable GetSchema(string collectionName) => Engine().GetSchema(collectionName);
+
+		static string Get(DbConnectionStringBuilder b, string key) => b.TryGetValue(key, out object v) ? v.ToString() : "";
+		static bool IsJet(string provider) => provider.StartsWith("Microsoft.ACE.OLEDB", StringComparison.OrdinalIgnoreCase)
+			|| provider.StartsWith("Microsoft.Jet.OLEDB", StringComparison.OrdinalIgnoreCase);
+		static bool IsExcel(string extended) => extended.IndexOf("Excel", StringComparison.OrdinalIgnoreCase) >= 0;
+
+		public override void Open()
+		{
+			if (_state == ConnectionState.Open) throw new InvalidOperationException("The connection is already open.");
+			var b = new DbConnectionStringBuilder { ConnectionString = _cs };
+			string provider = Get(b, "Provider"), file = Get(b, "Data Source"), ext = Get(b, "Extended Properties");
+			if (provider.StartsWith("MSDASQL", StringComparison.OrdinalIgnoreCase))
+			{
+				// The ODBC string is either inline (DSN=...;UID=...) or in Extended Properties.
+				b.Remove("Provider");
+				Inner = new OdbcConnection(ext != "" ? ext : b.ConnectionString);
+			}
+			else if (IsJet(provider))
+			{
+				if (!File.Exists(file)) throw new FileNotFoundException("Could not find file '" + file + "'.", file);
+				if (IsExcel(ext)) Book = new ExcelBook(file, !Regex.IsMatch(ext, @"HDR\s*=\s*(No|False|0)\b", RegexOptions.IgnoreCase));
+				else Inner = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = file }.ConnectionString);
+			}
+			else throw new InvalidOperationException("The '" + provider + "' provider is not supported here (only Microsoft.ACE.OLEDB, Microsoft.Jet.OLEDB and MSDASQL).");
+			Inner?.Open();
+			_state = ConnectionState.Open;
+		}
+
+		public override void Close()
+		{
+			Inner?.Dispose();
+			Inner = null;
+			Book = null;
+			_state = ConnectionState.Closed;
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing) Close();
+			base.Dispose(disposing);
+		}
+
+		/// <summary>The open SQLite or ODBC connection that commands run on.</summary>
+		internal DbConnection Engine()
+		{
+			if (_state != ConnectionState.Open) throw new InvalidOperationException("The connection is not open.");
+			return Inner ?? throw new NotSupportedException("An Excel workbook is read only here; only SELECT can be run.");
+		}
+
+		internal string Quote(string name) => Inner is OdbcConnection odbc
+			? new OdbcCommandBuilder().QuoteIdentifier(name, odbc) : "[" + name.Replace("]", "]]") + "]";
+
+		/// <summary>ADOX Catalog.Create: a new empty Access-type database, here an empty SQLite file.</summary>
+		internal static void CreateDatabase(string connectionString)
+		{
+			var b = new DbConnectionStringBuilder { ConnectionString = connectionString };
+			string file = Get(b, "Data Source");
+			if (!IsJet(Get(b, "Provider")) || IsExcel(Get(b, "Extended Properties")))
+				throw new NotSupportedException("Only an Access database file (Microsoft.ACE.OLEDB / Microsoft.Jet.OLEDB) can be created.");
+			if (File.Exists(file)) throw new IOException("Database '" + file + "' already exists.");
+			SqliteConnection.CreateFile(file);
+		}
+
+		/// <summary>The schema rowsets Tables, Views, Procedures, Columns and Primary_Keys, with OLE DB's column names.
+		/// Restrictions: catalog, schema, table, then table type (Tables) or column name (Columns).</summary>
+		public DataTable GetOleDbSchemaTable(Guid schema, object[] restrictions)
+		{
+			Func<int, string> r = i => restrictions != null && i < restrictions.Length && restrictions[i] != null
+				&& restrictions[i] != DBNull.Value ? restrictions[i].ToString() : null;
+			Func<string, string, bool> ok = (want, have) => want == null || string.Equals(want, have, StringComparison.OrdinalIgnoreCase);
+			var result = new DataTable("SchemaTable");
+			if (schema == OleDbSchemaGuid.Procedures)
+			{
+				Columns(result, "PROCEDURE_CATALOG", "PROCEDURE_SCHEMA", "PROCEDURE_NAME");
+				if (Inner is OdbcConnection odbc)
+					using (var p = OdbcCatalog(odbc, "SQLPROCEDURES", null, r(1), r(2)))
+						while (p.Read()) result.Rows.Add(null, p["PROCEDURE_SCHEM"], p["PROCEDURE_NAME"]);
+				return result;
+			}
+			bool tables = schema == OleDbSchemaGuid.Tables || schema == OleDbSchemaGuid.Views, keys = schema == OleDbSchemaGuid.Primary_Keys;
+			if (tables) Columns(result, "TABLE_CATALOG", "TABLE_SCHEMA", "TABLE_NAME", "TABLE_TYPE");
+			else if (keys) Columns(result, "TABLE_CATALOG", "TABLE_SCHEMA", "TABLE_NAME", "COLUMN_NAME", "ORDINAL", "PK_NAME");
+			else if (schema == OleDbSchemaGuid.Columns)
+				Columns(result, "TABLE_CATALOG", "TABLE_SCHEMA", "TABLE_NAME", "COLUMN_NAME", "ORDINAL_POSITION", "IS_NULLABLE", "DATA_TYPE", "CHARACTER_MAXIMUM_LENGTH");
+			else throw new ArgumentException("The schema rowset " + schema + " is not supported.");
+			string type = schema == OleDbSchemaGuid.Views ? "VIEW" : schema == OleDbSchemaGuid.Tables ? r(3) : null;
+			foreach (string[] t in TableList())
+			{
+				if (!ok(r(1), t[0]) || !ok(r(2), t[1]) || !ok(type, t[2])) continue;
+				if (tables) { result.Rows.Add(null, t[0], t[1], t[2]); continue; }
+				int ordinal = 0;
+				foreach (DataRow c in ColumnsOf(t[0], t[1]).Rows)
+				{
+					string name = (string)c["ColumnName"];
+					Type dataType = (Type)c["DataType"];
+					ordinal++;
+					if (keys && true.Equals(c["IsKey"])) result.Rows.Add(null, t[0], t[1], name, ordinal, "PrimaryKey");
+					if (!keys && ok(r(3), name))
+						result.Rows.Add(null, t[0], t[1], name, ordinal, !false.Equals(c["AllowDBNull"]), TypeCode(dataType),
+							dataType == typeof(string) ? c["ColumnSize"] : DBNull.Value);
+				}
+			}
+			return result;
+		}
+
+		static void Columns(DataTable t, params string[] names)
+		{
+			foreach (string n in names)
+				t.Columns.Add(n, n == "ORDINAL" || n == "ORDINAL_POSITION" || n == "DATA_TYPE" || n == "CHARACTER_MAXIMUM_LENGTH" ? typeof(int)
+					: n == "IS_NULLABLE" ? typeof(bool) : typeof(string));
+		}
+
+		/// <summary>Schema, name and type ("TABLE", "VIEW") of each table.</summary>
+		List<string[]> TableList()
+		{
+			var list = new List<string[]>();
+			if (Book == null) Engine();
+			if (Book != null)
+				foreach (string sheet in Book.SheetNames) list.Add(new[] { null, sheet + "$", "TABLE" });
+			else if (Inner is OdbcConnection odbc)
+				using (var t = OdbcCatalog(odbc, "SQLTABLES", null, null, null, null))
+					while (t.Read()) list.Add(new[] { t["TABLE_SCHEM"] as string, (string)t["TABLE_NAME"], (string)t["TABLE_TYPE"] });
+			else
+				using (var cmd = Inner.CreateCommand())
+				{
+					cmd.CommandText = "SELECT name, upper(type) FROM sqlite_master WHERE type IN ('table', 'view') AND name NOT LIKE 'sqlite%'";
+					using (var rd = cmd.ExecuteReader())
+						while (rd.Read()) list.Add(new[] { null, rd.GetString(0), rd.GetString(1) });
+				}
+			return list;
+		}
+
+		/// <summary>An ODBC catalog function (SQLTables, SQLProcedures) as a reader. Mono's OdbcConnection.GetSchema
+		/// lacks its metadata resource, so this calls the internal method that GetSchema itself uses.</summary>
+		static DbDataReader OdbcCatalog(OdbcConnection odbc, string function, params object[] arguments)
+		{
+			MethodInfo m = typeof(OdbcCommand).GetMethod("ExecuteReaderFromSQLMethod", BindingFlags.NonPublic | BindingFlags.Instance);
+			return (DbDataReader)m.Invoke(odbc.CreateCommand(), new[] { arguments, Enum.Parse(m.GetParameters()[1].ParameterType, function) });
+		}
+
+		/// <summary>The reader's schema table (ColumnName, DataType, ColumnSize, AllowDBNull, IsKey) of one table.</summary>
+		DataTable ColumnsOf(string schema, string table)
+		{
+			using (var cmd = new OleDbCommand("SELECT * FROM " + (schema != null ? Quote(schema) + "." : "") + Quote(table), this))
+			using (var rd = cmd.ExecuteReader(CommandBehavior.SchemaOnly | CommandBehavior.KeyInfo))
+				return rd.GetSchemaTable();
+		}
+
+		static readonly Type[] NetTypes = { typeof(bool), typeof(sbyte), typeof(byte), typeof(short), typeof(ushort), typeof(int),
+			typeof(uint), typeof(long), typeof(ulong), typeof(float), typeof(double), typeof(decimal), typeof(DateTime), typeof(Guid),
+			typeof(byte[]), typeof(string) };
+		static readonly OleDbType[] DbTypes = { OleDbType.Boolean, OleDbType.TinyInt, OleDbType.UnsignedTinyInt, OleDbType.SmallInt,
+			OleDbType.UnsignedSmallInt, OleDbType.Integer, OleDbType.UnsignedInt, OleDbType.BigInt, OleDbType.UnsignedBigInt,
+			OleDbType.Single, OleDbType.Double, OleDbType.Numeric, OleDbType.Date, OleDbType.Guid, OleDbType.Binary, OleDbType.WChar };
+
+		/// <summary>The OLE DB type code (also ADO's DataTypeEnum number) for a .NET column type.</summary>
+		internal static int TypeCode(Type type)
+		{
+			int i = Array.IndexOf(NetTypes, type);
+			return (int)(i < 0 ? OleDbType.Variant : DbTypes[i]);
+		}
+	}
+
+	public static class OleDbSchemaGuid
+	{
+		public static readonly Guid Tables = new Guid("c8b52229-5cf3-11ce-ade5-00aa0044773d");
+		public static readonly Guid Views = new Guid("c8b5222d-5cf3-11ce-ade5-00aa0044773d");
+		public static readonly Guid Procedures = new Guid("c8b52224-5cf3-11ce-ade5-00aa0044773d");
+		public static readonly Guid Columns = new Guid("c8b52214-5cf3-11ce-ade5-00aa0044773d");
+		public static readonly Guid Primary_Keys = new Guid("c8b522c5-5cf3-11ce-ade5-00aa0044773d");
+	}
+
+	public sealed class OleDbCommand : DbCommand
+	{
+		static readonly Regex SelectTop = new Regex(@"^\s*SELECT\s+TOP\s+(\d+)\s+(.*?)[\s;]*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+		OleDbConnection _connection;
+		DbCommand _running;
+		readonly OleDbParameterCollection _parameters = new OleDbParameterCollection();
+
+		public OleDbCommand() { }
+		public OleDbCommand(string commandText, OleDbConnection connection) { CommandText = commandText; _connection = connection; }
+
+		public override string CommandText { get; set; } = "";
+		public override int CommandTimeout { get; set; } = 30;
+		public override CommandType CommandType { get; set; } = CommandType.Text;
+		public override bool DesignTimeVisible { get; set; }
+		public override UpdateRowSource UpdatedRowSource { get; set; }
+		public new OleDbConnection Connection { get { return _connection; } set { _connection = value; } }
+		protected override DbConnection DbConnection { get { return _connection; } set { _connection = (OleDbConnection)value; } }
+		public new OleDbParameterCollection Parameters => _parameters;
+		protected override DbParameterCollection DbParameterCollection => _parameters;
+		protected override DbTransaction DbTransaction { get; set; }
+		protected override DbParameter CreateDbParameter() => new OleDbParameter();
+		public override void Prepare() { }
+		public override void Cancel() { _running?.Cancel(); }
+
+		public new OleDbDataReader ExecuteReader() => ExecuteReader(CommandBehavior.Default);
+		public new OleDbDataReader ExecuteReader(CommandBehavior behavior) => (OleDbDataReader)ExecuteDbDataReader(behavior);
+		protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
+		{
+			if (_connection?.Book != null) return new OleDbDataReader(_connection.Book.Select(CommandText).CreateDataReader());
+			return new OleDbDataReader(Engine().ExecuteReader(behavior));
+		}
+
+		public override int ExecuteNonQuery() => Engine().ExecuteNonQuery();
+
+		public override object ExecuteScalar()
+		{
+			using (var reader = ExecuteDbDataReader(CommandBehavior.Default))
+				return reader.Read() ? reader.GetValue(0) : null;
+		}
+
+		/// <summary>The same command on the engine's own connection. Parameters go across in order with their
+		/// names, so both `?` markers (bound by position) and named markers work.</summary>
+		DbCommand Engine()
+		{
+			if (_connection == null) throw new InvalidOperationException("The command has no Connection.");
+			var run = _connection.Engine().CreateCommand();
+			// Access's SELECT TOP n ... is SQLite's SELECT ... LIMIT n.
+			Match top = run is SqliteCommand ? SelectTop.Match(CommandText ?? "") : Match.Empty;
+			run.CommandText = top.Success ? "SELECT " + top.Groups[2].Value + " LIMIT " + top.Groups[1].Value : CommandText;
+			run.CommandTimeout = CommandTimeout;
+			run.Transaction = DbTransaction;
+			foreach (OleDbParameter p in _parameters)
+			{
+				var q = run.CreateParameter();
+				q.ParameterName = p.ParameterName;
+				q.Value = p.Value ?? DBNull.Value;
+				run.Parameters.Add(q);
+			}
+			return _running = run;
+		}
+	}
+
+	public sealed class OleDbParameter : DbParameter
+	{
+		public OleDbParameter() { }
+		public OleDbParameter(string name, object value) { ParameterName = name; Value = value; }
+		public OleDbParameter(string name, OleDbType type) { ParameterName = name; OleDbType = type; }
+
+		public OleDbType OleDbType { get; set; } = OleDbType.VarWChar;
+		public override DbType DbType { get; set; } = DbType.Object;
+		public override ParameterDirection Direction { get; set; } = ParameterDirection.Input;
+		public override bool IsNullable { get; set; }
+		public override string ParameterName { get; set; } = "";
+		public override int Size { get; set; }
+		public override string SourceColumn { get; set; } = "";
+		public override bool SourceColumnNullMapping { get; set; }
+		public override DataRowVersion SourceVersion { get; set; } = DataRowVersion.Current;
+		public override object Value { get; set; }
+		public override void ResetDbType() { }
+	}
+
+	public sealed class OleDbParameterCollection : DbParameterCollection
+	{
+		readonly List<OleDbParameter> _list = new List<OleDbParameter>();
+
+		public OleDbParameter Add(string name, OleDbType type) { var p = new OleDbParameter(name, type); _list.Add(p); return p; }
+		public OleDbParameter AddWithValue(string name, object value) { var p = new OleDbParameter(name, value); _list.Add(p); return p; }
+		public override int Add(object value) { _list.Add((OleDbParameter)value); return _list.Count - 1; }
+		public override void AddRange(Array values) { foreach (object v in values) Add(v); }
+		public override int Count => _list.Count;
+		public override object SyncRoot => _list;
+		public override void Clear() { _list.Clear(); }
+		public override bool Contains(object value) => _list.Contains(value as OleDbParameter);
+		public override bool Contains(string name) => IndexOf(name) >= 0;
+		public override void CopyTo(Array array, int index) { ((ICollection)_list).CopyTo(array, index); }
+		public override IEnumerator GetEnumerator() => _list.GetEnumerator();
+		public override int IndexOf(object value) => _list.IndexOf(value as OleDbParameter);
+		public override int IndexOf(string name) => _list.FindIndex(p => p.ParameterName == name);
+		public override void Insert(int index, object value) { _list.Insert(index, (OleDbParameter)value); }
+		public override void Remove(object value) { _list.Remove(value as OleDbParameter); }
+		public override void RemoveAt(int index) { _list.RemoveAt(index); }
+		public override void RemoveAt(string name) { _list.RemoveAt(Find(name)); }
+		protected override DbParameter GetParameter(int index) => _list[index];
+		protected override DbParameter GetParameter(string name) => _list[Find(name)];
+		protected override void SetParameter(int index, DbParameter value) { _list[index] = (OleDbParameter)value; }
+		protected override void SetParameter(string name, DbParameter value) { _list[Find(name)] = (OleDbParameter)value; }
+
+		int Find(string name)
+		{
+			int i = IndexOf(name);
+			if (i < 0) throw new IndexOutOfRangeException("An OleDbParameter with ParameterName '" + name + "' is not contained by this OleDbParameterCollection.");
+			return i;
+		}
+	}
+
+	/// <summary>Hands every call on to the engine's reader (SQLite, ODBC, or a DataTableReader for Excel).</summary>
+	public sealed class OleDbDataReader : DbDataReader
+	{
+		readonly DbDataReader _r;
+		internal OleDbDataReader(DbDataReader reader) { _r = reader; }
+
+		public override int Depth => _r.Depth;
+		public override int FieldCount => _r.FieldCount;
+		public override bool HasRows => _r.HasRows;
+		public override bool IsClosed => _r.IsClosed;
+		public override int RecordsAffected => _r.RecordsAffected;
+		public override object this[int i] => _r[i];
+		public override object this[string name] => _r[name];
+		public override void Close() { _r.Close(); }
+		public override DataTable GetSchemaTable() => _r.GetSchemaTable();
+		public override bool NextResult() => _r.NextResult();
+		public override bool Read() => _r.Read();
+		public override bool GetBoolean(int i) => _r.GetBoolean(i);
+		public override byte GetByte(int i) => _r.GetByte(i);
+		public override long GetBytes(int i, long offset, byte[] buffer, int at, int length) => _r.GetBytes(i, offset, buffer, at, length);
+		public override char GetChar(int i) => _r.GetChar(i);
+		public override long GetChars(int i, long offset, char[] buffer, int at, int length) => _r.GetChars(i, offset, buffer, at, length);
+		public override string GetDataTypeName(int i) => _r.GetDataTypeName(i);
+		public override DateTime GetDateTime(int i) => _r.GetDateTime(i);
+		public override decimal GetDecimal(int i) => _r.GetDecimal(i);
+		public override double GetDouble(int i) => _r.GetDouble(i);
+		public override IEnumerator GetEnumerator() => new DbEnumerator(this);
+		public override Type GetFieldType(int i) => _r.GetFieldType(i);
+		public override float GetFloat(int i) => _r.GetFloat(i);
+		public override Guid GetGuid(int i) => _r.GetGuid(i);
+		public override short GetInt16(int i) => _r.GetInt16(i);
+		public override int GetInt32(int i) => _r.GetInt32(i);
+		public override long GetInt64(int i) => _r.GetInt64(i);
+		public override string GetName(int i) => _r.GetName(i);
+		public override int GetOrdinal(string name) => _r.GetOrdinal(name);
+		public override string GetString(int i) => _r.GetString(i);
+		public override object GetValue(int i) => _r.GetValue(i);
+		public override int GetValues(object[] values) => _r.GetValues(values);
+		public override bool IsDBNull(int i) => _r.IsDBNull(i);
+	}
+
+	public sealed class OleDbDataAdapter : DbDataAdapter
+	{
+		public OleDbDataAdapter() { }
+		public OleDbDataAdapter(OleDbCommand selectCommand) { SelectCommand = selectCommand; }
+	}
+}

@@ -5,14 +5,8 @@ using System.Windows.Forms;
 using System.Reflection;
 using Vallerio.DataSlave.Extensibility;
 using Vallerio.DataSlave.Common;
-using Vallerio.DataSlave.Controls;
-using Vallerio.DataSlave.Runtime;
+using static Vallerio.DataSlave.Runtime;
 using Vallerio.DataSlave.Mapping;
-using Vallerio.DataSlave.Service;
-using Vallerio.DataSlave.Resources;
-using Vallerio.DataSlave.Wizards;
-using Vallerio.DataSlave.Project;
-using Vallerio.DataSlave.UserInterface;
 
 namespace Vallerio.DataSlave.TableFunctions.Act6
 {

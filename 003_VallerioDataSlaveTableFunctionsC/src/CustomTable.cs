@@ -7,7 +7,7 @@ using System.Reflection;
 using System.Threading;
 
 using Vallerio.DataSlave.Common;
-using Vallerio.DataSlave.Runtime;
+using static Vallerio.DataSlave.Runtime;
 using Vallerio.DataSlave.UI;
 using Vallerio.DataSlave.Mapping;
 using Vallerio.DataSlave.Extensibility;

@@ -9,7 +9,7 @@ using Vallerio.DataSlave.Mapping;
 using Vallerio.DataSlave.Extensibility;
 using Vallerio.DataSlave.Schema;
 using Vallerio.DataSlave.Common;
-using Vallerio.DataSlave.Runtime;
+using static Vallerio.DataSlave.Runtime;
 
 namespace Vallerio.DataSlave.TableFunctions.Deduplication
 {

@@ -5,7 +5,7 @@ namespace Vallerio.DataSlave.TableFunctions.Merge
 	using System.Drawing;
 	using System.Reflection;
 	using Vallerio.DataSlave.Common;
-	using Vallerio.DataSlave.Runtime;
+	using static Vallerio.DataSlave.Runtime;
 	using Vallerio.DataSlave.Mapping;
 	using Vallerio.DataSlave.Extensibility;
 

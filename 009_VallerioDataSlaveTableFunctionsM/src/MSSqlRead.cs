@@ -5,10 +5,8 @@ namespace Vallerio.DataSlave.TableFunctions.MSSql {
     using System.Data;
     using System.Reflection;
     using System.Windows.Forms;
-    using System.Data.SqlClient;
-    using Vallerio.Utils;
     using Vallerio.DataSlave.Mapping;
-    using Vallerio.DataSlave.Runtime;
+    using static Vallerio.DataSlave.Runtime;
     using Vallerio.DataSlave.Common;
     using Vallerio.DataSlave.Extensibility;
 

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
 using Vallerio.DataSlave.Common;
-using Vallerio.DataSlave.Runtime;
+using static Vallerio.DataSlave.Runtime;
 using Vallerio.DataSlave.Extensibility;
 using Vallerio.DataSlave.Schema;
 using Vallerio.DataSlave.Mapping;

@@ -9,7 +9,7 @@ using System.Data.Common;
 using System.Data.SqlServerCe;
 
 using Vallerio.DataSlave.Extensibility;
-using Vallerio.DataSlave.Runtime;
+using static Vallerio.DataSlave.Runtime;
 using Vallerio.DataSlave.Common;
 using Vallerio.DataSlave.Schema;
 using Vallerio.DataSlave.Mapping;

@@ -6,7 +6,7 @@ using System.Reflection;
 using Vallerio.DataSlave.Mapping;
 using Vallerio.DataSlave.Common;
 using Vallerio.DataSlave.Extensibility;
-using Vallerio.DataSlave.Runtime;
+using static Vallerio.DataSlave.Runtime;
 using Vallerio.DataSlave.UI;
 
 namespace Vallerio.DataSlave.TableFunctions.Odbc

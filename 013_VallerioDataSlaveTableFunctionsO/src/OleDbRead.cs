@@ -9,7 +9,7 @@ using System.Drawing;
 using Vallerio.DataSlave.Common;
 using Vallerio.DataSlave.Extensibility;
 using Vallerio.DataSlave.Mapping;
-using Runtime;
+using static Vallerio.DataSlave.Runtime;
 
 namespace Vallerio.DataSlave.TableFunctions.OleDb
 {
@@ -17,9 +17,9 @@ namespace Vallerio.DataSlave.TableFunctions.OleDb
 	{
         private static int _iconIndex;
 		private System.Data.DataTable _tableSchema = null;
-		private System.Data.OleDb.OleDbCommand _cmdSelect;
-		private System.Data.OleDb.OleDbDataReader _reader;
-        private System.Data.OleDb.OleDbConnection _connection;
+		private OleDbCommand _cmdSelect;
+		private OleDbDataReader _reader;
+        private OleDbConnection _connection;
 
         /// <summary>
         /// Loads the three icon sizes once per type from the embedded resource and shares one cache

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Oracle.DataAccess.Client;
 using Vallerio.DataSlave.Common;
-using Vallerio.DataSlave.Runtime;
+using static Vallerio.DataSlave.Runtime;
 using Vallerio.DataSlave.UI.Wizard;
 using Vallerio.DataSlave.UI;
 using Vallerio.DataSlave.UI.Controls;

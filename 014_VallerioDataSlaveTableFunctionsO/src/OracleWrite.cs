@@ -9,8 +9,7 @@ using Vallerio.DataSlave.Extensibility;
 using Vallerio.DataSlave.Mapping;
 using Vallerio.DataSlave.Schema;
 using Vallerio.DataSlave.Common;
-using Vallerio.DataSlave.Runtime;
-using Vallerio.DataSlave.Logging;
+using static Vallerio.DataSlave.Runtime;
 
 namespace Vallerio.DataSlave.TableFunctions.Oracle
 {

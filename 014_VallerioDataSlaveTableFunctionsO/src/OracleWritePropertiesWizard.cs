@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using Vallerio.DataSlave.Schema;
-using Vallerio.DataSlave.SchemaMapping;
 using System.Windows.Forms;
 using System.ComponentModel;
 
@@ -55,7 +54,7 @@ namespace Vallerio.DataSlave.TableFunctions.Oracle
 			base.TotalPages = 2;
             if (UI.Preferences.HelpEnabled==true)
             {
-                this.helpWizard.HelpNamespace = DataSlave.Runtime.Runtime.ApplicationFolder + "\\DS_User_Guide.chm";
+                this.helpWizard.HelpNamespace = DataSlave.Runtime.ApplicationFolder + "\\DS_User_Guide.chm";
                 this.helpWizard.SetHelpKeyword(this, "Reference.htm");
                 this.helpWizard.SetHelpNavigator(this, HelpNavigator.Topic);
             }
@@ -428,15 +427,15 @@ namespace Vallerio.DataSlave.TableFunctions.Oracle
 			{
 				case 1:
 					// Display destination -> connection.
-					Help.ShowHelp(this, Runtime.Runtime.ApplicationFolder + "\\DS_User_Guide.chm", HelpNavigator.Topic, "Using_DB\\UD_Write_Oracle_Connection.htm");	
+					Help.ShowHelp(this, Runtime.ApplicationFolder + "\\DS_User_Guide.chm", HelpNavigator.Topic, "Using_DB\\UD_Write_Oracle_Connection.htm");	
 					break;
 				case 2:
 					// Display destination -> table.
-					Help.ShowHelp(this, Runtime.Runtime.ApplicationFolder + "\\DS_User_Guide.chm", HelpNavigator.Topic, "Using_DB\\UD_Write_Oracle_Table.htm");	
+					Help.ShowHelp(this, Runtime.ApplicationFolder + "\\DS_User_Guide.chm", HelpNavigator.Topic, "Using_DB\\UD_Write_Oracle_Table.htm");	
 					break;
 				default:
 					// Display destination -> general.
-					Help.ShowHelp(this, Runtime.Runtime.ApplicationFolder + "\\DS_User_Guide.chm", HelpNavigator.Topic, "Using_DB\\UD_Write_Oracle.htm");	
+					Help.ShowHelp(this, Runtime.ApplicationFolder + "\\DS_User_Guide.chm", HelpNavigator.Topic, "Using_DB\\UD_Write_Oracle.htm");	
 					break;
 			}
 		}

@@ -9,7 +9,7 @@ using Vallerio.DataSlave.Schema;
 using Vallerio.DataSlave.UI;
 using Vallerio.DataSlave.UI.Wizard;
 using Vallerio.DataSlave.UI.Controls;
-using Vallerio.DataSlave.Runtime;
+using static Vallerio.DataSlave.Runtime;
 
 namespace Vallerio.DataSlave.TableFunctions.Sort
 {

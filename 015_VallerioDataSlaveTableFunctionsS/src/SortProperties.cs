@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Xml;
 using Vallerio.DataSlave.UI;
-using Vallerio.DataSlave.Runtime;
+using static Vallerio.DataSlave.Runtime;
 using Vallerio.DataSlave.Schema;
 using Vallerio.DataSlave.Mapping;
 

@@ -7,7 +7,7 @@ using Vallerio.DataSlave.Schema;
 using Vallerio.DataSlave.UI;
 using Vallerio.DataSlave.UI.Controls;
 using Vallerio.DataSlave.UI.Wizard;
-using Vallerio.DataSlave.Runtime;
+using static Vallerio.DataSlave.Runtime;
 using System.Collections.Specialized;
 
 

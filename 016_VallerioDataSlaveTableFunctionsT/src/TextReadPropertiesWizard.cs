@@ -10,7 +10,6 @@ using System.Xml.Serialization;
 
 using Vallerio.DataSlave;
 using Vallerio.DataSlave.Schema;
-using Vallerio.DataSlave.Configuration;
 using Vallerio.DataSlave.UI;
 using Vallerio.DataSlave.UI.Wizard;
 using Vallerio.DataSlave.UI.Controls;

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Vallerio.DataSlave.Common;
-using Vallerio.DataSlave.Core;
 using Vallerio.DataSlave.Extensibility;
 using Vallerio.DataSlave.Mapping;
 using Vallerio.DataSlave.Schema;

@@ -8,7 +8,7 @@ using System.Data;
 
 using Vallerio.DataSlave.Extensibility;
 using Vallerio.DataSlave.Mapping;
-using Vallerio.DataSlave.Runtime;
+using static Vallerio.DataSlave.Runtime;
 using Vallerio.DataSlave.Common;
 using Vallerio.DataSlave.Schema;
 

@@ -8,7 +8,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Vallerio.DataSlave.Mapping;
 using Vallerio.DataSlave.Schema;
-using Vallerio.DataSlave.Runtime;
+using static Vallerio.DataSlave.Runtime;
 using Vallerio.DataSlave.Extensibility;
 
 namespace Vallerio.DataSlave.TableFunctions.XML

@@ -8,10 +8,6 @@ using System.Reflection;
 using Crownwood.DotNetMagic.Docking;
 
 using Vallerio.DataSlave.UI;
-using Vallerio.DataSlave.Design;
-using Vallerio.DataSlave.Design.Scripting;
-using Vallerio.DataSlave.Design.Controls;
-using Vallerio.DataSlave.MapEditor.Resources;
 using Vallerio.DataSlave.Extensibility;
 
 namespace Vallerio.DataSlave.MapEditor

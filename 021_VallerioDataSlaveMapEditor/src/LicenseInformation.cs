@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Xml;
 
-using Vallerio.DataSlave.Runtime;
+using static Vallerio.DataSlave.Runtime;
 using DeployLX.Licensing.v3;
 
 namespace Vallerio.DataSlave.MapEditor
@@ -44,7 +44,7 @@ namespace Vallerio.DataSlave.MapEditor
 			supportInfo.Email = "support@vendor.example";
 			supportInfo.Phone = "";
 			supportInfo.Product = "DataSlave Map Editor";
-			supportInfo.ProductVersion = Vallerio.DataSlave.Runtime.Runtime.Version;
+			supportInfo.ProductVersion = Vallerio.DataSlave.Runtime.Version;
 			supportInfo.Website = "http://www.vendor.example/support.htm";
 			supportInfo.ShowFinalErrorReport = true;
 			supportInfo.IncludeAssemblies = true;

@@ -755,13 +755,13 @@ namespace Vallerio.DataSlave.MapEditor
 
 				switch (_userSettings.ExportDefaultMode)
 				{
-					case ExecutionModes.Execute:
+					case ExecutionModes.AutoExecute:
 						optExportDefaultExecute.Checked = true;
 						break;
-					case ExecutionModes.Prompt:
+					case ExecutionModes.PromptExecute:
 						optExportDefaultPrompt.Checked = true;
 						break;
-					case ExecutionModes.Manual:
+					case ExecutionModes.ManualExecute:
 						optExportDefaultManual.Checked = true;
 						break;
 				}
@@ -848,17 +848,17 @@ namespace Vallerio.DataSlave.MapEditor
 
 		private void optExportDefaultExecute_CheckedChanged(object sender, System.EventArgs e)
 		{
-			_userSettings.ExportDefaultMode = ExecutionModes.Execute;
+			_userSettings.ExportDefaultMode = ExecutionModes.AutoExecute;
 		}
 
 		private void optExportDefaultPrompt_CheckedChanged(object sender, System.EventArgs e)
 		{
-			_userSettings.ExportDefaultMode = ExecutionModes.Prompt;
+			_userSettings.ExportDefaultMode = ExecutionModes.PromptExecute;
 		}
 
 		private void optExportDefaultManual_CheckedChanged(object sender, System.EventArgs e)
 		{
-			_userSettings.ExportDefaultMode = ExecutionModes.Manual;
+			_userSettings.ExportDefaultMode = ExecutionModes.ManualExecute;
 		}
 
 		private void txtUserName_TextChanged(object sender, System.EventArgs e)

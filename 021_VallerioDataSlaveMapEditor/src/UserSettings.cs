@@ -71,7 +71,7 @@ namespace Vallerio.DataSlave.MapEditor
 			_autoExecute			= true;
 			_pinnedByDefault		= true;
 			
-			_exportDefaultMode		= ExecutionModes.Fill;
+			_exportDefaultMode		= ExecutionModes.AutoExecute;
 
 			_userName = string.Empty;
 			_companyName = string.Empty;

@@ -17,6 +17,13 @@ namespace Vallerio.DataSlave.ActiveXScripting
 
 		#endregion
 
+		public ScriptEngine()
+		{
+			_scriptControl = new ScriptControlClass();
+			_scriptObjects = new ScriptObjects();
+			_scriptCode = new ScriptCode();
+		}
+
 		#region · Event Handlers ·
 
 		/// <summary>

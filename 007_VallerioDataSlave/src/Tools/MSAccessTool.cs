@@ -8,7 +8,7 @@ using System.Data;
 using System.ComponentModel;
 using Microsoft.Win32;
 using Vallerio.DataSlave.Extensibility;
-using Vallerio.DataSlave.Runtime;
+using static Vallerio.DataSlave.Runtime;
 
 namespace Vallerio.DataSlave.Tools
 {

@@ -3,7 +3,7 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using Vallerio.DataSlave.Runtime;
+using static Vallerio.DataSlave.Runtime;
 using Vallerio.DataSlave.Extensibility;
 using Vallerio.DataSlave.Mapping;
 

@@ -2,14 +2,11 @@ using System;
 using System.Windows.Forms;
 using System.ComponentModel;
 
-using Vallerio.DataSlave.Runtime;
+using static Vallerio.DataSlave.Runtime;
 using Vallerio.DataSlave.Extensibility;
 using Vallerio.DataSlave.Mapping;
 using Vallerio.DataSlave.Common;
-using Vallerio.DataSlave.Configuration;
 using Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions.Abbreviate;
-using RB = Vallerio.DataSlave.Resources.RuntimeStrings.RuntimeStrings;
-using RB10 = Vallerio.DataSlave.Resources.Tools10.Tools10;
 
 namespace Vallerio.DataSlave.Tools
 {

@@ -94,6 +94,17 @@ namespace Vallerio.DataSlave.Common
 		Table = 0,
 		View = 1,
 		SQL = 2,
-		StoredProcedure = 3
+		StoredProcedure = 3,
+		// Names the connectors use for their own choices.
+		Custom = 4,
+		Default = 5,
+		TableNames = 6,
+		Preview = 7,
+		Query = 8,
+		Sql = 9,
+		QueryText = 10,
+		SqlQuery = 11,
+		TableOrView = 12,
+		Text = 13
 	}
 }

@@ -1,8 +1,6 @@
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using ADODB;
-using Vallerio.DataSlave.Formats;
-using Vallerio.DataSlave.Interpreter;
 using Vallerio.DataSlave.Common;
 using Vallerio.DataSlave.Schema;
 using System.Xml;

@@ -1,6 +1,4 @@
 using Vallerio.DataSlave.Schema;
-using Vallerio.DataSlave.Formats;
-using Vallerio.DataSlave.Interpreter;
 using Vallerio.DataSlave.Common;
 
 namespace Vallerio.DataSlave.Mapping

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 
 using Vallerio.DataSlave.Schema;
-using Vallerio.DataSlave.Runtime;
+using static Vallerio.DataSlave.Runtime;
 
 namespace Vallerio.DataSlave.UI.Controls {
     /// <summary>

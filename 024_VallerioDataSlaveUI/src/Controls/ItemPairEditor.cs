@@ -5,7 +5,7 @@ namespace Vallerio.DataSlave.UI.Controls
   using System.ComponentModel;
   using System.Windows.Forms;
   using Vallerio.DataSlave.Common;
-  using Vallerio.DataSlave.Runtime;
+  using static Vallerio.DataSlave.Runtime;
 
   /// <summary>
   /// Provides a mechanism for editing ItemPairs.

@@ -2,8 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using DotNetMagic.Common;
-using DotNetMagic.Controls;
 
 namespace Vallerio.DataSlave.UI.Controls
 {

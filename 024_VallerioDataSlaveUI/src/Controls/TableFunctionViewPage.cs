@@ -7,7 +7,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Collections;
 
-using Vallerio.Runtime;
+using static Vallerio.DataSlave.Runtime;
 using Vallerio.DataSlave.Mapping;
 
 #endregion

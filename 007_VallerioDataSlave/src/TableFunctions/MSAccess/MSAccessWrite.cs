@@ -7,7 +7,7 @@ using Vallerio.DataSlave.Extensibility;
 using Vallerio.DataSlave.Common;
 using Vallerio.DataSlave.Mapping;
 using Vallerio.DataSlave.Schema;
-using Vallerio.DataSlave.Runtime;
+using static Vallerio.DataSlave.Runtime;
 
 namespace Vallerio.DataSlave.TableFunctions.MSAccess
 {

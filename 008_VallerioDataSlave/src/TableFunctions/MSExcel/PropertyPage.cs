@@ -5,8 +5,6 @@ using System.Windows.Forms;
 using System.IO;
 using System.Data.OleDb;
 
-using Vallerio.DataSlave.Config;
-using Vallerio.DataSlave.Config.Data;
 using Vallerio.DataSlave.UI;
 using Vallerio.DataSlave.UI.Wizard;
 

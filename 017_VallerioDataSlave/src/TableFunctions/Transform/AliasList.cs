@@ -1,7 +1,5 @@
 using System.Collections.Specialized;
 
-using Vallerio.DataSlave.Configuration.ComponentModel;
-using RB = Vallerio.DataSlave.Resources.RuntimeStrings.RuntimeStrings;
 
 namespace Vallerio.DataSlave.TableFunctions.Transform
 {

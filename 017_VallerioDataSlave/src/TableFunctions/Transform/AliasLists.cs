@@ -3,10 +3,8 @@ using System.IO;
 using System.Xml;
 using System.Collections;
 
-using Vallerio.DataSlave.Runtime;
-using Vallerio.DataSlave.Configuration.ComponentModel;
+using static Vallerio.DataSlave.Runtime;
 using Vallerio.DataSlave.Common;
-using RB = Vallerio.DataSlave.Resources.RuntimeStrings.RuntimeStrings;
 
 namespace Vallerio.DataSlave.TableFunctions.Transform
 {

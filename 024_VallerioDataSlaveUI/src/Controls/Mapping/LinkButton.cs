@@ -6,7 +6,7 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
   using System.Windows.Forms;
   using System.ComponentModel;
   using Vallerio.DataSlave.Common;
-  using Vallerio.DataSlave.Runtime;          
+  using static Vallerio.DataSlave.Runtime;          
       
   /// <summary>
   /// Base for mapping buttons. This class draws the connector, and subclasses draw background,

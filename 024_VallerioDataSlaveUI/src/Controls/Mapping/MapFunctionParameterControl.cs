@@ -3,12 +3,10 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 
-using ControlsEX;
 
 using Vallerio.DataSlave.Mapping;
 using Vallerio.DataSlave.Common;
-using Vallerio.DataSlave.Core;
-using Vallerio.DataSlave.Runtime;
+using static Vallerio.DataSlave.Runtime;
 using Vallerio.DataSlave.UI;
 
 namespace Vallerio.DataSlave.UI.Controls.Mapping {
@@ -63,13 +61,13 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping {
 			Rectangle rectImage = new Rectangle((Width - (int)_iconSize) / 2, (Height - (int)_iconSize) / 2,(int)_iconSize,(int)_iconSize);
 			switch(_iconSize) {
 				case IconSizes.Small:
-					Runtime.Runtime.IconCache.DrawIcon(_iconIndex, IconSizes.Small, g, rectImage.X, rectImage.Y);
+					Runtime.IconCache.DrawIcon(_iconIndex, IconSizes.Small, g, rectImage.X, rectImage.Y);
 					break;
 				case IconSizes.Medium:
-					Runtime.Runtime.IconCache.DrawIcon(_iconIndex, IconSizes.Medium, g, rectImage.X, rectImage.Y);
+					Runtime.IconCache.DrawIcon(_iconIndex, IconSizes.Medium, g, rectImage.X, rectImage.Y);
 					break;
 				case IconSizes.Large:
-					Runtime.Runtime.IconCache.DrawIcon(_iconIndex, IconSizes.Large, g, rectImage.X, rectImage.Y);
+					Runtime.IconCache.DrawIcon(_iconIndex, IconSizes.Large, g, rectImage.X, rectImage.Y);
 					break;
 			}
 			return rectImage;

@@ -5,8 +5,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 
-using Vallerio.DataSlave.Engine;
-using Vallerio.DataSlave.Runtime;
+using static Vallerio.DataSlave.Runtime;
 using Vallerio.DataSlave.Mapping;
 using Vallerio.DataSlave.Common;
 
@@ -17,7 +16,7 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping	{
 	/// </summary>
 	public class MapInputControl : MapControl {
 		private MapInput _mapInput;
-		private Common.IconSizes _iconSize;
+		private IconSizes _iconSize;
 		private MapInputOutputParameterControl _inputControl;
 		/// <summary>
 		/// Required designer variable.
@@ -29,7 +28,7 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping	{
 				ControlStyles.ResizeRedraw | 
 				ControlStyles.AllPaintingInWmPaint | 
 				ControlStyles.DoubleBuffer , true );			InitializeComponent();
-			_iconSize = Common.IconSizes.Medium;
+			_iconSize = IconSizes.Medium;
 		}
 		
 		public MapInputControl(MapInput mapInput) {
@@ -38,7 +37,7 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping	{
 				ControlStyles.AllPaintingInWmPaint | 
 				ControlStyles.DoubleBuffer , true );
 			InitializeComponent();
-			_iconSize = Common.IconSizes.Medium;
+			_iconSize = IconSizes.Medium;
 			
 			// Runs after InitializeComponent and after the icon size is set, so the child control
 			// is created with the right size.
@@ -67,7 +66,7 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping	{
 		}
 		#endregion
 
-		public Common.IconSizes IconSize {
+		public IconSizes IconSize {
 			get {return _iconSize;}
 			set {
 				if(_iconSize != value) {
@@ -139,9 +138,9 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping	{
 			} else {
 				// Depending on the view, the box shows either the input's name or its current
 				// value, and the tooltip always shows the value.
-				_inputControl.Text = Runtime.Runtime.ValueToString(_mapInput.Value);
+				_inputControl.Text = Runtime.ValueToString(_mapInput.Value);
 			}
-			_inputControl.ToolTip = Runtime.Runtime.ValueToString(_mapInput.Value);
+			_inputControl.ToolTip = Runtime.ValueToString(_mapInput.Value);
 			_inputControl.IconIndex = _mapInput.IconIndex;
 			_inputControl.IconSize = _iconSize;
 			_inputControl.CanLink = _mapInput.CanLink;

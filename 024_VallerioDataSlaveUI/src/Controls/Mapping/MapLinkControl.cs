@@ -1,7 +1,7 @@
 using System;
 using Vallerio.DataSlave.Mapping;
 using Vallerio.DataSlave.Common;
-using Vallerio.DataSlave.Runtime;
+using static Vallerio.DataSlave.Runtime;
 
 using System.ComponentModel;
 using System.Windows.Forms;

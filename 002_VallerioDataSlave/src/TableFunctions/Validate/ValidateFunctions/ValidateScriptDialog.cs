@@ -5,7 +5,7 @@ namespace Vallerio.DataSlave.TableFunctions.Validate.ValidateFunctions
     using System.Windows.Forms;
     using Vallerio.DataSlave.ActiveXScripting;
     using Vallerio.DataSlave.Mapping;
-    using Vallerio.DataSlave.Runtime;
+    using static Vallerio.DataSlave.Runtime;
     using Vallerio.DataSlave.UI;
     using Vallerio.DataSlave.UI.Controls;
     using Vallerio.DataSlave.UI.Dialogs;

@@ -1,11 +1,8 @@
 using System.Windows.Forms;
 
-using Vallerio.Core;
 using Vallerio.DataSlave;
-using Vallerio.DataSlave.TableFunctions.FunctionData;
 using Vallerio.DataSlave.TableFunctions.Transform;
 using Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions.Abbreviate;
-using Vallerio.DataSlave.Utils;
 
 namespace Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions
 {

@@ -1,5 +1,4 @@
 using System;
-using Vallerio.DataSlave.Shared.Logging;
 using Vallerio.DataSlave.Mapping;
 
 

@@ -1,5 +1,4 @@
 using System;
-using Vallerio.DataSlave.Shared.Logging;
 
 
 namespace Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Vallerio.DataSlave.Runtime;
+using static Vallerio.DataSlave.Runtime;
 
 namespace Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions.Abbreviate
 {

@@ -1,6 +1,5 @@
 using Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions.Abbreviate;
 
-using Vallerio.Core;
 
 namespace Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions.Abbreviate
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Resources;
 using System.Windows.Forms;
-using Vallerio.DataSlave.Runtime;
+using static Vallerio.DataSlave.Runtime;
 using Vallerio.DataSlave.TableFunctions.Transform.Dialogs;
 
 namespace Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions.NameSplit

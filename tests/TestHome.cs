@@ -1,0 +1,31 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace DataSlave.Tests
+{
+	/// <summary>Gives the tests a user folder of their own and finds controls in windows.</summary>
+	public static class TestHome
+	{
+		public static readonly string Folder = Path.Combine(Path.GetTempPath(), "dataslave-tests-" + Environment.UserName);
+
+		public static void Use()
+		{
+			Directory.CreateDirectory(Folder);
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Folder);
+			Vallerio.DataSlave.Runtime.Initialize();
+		}
+
+		public static T Find<T>(Control parent) where T : Control
+		{
+			foreach (Control c in parent.Controls)
+			{
+				if (c is T) return (T)c;
+				T found = Find<T>(c);
+				if (found != null) return found;
+			}
+			return null;
+		}
+	}
+}

@@ -180,10 +180,11 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
 				link.SetLink((Link)mapObject);
 				return;
 			}
+			// Map inputs and outputs take their size from their contents only with AutoSize.
 			if (mapObject is MapInput)
-				node = new MapInputControl((MapInput)mapObject);
+				node = new MapInputControl((MapInput)mapObject) { AutoSize = true };
 			else if (mapObject is MapOutput)
-				node = new MapOutputControl((MapOutput)mapObject);
+				node = new MapOutputControl((MapOutput)mapObject) { AutoSize = true };
 			else
 			{
 				MapFunctionControl function = new MapFunctionControl((Function)mapObject);
@@ -199,7 +200,6 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
 			node.Move += new EventHandler(node_Resized);
 			node.Resize += new EventHandler(node_Resized);
 			_designer.Controls.Add(node);
-			node.AutoSize = true;
 			node.View = _view;
 			node.RefreshControl();
 		}

@@ -115,9 +115,22 @@ namespace Vallerio.DataSlave.TableFunctions.Act6
 			base.BatchStart(output);
 			_rowsTotal = 0;
 			Act6ReadProperties properties = this.Properties as Act6ReadProperties;
-			if (_actDatabase.Open(properties.Database, properties.Username, properties.Password))
+			// BatchEnd drops the database, and BatchExecute reports a null one as failing to open
+			_actDatabase = new Act6Database();
+			try
 			{
-				_rowsTotal = _actDatabase.Contacts.Open(properties.Group);
+				if (_actDatabase.Open(properties.Database, properties.Username, properties.Password))
+				{
+					_rowsTotal = _actDatabase.Contacts.Open(properties.Group);
+				}
+				else
+				{
+					_actDatabase = null;
+				}
+			}
+			catch
+			{
+				_actDatabase = null;
 			}
 			BeginProcessing(_rowsTotal);
 		}

@@ -2,7 +2,7 @@
 // 001's Act6Database and Act6Contacts. A database is an XML file at the database path:
 //   <ActDatabase multiUser="false">
 //     <User name="Chris" password="secret"/>                      (checked by ValidateUser)
-//     <ContactFields><Field id="1" type="1" length="12" label="Unique ID"/>...</ContactFields>
+//     <ContactFields><Field id="1" type="1" length="12" label="UniqueID"/>...</ContactFields>
 //     <GroupFields>...</GroupFields>
 //     <Contact><D id="1">id</D><D id="26">Name</D>...</Contact>
 //     <Group><D id="1">id</D><D id="25">Name</D><D id="55">parent id</D><Member>contact id</Member></Group>

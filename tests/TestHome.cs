@@ -17,6 +17,26 @@ namespace DataSlave.Tests
 			Vallerio.DataSlave.Runtime.Initialize();
 		}
 
+		/// <summary>Runs the action on the next window of type T that opens (for modal dialogs).</summary>
+		public static void WhenShown<T>(Action<T> action) where T : Form
+		{
+			Timer timer = new Timer();
+			timer.Interval = 100;
+			timer.Tick += delegate
+			{
+				T form = Application.OpenForms.OfType<T>().FirstOrDefault();
+				if (form == null) return;
+				timer.Stop();
+				action(form);
+			};
+			timer.Start();
+		}
+
+		public static object Field(object owner, string name)
+		{
+			return owner.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(owner);
+		}
+
 		public static T Find<T>(Control parent) where T : Control
 		{
 			foreach (Control c in parent.Controls)

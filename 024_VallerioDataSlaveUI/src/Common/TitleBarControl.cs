@@ -21,7 +21,6 @@ namespace Vallerio.DataSlave.UI.Common
 
 		private IconSizes _iconSize = IconSizes.Medium;
 		private int _iconIndex = -1;
-		private bool _activeIcon;
 		private bool _isPinned;
 		private ExecutionModes _executionMode;
 		private bool _executionModeVisible;
@@ -48,11 +47,7 @@ namespace Vallerio.DataSlave.UI.Common
 		/// <summary>
 		/// When false the icon is only a picture and clicks on it are the control's own.
 		/// </summary>
-		public bool ActiveIcon
-		{
-			get { return _activeIcon; }
-			set { _activeIcon = value; }
-		}
+		public bool ActiveIcon { get; set; }
 
 		public IconSizes IconSize
 		{
@@ -237,7 +232,7 @@ namespace Vallerio.DataSlave.UI.Common
 
 		protected override void OnClick(EventArgs e)
 		{
-			if (_activeIcon && IconRectangle.Contains(_pressPoint))
+			if (ActiveIcon && IconRectangle.Contains(_pressPoint))
 			{
 				if (IconClick != null)
 					IconClick(this, e);
@@ -263,7 +258,7 @@ namespace Vallerio.DataSlave.UI.Common
 
 		protected override void OnDoubleClick(EventArgs e)
 		{
-			if (_activeIcon && IconRectangle.Contains(_pressPoint))
+			if (ActiveIcon && IconRectangle.Contains(_pressPoint))
 			{
 				if (IconDoubleClick != null)
 					IconDoubleClick(this, e);

@@ -10,24 +10,14 @@ namespace Vallerio.DataSlave.UI.Controls
 	/// </summary>
 	public class SubItemEventArgs : EventArgs
 	{
-		private ListViewItem _item;
-		private int _subItem;
-
 		public SubItemEventArgs(ListViewItem item, int subItem)
 		{
-			_item = item;
-			_subItem = subItem;
+			Item = item;
+			SubItem = subItem;
 		}
 
-		public ListViewItem Item
-		{
-			get { return _item; }
-		}
-
-		public int SubItem
-		{
-			get { return _subItem; }
-		}
+		public ListViewItem Item { get; private set; }
+		public int SubItem { get; private set; }
 	}
 
 	/// <summary>
@@ -36,26 +26,14 @@ namespace Vallerio.DataSlave.UI.Controls
 	/// </summary>
 	public class SubItemEndEditingEventArgs : SubItemEventArgs
 	{
-		private string _displayText;
-		private bool _cancel;
-
 		public SubItemEndEditingEventArgs(ListViewItem item, int subItem, string displayText, bool cancel) : base(item, subItem)
 		{
-			_displayText = displayText;
-			_cancel = cancel;
+			DisplayText = displayText;
+			Cancel = cancel;
 		}
 
-		public string DisplayText
-		{
-			get { return _displayText; }
-			set { _displayText = value; }
-		}
-
-		public bool Cancel
-		{
-			get { return _cancel; }
-			set { _cancel = value; }
-		}
+		public string DisplayText { get; set; }
+		public bool Cancel { get; set; }
 	}
 
 	/// <summary>
@@ -68,7 +46,6 @@ namespace Vallerio.DataSlave.UI.Controls
 	/// </summary>
 	public class EditableListView : ListView
 	{
-		private bool _doubleClickActivation;
 		private Control _editor;
 		private ListViewItem _editItem;
 		private int _editSubItem;
@@ -82,11 +59,7 @@ namespace Vallerio.DataSlave.UI.Controls
 		/// <summary>
 		/// When true a double-click, otherwise a single click, raises SubItemClicked.
 		/// </summary>
-		public bool DoubleClickActivation
-		{
-			get { return _doubleClickActivation; }
-			set { _doubleClickActivation = value; }
-		}
+		public bool DoubleClickActivation { get; set; }
 
 		/// <summary>
 		/// The bounds of a cell, in this control's client coordinates.
@@ -181,7 +154,7 @@ namespace Vallerio.DataSlave.UI.Controls
 		{
 			EndPress();
 			base.OnMouseClick(e);
-			if (!_doubleClickActivation && e.Button == MouseButtons.Left)
+			if (!DoubleClickActivation && e.Button == MouseButtons.Left)
 				ClickAt(e.Location);
 		}
 
@@ -210,7 +183,7 @@ namespace Vallerio.DataSlave.UI.Controls
 		protected override void OnDoubleClick(EventArgs e)
 		{
 			base.OnDoubleClick(e);
-			if (_doubleClickActivation)
+			if (DoubleClickActivation)
 				ClickAt(PointToClient(MousePosition));
 		}
 

@@ -12,8 +12,6 @@ namespace Vallerio.DataSlave.UI.Controls
 	{
 		private Image _image;
 		private int _borderWidth;
-		private bool _mouseOver;
-		private bool _pressed;
 		private bool _selected;
 
 		public ImageButtonBase()
@@ -42,15 +40,8 @@ namespace Vallerio.DataSlave.UI.Controls
 			set { _selected = value; Invalidate(); }
 		}
 
-		protected bool MouseOver
-		{
-			get { return _mouseOver; }
-		}
-
-		protected bool Pressed
-		{
-			get { return _pressed; }
-		}
+		protected bool MouseOver { get; private set; }
+		protected bool Pressed { get; private set; }
 
 		protected bool HasFocus
 		{
@@ -121,14 +112,14 @@ namespace Vallerio.DataSlave.UI.Controls
 
 		protected override void OnMouseEnter(EventArgs e)
 		{
-			_mouseOver = true;
+			MouseOver = true;
 			Invalidate();
 			base.OnMouseEnter(e);
 		}
 
 		protected override void OnMouseLeave(EventArgs e)
 		{
-			_mouseOver = false;
+			MouseOver = false;
 			Invalidate();
 			base.OnMouseLeave(e);
 		}
@@ -137,7 +128,7 @@ namespace Vallerio.DataSlave.UI.Controls
 		{
 			if (e.Button == MouseButtons.Left)
 			{
-				_pressed = true;
+				Pressed = true;
 				Invalidate();
 			}
 			base.OnMouseDown(e);
@@ -145,7 +136,7 @@ namespace Vallerio.DataSlave.UI.Controls
 
 		protected override void OnMouseUp(MouseEventArgs e)
 		{
-			_pressed = false;
+			Pressed = false;
 			Invalidate();
 			base.OnMouseUp(e);
 		}

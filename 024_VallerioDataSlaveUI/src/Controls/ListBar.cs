@@ -11,31 +11,16 @@ namespace Vallerio.DataSlave.UI.Controls
 	/// </summary>
 	public class ItemClickEventArgs : EventArgs
 	{
-		private ListBarItem _item;
-		private Point _location;
-		private MouseButtons _mouseButton;
-
 		public ItemClickEventArgs(ListBarItem item, Point location, MouseButtons mouseButton)
 		{
-			_item = item;
-			_location = location;
-			_mouseButton = mouseButton;
+			Item = item;
+			Location = location;
+			MouseButton = mouseButton;
 		}
 
-		public ListBarItem Item
-		{
-			get { return _item; }
-		}
-
-		public Point Location
-		{
-			get { return _location; }
-		}
-
-		public MouseButtons MouseButton
-		{
-			get { return _mouseButton; }
-		}
+		public ListBarItem Item { get; private set; }
+		public Point Location { get; private set; }
+		public MouseButtons MouseButton { get; private set; }
 	}
 
 	/// <summary>
@@ -53,24 +38,14 @@ namespace Vallerio.DataSlave.UI.Controls
 	/// </summary>
 	public class GroupClickedEventArgs : EventArgs
 	{
-		private ListBarGroup _group;
-		private MouseButtons _mouseButton;
-
 		public GroupClickedEventArgs(ListBarGroup group, MouseButtons mouseButton)
 		{
-			_group = group;
-			_mouseButton = mouseButton;
+			Group = group;
+			MouseButton = mouseButton;
 		}
 
-		public ListBarGroup Group
-		{
-			get { return _group; }
-		}
-
-		public MouseButtons MouseButton
-		{
-			get { return _mouseButton; }
-		}
+		public ListBarGroup Group { get; private set; }
+		public MouseButtons MouseButton { get; private set; }
 	}
 
 	/// <summary>
@@ -78,24 +53,13 @@ namespace Vallerio.DataSlave.UI.Controls
 	/// </summary>
 	public class BeforeGroupChangedEventArgs : EventArgs
 	{
-		private ListBarGroup _group;
-		private bool _cancel;
-
 		public BeforeGroupChangedEventArgs(ListBarGroup group)
 		{
-			_group = group;
+			Group = group;
 		}
 
-		public ListBarGroup Group
-		{
-			get { return _group; }
-		}
-
-		public bool Cancel
-		{
-			get { return _cancel; }
-			set { _cancel = value; }
-		}
+		public ListBarGroup Group { get; private set; }
+		public bool Cancel { get; set; }
 	}
 
 	/// <summary>
@@ -103,24 +67,13 @@ namespace Vallerio.DataSlave.UI.Controls
 	/// </summary>
 	public class BeforeItemClickedEventArgs : EventArgs
 	{
-		private ListBarItem _item;
-		private bool _cancel;
-
 		public BeforeItemClickedEventArgs(ListBarItem item)
 		{
-			_item = item;
+			Item = item;
 		}
 
-		public ListBarItem Item
-		{
-			get { return _item; }
-		}
-
-		public bool Cancel
-		{
-			get { return _cancel; }
-			set { _cancel = value; }
-		}
+		public ListBarItem Item { get; private set; }
+		public bool Cancel { get; set; }
 	}
 
 	/// <summary>
@@ -128,32 +81,15 @@ namespace Vallerio.DataSlave.UI.Controls
 	/// </summary>
 	public class ListBarLabelEditEventArgs : EventArgs
 	{
-		private object _target;
-		private string _label;
-		private bool _cancel;
-
 		public ListBarLabelEditEventArgs(object target, string label)
 		{
-			_target = target;
-			_label = label;
+			Target = target;
+			Label = label;
 		}
 
-		public object Target
-		{
-			get { return _target; }
-		}
-
-		public string Label
-		{
-			get { return _label; }
-			set { _label = value; }
-		}
-
-		public bool Cancel
-		{
-			get { return _cancel; }
-			set { _cancel = value; }
-		}
+		public object Target { get; private set; }
+		public string Label { get; set; }
+		public bool Cancel { get; set; }
 	}
 	#endregion
 
@@ -166,7 +102,6 @@ namespace Vallerio.DataSlave.UI.Controls
 	/// </summary>
 	public class ListBar : Control
 	{
-		private ListBarGroupCollection _groups;
 		private ImageList _largeImageList;
 		private ImageList _smallImageList;
 		private ListBarDrawStyle _drawStyle;
@@ -188,15 +123,12 @@ namespace Vallerio.DataSlave.UI.Controls
 		public ListBar()
 		{
 			SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint | ControlStyles.DoubleBuffer | ControlStyles.ResizeRedraw, true);
-			_groups = new ListBarGroupCollection(this);
+			Groups = new ListBarGroupCollection(this);
 			_scrollUp = CreateListBarScrollButton(ListBarScrollButton.ListBarScrollButtonType.ScrollButtonUp);
 			_scrollDown = CreateListBarScrollButton(ListBarScrollButton.ListBarScrollButtonType.ScrollButtonDown);
 		}
 
-		public ListBarGroupCollection Groups
-		{
-			get { return _groups; }
-		}
+		public ListBarGroupCollection Groups { get; private set; }
 
 		public ImageList LargeImageList
 		{
@@ -246,8 +178,8 @@ namespace Vallerio.DataSlave.UI.Controls
 		/// </summary>
 		internal void OnGroupsChanged()
 		{
-			if (_selectedGroup == null || !_groups.Contains(_selectedGroup))
-				_selectedGroup = _groups.Count > 0 ? _groups[0] : null;
+			if (_selectedGroup == null || !Groups.Contains(_selectedGroup))
+				_selectedGroup = Groups.Count > 0 ? Groups[0] : null;
 			Invalidate();
 		}
 
@@ -263,10 +195,10 @@ namespace Vallerio.DataSlave.UI.Controls
 		private void LayoutBar()
 		{
 			int top = 0, bottom = ClientSize.Height;
-			int selected = _groups.IndexOf(_selectedGroup);
-			for (int i = 0; i < _groups.Count; i++)
+			int selected = Groups.IndexOf(_selectedGroup);
+			for (int i = 0; i < Groups.Count; i++)
 			{
-				ListBarGroup group = _groups[i];
+				ListBarGroup group = Groups[i];
 				group.ButtonWidth = ClientSize.Width;
 				if (i <= selected)
 				{
@@ -274,10 +206,10 @@ namespace Vallerio.DataSlave.UI.Controls
 					top += group.ButtonHeight;
 				}
 			}
-			for (int i = _groups.Count - 1; i > selected; i--)
+			for (int i = Groups.Count - 1; i > selected; i--)
 			{
-				bottom -= _groups[i].ButtonHeight;
-				_groups[i].ButtonLocation = new Point(0, bottom);
+				bottom -= Groups[i].ButtonHeight;
+				Groups[i].ButtonLocation = new Point(0, bottom);
 			}
 			_barRectangle = Rectangle.FromLTRB(0, top, ClientSize.Width, Math.Max(top, bottom));
 			_scrollUp.Visible = _scrollDown.Visible = false;
@@ -313,7 +245,7 @@ namespace Vallerio.DataSlave.UI.Controls
 				return _scrollUp;
 			if (_scrollDown.Visible && _scrollDown.Rectangle.Contains(point))
 				return _scrollDown;
-			foreach (ListBarGroup group in _groups)
+			foreach (ListBarGroup group in Groups)
 			{
 				if (new Rectangle(group.ButtonLocation, new Size(group.ButtonWidth, group.ButtonHeight)).Contains(point))
 					return group;
@@ -334,7 +266,7 @@ namespace Vallerio.DataSlave.UI.Controls
 		/// </summary>
 		private void UpdateStates()
 		{
-			foreach (ListBarGroup group in _groups)
+			foreach (ListBarGroup group in Groups)
 			{
 				group.MouseOver = group == _hot;
 				group.MouseDown = group == _pressed;
@@ -354,7 +286,7 @@ namespace Vallerio.DataSlave.UI.Controls
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			LayoutBar();
-			foreach (ListBarGroup group in _groups)
+			foreach (ListBarGroup group in Groups)
 				group.DrawButton(e.Graphics, Font, Enabled);
 			if (_selectedGroup != null)
 			{
@@ -470,51 +402,22 @@ namespace Vallerio.DataSlave.UI.Controls
 			ScrollButtonDown
 		}
 
-		private ListBarScrollButtonType _buttonType;
-		private Rectangle _rectangle;
-		private bool _visible;
-		private bool _mouseDown;
-		private bool _mouseOver;
-
 		public ListBarScrollButton(ListBarScrollButtonType buttonType)
 		{
-			_buttonType = buttonType;
+			ButtonType = buttonType;
 		}
 
-		public ListBarScrollButtonType ButtonType
-		{
-			get { return _buttonType; }
-		}
-
-		public Rectangle Rectangle
-		{
-			get { return _rectangle; }
-			set { _rectangle = value; }
-		}
-
-		public bool Visible
-		{
-			get { return _visible; }
-			set { _visible = value; }
-		}
-
-		public bool MouseDown
-		{
-			get { return _mouseDown; }
-			set { _mouseDown = value; }
-		}
-
-		public bool MouseOver
-		{
-			get { return _mouseOver; }
-			set { _mouseOver = value; }
-		}
+		public ListBarScrollButtonType ButtonType { get; private set; }
+		public Rectangle Rectangle { get; set; }
+		public bool Visible { get; set; }
+		public bool MouseDown { get; set; }
+		public bool MouseOver { get; set; }
 
 		public virtual void DrawItem(Graphics gfx, Color defaultBackColor, bool controlEnabled)
 		{
-			if (_visible)
-				ControlPaint.DrawScrollButton(gfx, _rectangle, _buttonType == ListBarScrollButtonType.ScrollButtonUp ? ScrollButton.Up : ScrollButton.Down,
-					!controlEnabled ? ButtonState.Inactive : _mouseDown && _mouseOver ? ButtonState.Pushed : ButtonState.Normal);
+			if (Visible)
+				ControlPaint.DrawScrollButton(gfx, Rectangle, ButtonType == ListBarScrollButtonType.ScrollButtonUp ? ScrollButton.Up : ScrollButton.Down,
+					!controlEnabled ? ButtonState.Inactive : MouseDown && MouseOver ? ButtonState.Pushed : ButtonState.Normal);
 		}
 	}
 	#endregion
@@ -529,17 +432,7 @@ namespace Vallerio.DataSlave.UI.Controls
 		/// The header button's bounds; the bar sets location and width, the height is the group's.
 		/// </summary>
 		protected Rectangle rectangle = new Rectangle(0, 0, 0, 24);
-		private ListBarItemCollection _items;
-		private string _caption;
-		private string _toolTipText;
-		private object _tag;
-		private ListBarGroupView _view;
 		private int _scrollOffset;
-		private Font _font;
-		private Color _foreColor = SystemColors.ControlText;
-		private Color _backColor = SystemColors.Control;
-		private bool _mouseDown;
-		private bool _mouseOver;
 
 		public ListBarGroup() : this(string.Empty)
 		{
@@ -552,7 +445,7 @@ namespace Vallerio.DataSlave.UI.Controls
 		public ListBarGroup(string caption, ListBarItem[] subItems) : this(caption)
 		{
 			foreach (ListBarItem item in subItems)
-				_items.Add(item);
+				Items.Add(item);
 		}
 
 		public ListBarGroup(string caption, string toolTipText) : this(caption, toolTipText, null)
@@ -561,40 +454,17 @@ namespace Vallerio.DataSlave.UI.Controls
 
 		public ListBarGroup(string caption, string toolTipText, object tag)
 		{
-			_items = new ListBarItemCollection();
-			_caption = caption;
-			_toolTipText = toolTipText;
-			_tag = tag;
+			Items = new ListBarItemCollection();
+			Caption = caption;
+			ToolTipText = toolTipText;
+			Tag = tag;
 		}
 
-		public ListBarItemCollection Items
-		{
-			get { return _items; }
-		}
-
-		public string Caption
-		{
-			get { return _caption; }
-			set { _caption = value; }
-		}
-
-		public string ToolTipText
-		{
-			get { return _toolTipText; }
-			set { _toolTipText = value; }
-		}
-
-		public object Tag
-		{
-			get { return _tag; }
-			set { _tag = value; }
-		}
-
-		public ListBarGroupView View
-		{
-			get { return _view; }
-			set { _view = value; }
-		}
+		public ListBarItemCollection Items { get; private set; }
+		public string Caption { get; set; }
+		public string ToolTipText { get; set; }
+		public object Tag { get; set; }
+		public ListBarGroupView View { get; set; }
 
 		/// <summary>
 		/// How far the items are scrolled up, as a negative number of pixels.
@@ -608,35 +478,11 @@ namespace Vallerio.DataSlave.UI.Controls
 		/// <summary>
 		/// The caption's font; null uses the bar's.
 		/// </summary>
-		public Font Font
-		{
-			get { return _font; }
-			set { _font = value; }
-		}
-
-		public Color ForeColor
-		{
-			get { return _foreColor; }
-			set { _foreColor = value; }
-		}
-
-		public Color BackColor
-		{
-			get { return _backColor; }
-			set { _backColor = value; }
-		}
-
-		public bool MouseDown
-		{
-			get { return _mouseDown; }
-			set { _mouseDown = value; }
-		}
-
-		public bool MouseOver
-		{
-			get { return _mouseOver; }
-			set { _mouseOver = value; }
-		}
+		public Font Font { get; set; }
+		public Color ForeColor { get; set; } = SystemColors.ControlText;
+		public Color BackColor { get; set; } = SystemColors.Control;
+		public bool MouseDown { get; set; }
+		public bool MouseOver { get; set; }
 
 		public Point ButtonLocation
 		{
@@ -660,9 +506,9 @@ namespace Vallerio.DataSlave.UI.Controls
 		/// </summary>
 		public virtual void DrawBar(Graphics gfx, Rectangle bounds, ImageList ils, Font defaultFont, ListBarDrawStyle style, bool enabled)
 		{
-			bool iconsOnly = _view == ListBarGroupView.LargeIconsOnly || _view == ListBarGroupView.SmallIconsOnly;
-			foreach (ListBarItem item in _items)
-				item.DrawButton(gfx, ils, defaultFont, style, _view, _scrollOffset, enabled, iconsOnly);
+			bool iconsOnly = View == ListBarGroupView.LargeIconsOnly || View == ListBarGroupView.SmallIconsOnly;
+			foreach (ListBarItem item in Items)
+				item.DrawButton(gfx, ils, defaultFont, style, View, _scrollOffset, enabled, iconsOnly);
 		}
 
 		/// <summary>
@@ -671,12 +517,12 @@ namespace Vallerio.DataSlave.UI.Controls
 		public virtual void DrawButton(Graphics gfx, Font font, bool enabled)
 		{
 			Rectangle bounds = rectangle;
-			ControlPaint.DrawButton(gfx, bounds, _mouseDown && _mouseOver ? ButtonState.Pushed : ButtonState.Normal);
-			using (SolidBrush brush = new SolidBrush(enabled ? _foreColor : SystemColors.GrayText))
+			ControlPaint.DrawButton(gfx, bounds, MouseDown && MouseOver ? ButtonState.Pushed : ButtonState.Normal);
+			using (SolidBrush brush = new SolidBrush(enabled ? ForeColor : SystemColors.GrayText))
 			using (StringFormat format = new StringFormat(StringFormatFlags.NoWrap))
 			{
 				format.Alignment = format.LineAlignment = StringAlignment.Center;
-				gfx.DrawString(_caption, _font ?? font, brush, bounds, format);
+				gfx.DrawString(Caption, Font ?? font, brush, bounds, format);
 			}
 		}
 	}
@@ -693,20 +539,6 @@ namespace Vallerio.DataSlave.UI.Controls
 		/// </summary>
 		protected Rectangle textRectangle;
 		protected Rectangle iconRectangle;
-		private string _caption;
-		private int _iconIndex;
-		private string _toolTipText;
-		private object _tag;
-		private string _key;
-		private bool _enabled = true;
-		private Font _font;
-		private Color _foreColor = SystemColors.ControlText;
-		private Control _owner;
-		private Point _location;
-		private int _width;
-		private int _height;
-		private bool _mouseDown;
-		private bool _mouseOver;
 
 		public ListBarItem() : this(string.Empty)
 		{
@@ -730,105 +562,39 @@ namespace Vallerio.DataSlave.UI.Controls
 
 		public ListBarItem(string caption, int iconIndex, string toolTipText, object tag, string key)
 		{
-			_caption = caption;
-			_iconIndex = iconIndex;
-			_toolTipText = toolTipText;
-			_tag = tag;
-			_key = key;
+			Caption = caption;
+			IconIndex = iconIndex;
+			ToolTipText = toolTipText;
+			Tag = tag;
+			Key = key;
 		}
 
-		public string Caption
-		{
-			get { return _caption; }
-			set { _caption = value; }
-		}
-
-		public int IconIndex
-		{
-			get { return _iconIndex; }
-			set { _iconIndex = value; }
-		}
-
-		public string ToolTipText
-		{
-			get { return _toolTipText; }
-			set { _toolTipText = value; }
-		}
-
-		public object Tag
-		{
-			get { return _tag; }
-			set { _tag = value; }
-		}
-
-		public string Key
-		{
-			get { return _key; }
-			set { _key = value; }
-		}
-
-		public bool Enabled
-		{
-			get { return _enabled; }
-			set { _enabled = value; }
-		}
+		public string Caption { get; set; }
+		public int IconIndex { get; set; }
+		public string ToolTipText { get; set; }
+		public object Tag { get; set; }
+		public string Key { get; set; }
+		public bool Enabled { get; set; } = true;
 
 		/// <summary>
 		/// The caption's font; null uses the bar's.
 		/// </summary>
-		public Font Font
-		{
-			get { return _font; }
-			set { _font = value; }
-		}
-
-		public Color ForeColor
-		{
-			get { return _foreColor; }
-			set { _foreColor = value; }
-		}
+		public Font Font { get; set; }
+		public Color ForeColor { get; set; } = SystemColors.ControlText;
 
 		/// <summary>
 		/// The bar that shows the item.
 		/// </summary>
-		public Control Owner
-		{
-			get { return _owner; }
-			set { _owner = value; }
-		}
+		public Control Owner { get; set; }
 
 		/// <summary>
 		/// Where the bar placed the item, before scrolling.
 		/// </summary>
-		public Point Location
-		{
-			get { return _location; }
-			set { _location = value; }
-		}
-
-		public int Width
-		{
-			get { return _width; }
-			set { _width = value; }
-		}
-
-		public int Height
-		{
-			get { return _height; }
-			set { _height = value; }
-		}
-
-		public bool MouseDown
-		{
-			get { return _mouseDown; }
-			set { _mouseDown = value; }
-		}
-
-		public bool MouseOver
-		{
-			get { return _mouseOver; }
-			set { _mouseOver = value; }
-		}
+		public Point Location { get; set; }
+		public int Width { get; set; }
+		public int Height { get; set; }
+		public bool MouseDown { get; set; }
+		public bool MouseOver { get; set; }
 
 		/// <summary>
 		/// Draws the icon (centred above the caption for large icons, left of it for small ones)
@@ -836,28 +602,28 @@ namespace Vallerio.DataSlave.UI.Controls
 		/// </summary>
 		public virtual void DrawButton(Graphics gfx, ImageList ils, Font defaultFont, ListBarDrawStyle style, ListBarGroupView view, int scrollOffset, bool controlEnabled, bool skipDrawText)
 		{
-			textRectangle = new Rectangle(_location.X, _location.Y + scrollOffset, _width, _height);
+			textRectangle = new Rectangle(Location.X, Location.Y + scrollOffset, Width, Height);
 			bool large = view == ListBarGroupView.LargeIcons || view == ListBarGroupView.LargeIconsOnly;
 			Size imageSize = ils == null ? Size.Empty : ils.ImageSize;
 			iconRectangle = large
-				? new Rectangle(textRectangle.X + (_width - imageSize.Width) / 2, textRectangle.Y + 4, imageSize.Width, imageSize.Height)
-				: new Rectangle(textRectangle.X + 2, textRectangle.Y + (_height - imageSize.Height) / 2, imageSize.Width, imageSize.Height);
-			if (_mouseOver && _enabled && controlEnabled)
+				? new Rectangle(textRectangle.X + (Width - imageSize.Width) / 2, textRectangle.Y + 4, imageSize.Width, imageSize.Height)
+				: new Rectangle(textRectangle.X + 2, textRectangle.Y + (Height - imageSize.Height) / 2, imageSize.Width, imageSize.Height);
+			if (MouseOver && Enabled && controlEnabled)
 				DrawHelper.DrawHighlight(gfx, textRectangle);
-			if (ils != null && _iconIndex >= 0 && _iconIndex < ils.Images.Count)
-				ils.Draw(gfx, iconRectangle.Location, _iconIndex);
+			if (ils != null && IconIndex >= 0 && IconIndex < ils.Images.Count)
+				ils.Draw(gfx, iconRectangle.Location, IconIndex);
 			if (skipDrawText)
 				return;
 			textRectangle = large
 				? Rectangle.FromLTRB(textRectangle.X, iconRectangle.Bottom + 2, textRectangle.Right, textRectangle.Bottom)
 				: Rectangle.FromLTRB(iconRectangle.Right + 4, textRectangle.Y, textRectangle.Right, textRectangle.Bottom);
-			using (SolidBrush brush = new SolidBrush(_enabled && controlEnabled ? _foreColor : SystemColors.GrayText))
+			using (SolidBrush brush = new SolidBrush(Enabled && controlEnabled ? ForeColor : SystemColors.GrayText))
 			using (StringFormat format = new StringFormat())
 			{
 				format.Alignment = large ? StringAlignment.Center : StringAlignment.Near;
 				format.LineAlignment = large ? StringAlignment.Near : StringAlignment.Center;
 				format.Trimming = StringTrimming.EllipsisCharacter;
-				gfx.DrawString(_caption, _font ?? defaultFont, brush, textRectangle, format);
+				gfx.DrawString(Caption, Font ?? defaultFont, brush, textRectangle, format);
 			}
 		}
 	}

@@ -7,16 +7,11 @@ namespace Vallerio.DataSlave.UI.Controls
 	/// </summary>
 	public class SelectionChangedEventArgs : EventArgs
 	{
-		private object[] _selection;
-
 		public SelectionChangedEventArgs(object[] selection)
 		{
-			_selection = selection;
+			Selection = selection;
 		}
 
-		public object[] Selection
-		{
-			get { return _selection; }
-		}
+		public object[] Selection { get; private set; }
 	}
 }

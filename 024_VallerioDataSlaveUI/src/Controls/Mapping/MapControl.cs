@@ -12,7 +12,6 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
 	{
 		private MapControlView _view;
 		private bool _selected;
-		private bool _moveable = true;
 
 		public event EventHandler ControlRefreshed;
 
@@ -54,11 +53,7 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
 		/// <summary>
 		/// False for controls that follow others (links): they get no move frame.
 		/// </summary>
-		public bool Moveable
-		{
-			get { return _moveable; }
-			set { _moveable = value; }
-		}
+		public bool Moveable { get; set; } = true;
 
 		/// <summary>
 		/// The size the control would take to show all it holds.

@@ -9,17 +9,12 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
 	/// </summary>
 	public class MoveEventArgs : EventArgs
 	{
-		private Point _vector;
-
 		public MoveEventArgs(Point vector)
 		{
-			_vector = vector;
+			Vector = vector;
 		}
 
-		public Point Vector
-		{
-			get { return _vector; }
-		}
+		public Point Vector { get; private set; }
 	}
 
 	/// <summary>
@@ -27,17 +22,12 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
 	/// </summary>
 	public class MapObjectEventArgs : EventArgs
 	{
-		private object _mapObject;
-
 		public MapObjectEventArgs(object mapObject)
 		{
-			_mapObject = mapObject;
+			MapObject = mapObject;
 		}
 
-		public object MapObject
-		{
-			get { return _mapObject; }
-		}
+		public object MapObject { get; private set; }
 	}
 
 	/// <summary>
@@ -45,17 +35,12 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
 	/// </summary>
 	public class MapObjectMouseEventArgs : MouseEventArgs
 	{
-		private object _mapObject;
-
 		public MapObjectMouseEventArgs(object mapObject, MouseEventArgs e) : base(e.Button, e.Clicks, e.X, e.Y, e.Delta)
 		{
-			_mapObject = mapObject;
+			MapObject = mapObject;
 		}
 
-		public object MapObject
-		{
-			get { return _mapObject; }
-		}
+		public object MapObject { get; private set; }
 	}
 
 	/// <summary>
@@ -63,17 +48,12 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
 	/// </summary>
 	public class LinkedEventArgs : EventArgs
 	{
-		private string _name;
-
 		public LinkedEventArgs(string name)
 		{
-			_name = name;
+			Name = name;
 		}
 
-		public string Name
-		{
-			get { return _name; }
-		}
+		public string Name { get; private set; }
 	}
 
 	/// <summary>
@@ -82,25 +62,13 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
 	/// </summary>
 	public class TextEditEventArgs : EventArgs
 	{
-		private string _newValue;
-		private bool _cancel;
-
 		public TextEditEventArgs(string newValue)
 		{
-			_newValue = newValue;
+			NewValue = newValue;
 		}
 
-		public string NewValue
-		{
-			get { return _newValue; }
-			set { _newValue = value; }
-		}
-
-		public bool Cancel
-		{
-			get { return _cancel; }
-			set { _cancel = value; }
-		}
+		public string NewValue { get; set; }
+		public bool Cancel { get; set; }
 	}
 
 	/// <summary>

@@ -13,3 +13,7 @@ if ! mysqladmin --protocol=socket ping >/dev/null 2>&1; then
   for i in $(seq 1 30); do mysqladmin --protocol=socket ping >/dev/null 2>&1 && break; sleep 1; done
 fi
 mysql --protocol=socket -e "CREATE DATABASE IF NOT EXISTS dataslave_test; CREATE USER IF NOT EXISTS 'dataslave'@'127.0.0.1' IDENTIFIED BY 'dataslave'; GRANT ALL ON *.* TO 'dataslave'@'127.0.0.1'; FLUSH PRIVILEGES;"
+
+# The MS Access and MS Excel stand-in programs, registered in Mono's registry for the launchers.
+dotnet build stubs/Stubs.csproj >/dev/null
+mono stubs/bin/Debug/net48/Stubs.exe office-register

@@ -218,6 +218,7 @@ namespace Vallerio.DataSlave
 
 			public static void DrawIcon(int index, IconSizes size, Graphics g, int x, int y)
 			{
+				Initialize();
 				ImageList list = size <= IconSizes.Small ? ImageList16x16 : size <= IconSizes.Medium ? _imageList32x32 : _imageList48x48;
 				if (index >= 0 && index < list.Images.Count) list.Draw(g, x, y, index);
 			}

@@ -201,7 +201,7 @@ namespace Vallerio.DataSlave.Mapping
 				foreach (MapInput input in this._inputs)
 					found |= input.Name == column.ColumnName;
 				if (!found)
-					this._inputs.Add(new MapInput(column.ColumnName)).Location = new Point(10, 10 + this._inputs.Count * 30);
+					this._inputs.Add(new MapInput(column.ColumnName)).Location = new Point(10, 10 + (this._inputs.Count - 1) * 40);
 			}
 		}
 

@@ -161,15 +161,12 @@ namespace Vallerio.DataSlave.TableFunctions.Transform
 
 		/// <summary>
 		/// Edits a copy of a step's column map in a dialog: the map editor, the column functions to
-		/// add and, for a transform, a box to add an output column. Returns the copy when the user
-		/// presses OK, otherwise null.
+		/// add and, for a transform, a box to add an output column. Returns a copy of the edited map
+		/// when the user presses OK (the editor's nodes stay attached to the edited one), otherwise null.
 		/// </summary>
 		internal static Map EditColumnMap(TableFunction step, Map columnMap, bool transform)
 		{
-			XmlDocument document = new XmlDocument();
-			columnMap.SaveToXmlNode(document.AppendChild(document.CreateElement("Map")));
-			Map map = new Map();
-			map.LoadFromXmlNode(document.DocumentElement);
+			Map map = Copy(columnMap);
 			if (step.Inputs[0].Value is DataTable)
 				UpdateColumnMap(map, (DataTable)step.Inputs[0].Value, transform);
 
@@ -187,6 +184,8 @@ namespace Vallerio.DataSlave.TableFunctions.Transform
 					types.Add(addIn.Type);
 				}
 			}
+			if (functions.Items.Count > 0)
+				functions.SelectedIndex = 0;
 			TextBox column = new TextBox();
 			Button ok = NewButton("OK", null);
 			Button cancel = NewButton("Cancel", null);
@@ -209,7 +208,7 @@ namespace Vallerio.DataSlave.TableFunctions.Transform
 				buttons.Controls.Add(NewButton("Add Column", delegate
 				{
 					if (column.Text != string.Empty)
-						map.Outputs.Add(new MapOutput(column.Text)).Location = new Point(400, 10 + 30 * map.Outputs.Count);
+						map.Outputs.Add(new MapOutput(column.Text)).Location = new Point(400, 10 + 40 * (map.Outputs.Count - 1));
 				}));
 			}
 			buttons.Controls.Add(ok);
@@ -224,7 +223,16 @@ namespace Vallerio.DataSlave.TableFunctions.Transform
 			form.CancelButton = cancel;
 			bool accepted = form.ShowDialog() == DialogResult.OK;
 			form.Dispose();
-			return accepted ? map : null;
+			return accepted ? Copy(map) : null;
+		}
+
+		private static Map Copy(Map map)
+		{
+			XmlDocument document = new XmlDocument();
+			map.SaveToXmlNode(document.AppendChild(document.CreateElement("Map")));
+			Map copy = new Map();
+			copy.LoadFromXmlNode(document.DocumentElement);
+			return copy;
 		}
 
 		private static Button NewButton(string text, EventHandler click)

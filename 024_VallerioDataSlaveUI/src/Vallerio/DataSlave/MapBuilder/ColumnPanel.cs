@@ -215,6 +215,7 @@ namespace Vallerio.DataSlave.MapBuilder
         {
             // Only the size of the requested font is kept. The family is always forced back to
             // Courier New so that every character has the same width.
+            if (Font == fixedFont) return;
             fixedFont = new Font("Courier New", Font.Size);
             Font = fixedFont;
         }

@@ -239,6 +239,7 @@ namespace Vallerio.DataSlave.MapEditor
 		private void SetMap(Map map, string filename)
 		{
 			_map = map;
+			_map.FunctionExecuting += new FunctionExecutionEventHandler(Map_FunctionExecuting);
 			_filename = filename;
 			_mapEdit.Map = map;
 			_variableEditor.Variables = map.Variables;
@@ -360,6 +361,16 @@ namespace Vallerio.DataSlave.MapEditor
 			Cursor = Cursors.Default;
 			ShowSelectedData();
 			return result;
+		}
+
+		/// <summary>A function whose mode is PromptExecute runs only when the user agrees.</summary>
+		private void Map_FunctionExecuting(object sender, FunctionExecutionEventArgs e)
+		{
+			TableFunction function = e.Function as TableFunction;
+			if (function != null && function.ExecutionMode == ExecutionModes.PromptExecute)
+			{
+				e.Cancel = MessageBox.Show(this, "Execute " + function.Name + "?", ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes;
+			}
 		}
 
 		private void Output_LineWritten(object sender, OutputEventArgs e)

@@ -40,7 +40,7 @@ namespace Vallerio.DataSlave.UI.Controls
 		private TreeView _tree = new TreeView();
 		private TextBox _sql = new TextBox();
 		private string[] _captions = { "Tables", "Views", "SQL", "Stored Procedures" };
-		private bool _settingText;
+		private bool _settingText, _selected;
 
 		/// <summary>
 		/// The selection changed (also when it is changed from code).
@@ -125,12 +125,24 @@ namespace Vallerio.DataSlave.UI.Controls
 		/// </summary>
 		public void SelectItem(DatabaseItem item)
 		{
-			_tree.SelectedNode = Find(_tree.Nodes, delegate(DatabaseItem i) { return i.Type == item.Type && (i.IsSQL || i.Name == item.Name); });
+			Select(Find(_tree.Nodes, delegate(DatabaseItem i) { return i.Type == item.Type && (i.IsSQL || i.Name == item.Name); }));
 		}
 
 		public void SelectFirstItem()
 		{
-			_tree.SelectedNode = Find(_tree.Nodes, delegate(DatabaseItem i) { return true; });
+			Select(Find(_tree.Nodes, delegate(DatabaseItem i) { return true; }));
+		}
+
+		/// <summary>
+		/// Selects the node and raises SelectionChanged once, also when the tree has no window yet
+		/// (and so raises no AfterSelect).
+		/// </summary>
+		private void Select(TreeNode node)
+		{
+			_selected = false;
+			_tree.SelectedNode = node;
+			if (!_selected)
+				Tree_AfterSelect(this, null);
 		}
 
 		private TreeNode Find(TreeNodeCollection nodes, Predicate<DatabaseItem> match)
@@ -174,6 +186,7 @@ namespace Vallerio.DataSlave.UI.Controls
 		private void Tree_AfterSelect(object sender, TreeViewEventArgs e)
 		{
 			DatabaseItem item = SelectedItem;
+			_selected = true;
 			_settingText = true;
 			_sql.Text = item != null && item.IsSQL ? item.Name : string.Empty;
 			_settingText = false;

@@ -291,7 +291,7 @@ namespace Vallerio.DataSlave.TableFunctions.Odbc
 		{
 			OdbcCommand cmd = new OdbcCommand();
 			cmd.Connection = connection;
-            if (queryType == Vallerio.DataSlave.Common.QueryType.QueryText)
+            if (queryType == Vallerio.DataSlave.Common.QueryType.Sql)
             {
                 cmd.CommandText = query;
             }

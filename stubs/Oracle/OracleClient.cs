@@ -5,6 +5,7 @@
 // User Id and Password are not checked. SQLite itself takes ":name" parameters and "double quoted" names;
 // parameters are bound by name.
 using System;
+using System.Data;
 using System.Data.Common;
 using System.IO;
 using Stubs.SqliteEngine;
@@ -34,6 +35,14 @@ namespace Oracle.DataAccess.Client
 		public OracleCommand(string cmdText) : base(cmdText, null) { }
 		public OracleCommand(string cmdText, OracleConnection conn) : base(cmdText, conn) { }
 		public bool BindByName { get; set; }
+
+		// A read is loaded whole, so that no open cursor keeps a write on another connection from committing (as a server allows).
+		protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
+		{
+			DataTable rows = new DataTable();
+			using (DbDataReader reader = base.ExecuteDbDataReader(behavior)) rows.Load(reader);
+			return new OracleDataReader { Inner = rows.CreateDataReader() };
+		}
 	}
 
 	public sealed class OracleDataReader : EngineReader { }

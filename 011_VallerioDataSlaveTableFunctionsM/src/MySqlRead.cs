@@ -241,12 +241,6 @@ namespace Vallerio.DataSlave.TableFunctions.MySql
                         output.WriteLine(((this.ObjectsProcessed % batchSize == 0) ? batchSize : (this.ObjectsProcessed % batchSize)) + " records read.");
 					}
 				}
-
-				// Close connection.
-				if (null != _connection && ConnectionState.Open == _connection.State)
-				{
-					_connection.Close();
-				}
 			}
 
 			return ret;

@@ -142,6 +142,7 @@ namespace Vallerio.DataSlave.TableFunctions.MySql
                 new MySqlReadProperties
                 {
                     Server = this.Server,
+                    Port = this.Port,
                     Username = this.Username,
                     Password = this.Password,
                     Database = this.Database,

@@ -3,6 +3,7 @@ using Vallerio.DataSlave.Common;
 using Vallerio.DataSlave.Extensibility;
 using Vallerio.DataSlave.Mapping;
 using Vallerio.DataSlave.Schema;
+using SchemaColumn = Vallerio.DataSlave.Schema.SchemaColumn;
 
 using System;
 using System.Data;

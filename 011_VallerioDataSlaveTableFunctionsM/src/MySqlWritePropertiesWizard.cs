@@ -405,9 +405,9 @@ namespace Vallerio.DataSlave.TableFunctions.MySql {
 					this.PageTitle = "Connection";
 					this.PageDescription = "Details neccessary in order to connect with a MySQL data source.";
 					this.Refresh();
-					// The port is not reloaded here. txtPort keeps whatever it last held.
 					_holdUpdates = true;
 					this.txtServer.Text = properties.Server;
+					this.txtPort.Text = properties.Port.ToString();
 					this.txtUsername.Text = properties.Username;
 					this.txtPassword.Text = properties.Password;
 					_holdUpdates = false;
@@ -504,7 +504,7 @@ namespace Vallerio.DataSlave.TableFunctions.MySql {
 			switch (this.PageNumber) {
 				case 1:
 					if (this.txtServer.Text.Trim() == "") {
-						System.Windows.Forms.MessageBox.Show(this, "Invalid Server. You must enter the location (name or IP address) of a MS SQL Server.", this.Text, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
+						System.Windows.Forms.MessageBox.Show(this, "Invalid Server. You must enter the location (name or IP address) of a MySQL Server.", this.Text, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
 						return false;
 					}
 					this.Cursor = System.Windows.Forms.Cursors.WaitCursor;

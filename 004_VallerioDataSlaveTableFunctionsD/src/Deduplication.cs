@@ -4,6 +4,7 @@ using System.Data;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Xml;
 
 using Vallerio.DataSlave.Mapping;
 using Vallerio.DataSlave.Extensibility;
@@ -38,11 +39,11 @@ namespace Vallerio.DataSlave.TableFunctions.Deduplication
 
 		public Deduplication() : base()
 		{
-			// add the reference input
-			this.Inputs.Add(new FunctionInput("Reference", "Reference data that source data will be compared against.", true, 36));
-
 			// add the source input
 			this.Inputs.Add(new FunctionInput("Source", "Source data that duplicates are to be filtered.", true));
+
+			// add the reference input
+			this.Inputs.Add(new FunctionInput("Reference", "Reference data that source data will be compared against.", true, 36));
 
 			// add the unique output
 			this.Outputs.Add(new FunctionOutput("Unique", "Records that are not duplicates.", 27));
@@ -426,6 +427,23 @@ namespace Vallerio.DataSlave.TableFunctions.Deduplication
 		}
 
 		#endregion Execute
+
+		/// <summary>
+		/// The row dispositions are saved with the function.
+		/// </summary>
+		public override void SaveToXmlNode(XmlNode node)
+		{
+			base.SaveToXmlNode(node);
+			_dispositionManager.SaveToXmlNode(node.AppendChild(node.OwnerDocument.CreateElement("Dispositions")));
+		}
+
+		public override void LoadFromXmlNode(XmlNode node)
+		{
+			base.LoadFromXmlNode(node);
+			XmlNode dispositions = node.SelectSingleNode("Dispositions");
+			if (dispositions != null)
+				_dispositionManager.LoadFromXmlNode(dispositions);
+		}
 
 		#endregion
 

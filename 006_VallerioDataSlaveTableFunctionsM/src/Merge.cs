@@ -204,7 +204,7 @@ namespace Vallerio.DataSlave.TableFunctions.Merge
 									foreach (DataColumn c in inputTable.Columns)
 									{
 										if (outputTable.Columns.Contains(c.ColumnName) && 
-											inputRow[c.ColumnName] != null)
+											inputRow[c.ColumnName] != DBNull.Value)
 										{
 											outputRow[c.ColumnName] = inputRow[c.ColumnName];
 										}

@@ -97,7 +97,7 @@ namespace Vallerio.DataSlave.TableFunctions.Sort
 			}
 			if (ui.ShowDialog() == DialogResult.OK)
 			{
-				this.Properties = ui.Properties;
+				this.Properties = ui.Properties as Properties;
 				r = true;
 			}
 			// The dialog is disposed on both OK and Cancel before returning.

@@ -277,7 +277,9 @@ namespace Vallerio.DataSlave.UI.Controls
     {
       // Goes through the toolbar handler, so a pending edit is committed and ItemsChanged is
       // raised just as for a real click.
-      tsbAdd.PerformClick();
+      // (Mono's PerformClick raises no ItemClicked, so the handler is called as a click would.)
+      if (tsbAdd.Enabled)
+        tsToolbar_ItemClicked(tsToolbar, new ToolStripItemClickedEventArgs(tsbAdd));
     }
     #endregion
 
@@ -480,7 +482,7 @@ namespace Vallerio.DataSlave.UI.Controls
 
     private void elvItems_Resize(object sender, System.EventArgs e)
     {
-      if (Width > 40)
+      if (Width > 40 && elvItems.Columns.Count == 2)
       {
         // Each column gets half of the list width less 32 px. At 368 px that is 168 each.
         elvItems.Columns[0].Width = (elvItems.Width - 32) / 2;

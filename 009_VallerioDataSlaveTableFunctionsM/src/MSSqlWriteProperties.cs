@@ -160,6 +160,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSSql
 			copy.RollbackOnError = _rollbackOnError;
 		    copy.IdentityInserts = _identityInserts;
 			copy.Timeout = Timeout;
+			copy.CommandTimeout = CommandTimeout;
 			return copy;
 		}
 		

@@ -339,7 +339,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSSqlCe
 			{
 				// Schema is read through OLE DB by prefixing a provider to the same connection
 				// string.
-				conn = new OleDbConnection("Provider=SQLOLEDB;" + connection.ConnectionString);
+				conn = new OleDbConnection("Provider=Microsoft.SQLSERVER.CE.OLEDB.3.5;" + connection.ConnectionString);
 				conn.Open();
 
 				string table_schema = null;
@@ -414,13 +414,13 @@ namespace Vallerio.DataSlave.TableFunctions.MSSqlCe
 								dotNetType = typeof(DateTime);
 								break;
 							case OleDbType.Guid:
-								dotNetType = typeof(string);
+								dotNetType = typeof(Guid);
 								break;
 							case OleDbType.Integer:
 								dotNetType = typeof(int);
 								break;
 							case OleDbType.LongVarBinary:
-								dotNetType = typeof(string);
+								dotNetType = typeof(byte[]);
 								break;
 							case OleDbType.LongVarChar:
 								dotNetType = typeof(string);

@@ -1,7 +1,7 @@
 // Stands in for System.Data.OleDb (OleDbConnection, OleDbCommand, OleDbDataReader, OleDbParameter,
 // OleDbParameterCollection, OleDbDataAdapter, OleDbSchemaGuid): under Mono 6.8 `new OleDbConnection()`
 // throws and its finalizer then ends the process. The Provider in the connection string picks the engine:
-// Microsoft.ACE.OLEDB / Microsoft.Jet.OLEDB -> the SQLite file at Data Source (Mono.Data.Sqlite), or, with
+// Microsoft.ACE.OLEDB / Microsoft.Jet.OLEDB / Microsoft.SQLSERVER.CE.OLEDB -> the SQLite file at Data Source (Mono.Data.Sqlite), or, with
 // Extended Properties "Excel ...", the workbook read through ExcelDataReader (ExcelBook.cs, read only);
 // MSDASQL -> System.Data.Odbc. Any other provider throws on Open. OleDbType is System.Data's own enum.
 using System;
@@ -40,7 +40,8 @@ namespace Stubs.OleDb
 
 		static string Get(DbConnectionStringBuilder b, string key) => b.TryGetValue(key, out object v) ? v.ToString() : "";
 		static bool IsJet(string provider) => provider.StartsWith("Microsoft.ACE.OLEDB", StringComparison.OrdinalIgnoreCase)
-			|| provider.StartsWith("Microsoft.Jet.OLEDB", StringComparison.OrdinalIgnoreCase);
+			|| provider.StartsWith("Microsoft.Jet.OLEDB", StringComparison.OrdinalIgnoreCase)
+			|| provider.StartsWith("Microsoft.SQLSERVER.CE.OLEDB", StringComparison.OrdinalIgnoreCase);
 		static bool IsExcel(string extended) => extended.IndexOf("Excel", StringComparison.OrdinalIgnoreCase) >= 0;
 
 		public override void Open()
@@ -60,7 +61,7 @@ namespace Stubs.OleDb
 				if (IsExcel(ext)) Book = new ExcelBook(file, !Regex.IsMatch(ext, @"HDR\s*=\s*(No|False|0)\b", RegexOptions.IgnoreCase));
 				else Inner = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = file }.ConnectionString);
 			}
-			else throw new InvalidOperationException("The '" + provider + "' provider is not supported here (only Microsoft.ACE.OLEDB, Microsoft.Jet.OLEDB and MSDASQL).");
+			else throw new InvalidOperationException("The '" + provider + "' provider is not supported here (only Microsoft.ACE.OLEDB, Microsoft.Jet.OLEDB, Microsoft.SQLSERVER.CE.OLEDB and MSDASQL).");
 			Inner?.Open();
 			_state = ConnectionState.Open;
 		}

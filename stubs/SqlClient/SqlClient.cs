@@ -36,6 +36,9 @@ namespace Stubs.SqlClient
 			return file;
 		}
 
+		/// <summary>A server lets one connection write while another reads.</summary>
+		protected override string JournalMode => "Wal";
+
 		protected internal override string Translate(string sql)
 		{
 			Match m = CreateDatabase.Match(sql ?? "");

@@ -46,6 +46,8 @@ namespace Stubs.SqliteEngine
 		/// <summary>The SQLite file the connection string names; throws the client's error when there is none.</summary>
 		protected abstract string Locate();
 		protected virtual void Opened() { }
+		/// <summary>SQLite's journal mode for the client's files.</summary>
+		protected virtual string JournalMode => "Delete";
 		protected internal abstract Exception Error(string message, Exception inner = null);
 
 		/// <summary>The one rewrite made: a leading SELECT TOP n ... becomes SELECT ... LIMIT n.</summary>
@@ -55,9 +57,9 @@ namespace Stubs.SqliteEngine
 			return m.Success ? "SELECT " + m.Groups[2].Value + " LIMIT " + m.Groups[1].Value : sql;
 		}
 
-		internal static SqliteConnection OpenFile(string file)
+		internal static SqliteConnection OpenFile(string file, string journalMode = "Delete")
 		{
-			SqliteConnection c = new SqliteConnection("Data Source=" + file);
+			SqliteConnection c = new SqliteConnection("Data Source=" + file + ";Journal Mode=" + journalMode);
 			c.Open();
 			return c;
 		}
@@ -66,7 +68,7 @@ namespace Stubs.SqliteEngine
 		{
 			if (State == ConnectionState.Open) throw new InvalidOperationException("The connection is already open.");
 			string file = Locate();
-			try { Inner = OpenFile(file); }
+			try { Inner = OpenFile(file, JournalMode); }
 			catch (SqliteException e) { throw Error(e.Message, e); }
 			Opened();
 		}

@@ -105,28 +105,13 @@ namespace DataSlave.Tests
 			Assert.Contains("Failed to open database", map.ErrorDescription);
 		}
 
-		/// <summary>Runs the wizard, doing the user's part once it shows; its result.</summary>
-		static DialogResult Drive(WizardDialog wizard, Action<Func<string, Control>> user)
-		{
-			Exception error = null;
-			wizard.Shown += delegate
-			{
-				try { user(name => wizard.Controls.Find(name, true).Single()); }
-				catch (Exception e) { error = e; wizard.Close(); }
-			};
-			DialogResult result = wizard.ShowDialog();
-			if (error != null)
-				throw error;
-			return result;
-		}
-
 		[Fact]
 		public void WriteWizardOpensTheDatabaseAndCreatesTheGroupToWriteTo()
 		{
 			string path = Database();
 			using (Act6WritePropertiesWizard wizard = new Act6WritePropertiesWizard())
 			{
-				Assert.Equal(DialogResult.OK, Drive(wizard, find =>
+				Assert.Equal(DialogResult.OK, TestHome.Drive(wizard, find =>
 				{
 					find("txtDatabase").Text = path;
 					((Button)find("butNext")).PerformClick();
@@ -152,7 +137,7 @@ namespace DataSlave.Tests
 			using (Act6ReadPropertiesWizard wizard = new Act6ReadPropertiesWizard())
 			{
 				DataTable preview = null;
-				Assert.Equal(DialogResult.OK, Drive(wizard, find =>
+				Assert.Equal(DialogResult.OK, TestHome.Drive(wizard, find =>
 				{
 					find("txtDatabase").Text = path;
 					((Button)find("butNext")).PerformClick();

@@ -32,6 +32,21 @@ namespace DataSlave.Tests
 			timer.Start();
 		}
 
+		/// <summary>Shows the wizard and does the user's part once it shows; its result.</summary>
+		public static DialogResult Drive(Vallerio.DataSlave.UI.Wizard.WizardDialog wizard, Action<Func<string, Control>> user)
+		{
+			Exception error = null;
+			wizard.Shown += delegate
+			{
+				try { user(name => wizard.Controls.Find(name, true).Single()); }
+				catch (Exception e) { error = e; wizard.Close(); }
+			};
+			DialogResult result = wizard.ShowDialog();
+			if (error != null)
+				throw new Exception(error.Message, error);
+			return result;
+		}
+
 		public static object Field(object owner, string name)
 		{
 			return owner.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(owner);

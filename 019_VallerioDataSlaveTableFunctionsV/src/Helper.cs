@@ -191,16 +191,24 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
             APIDLL.dfAttributeSetNumeric(hTable, 0, 0, 108, codesetId);
             APIDLL.dfAttributeSetString(hTable, 0, 0, 120, tableName);
 
-            int hField = APIDLL.dfFieldCreate(hTable, 0);
-            if (hField == 0)
+            foreach (DataColumn column in schema.Columns)
             {
-                APIDLL.dfStructureAbort(hTable);
-                return false;
-            }
+                int hField = APIDLL.dfFieldCreate(hTable, 0);
+                if (hField == 0)
+                {
+                    APIDLL.dfStructureAbort(hTable);
+                    return false;
+                }
 
-            APIDLL.dfAttributeSetString(hTable, hField, 0, 207, "CustomerId");
-            APIDLL.dfAttributeSetNumeric(hTable, hField, 0, 202, 0);
-            APIDLL.dfAttributeSetNumeric(hTable, hField, 0, 203, 10);
+                // Text is Alpha, dates are Date, whole numbers 9 digits and other numbers 14 with 4 decimals.
+                bool isText = column.DataType == typeof(string);
+                bool isDate = column.DataType == typeof(DateTime);
+                bool isWhole = column.DataType == typeof(byte) || column.DataType == typeof(Int16) || column.DataType == typeof(Int32);
+                APIDLL.dfAttributeSetString(hTable, hField, 0, 207, column.ColumnName);
+                APIDLL.dfAttributeSetNumeric(hTable, hField, 0, 202, isText ? 0 : isDate ? 2 : 1);
+                APIDLL.dfAttributeSetNumeric(hTable, hField, 0, 203, isText ? (column.MaxLength > 0 ? column.MaxLength : 255) : isDate ? 10 : isWhole ? 9 : 14);
+                APIDLL.dfAttributeSetNumeric(hTable, hField, 0, 204, isText || isDate || isWhole ? 0 : 4);
+            }
 
             APIDLL.dfStructureEnd(hTable, 0, null, DataFlexCallback);
             if (!OperationWasSuccessful())
@@ -363,6 +371,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
                             break;
                         case 2: // Date
                             column.DataType = typeof(DateTime);
+                            column.Length = length;
                             break;
                         case 5:
                             column.DataType = typeof(string);
@@ -484,8 +493,8 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
         }
 
         /// <summary>
-        /// The positional value index is the schema ordinal minus one. This is also the DataFlex
-        /// field number, since Recnum is field 0. Column 0 is skipped unless skipColumnZero is
+        /// The DataFlex field number is the schema ordinal minus one, since Recnum is field 0; the
+        /// value is taken from the row by the column's name. Column 0 is skipped unless skipColumnZero is
         /// false; FindRecord passes false so the record number can be part of the key.
         /// </summary>
         public static void FillRecord(int hFile, SchemaColumns columns, DataRow values, SchemaTable schema, bool skipColumnZero)
@@ -503,11 +512,11 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
                         switch (column.DataType.Name)
                         {
                             case "String":
-                                APIDLL.dfFieldPutString(hFile, ordinal, values[ordinal].ToString(), 0, 0, 0);
+                                APIDLL.dfFieldPutString(hFile, ordinal, values[column.Name].ToString(), 0, 0, 0);
                                 break;
 
                             case "DateTime":
-                                string txt = PutDate(values[ordinal]);
+                                string txt = PutDate(values[column.Name]);
                                 APIDLL.dfFieldPutString(hFile, ordinal, txt, 0, txt.Length, 0);
                                 break;
 
@@ -516,7 +525,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
                                 // whatever the record buffer already held.
                                 try
                                 {
-                                    double resDouble = Convert.ToDouble(values[ordinal]);
+                                    double resDouble = Convert.ToDouble(values[column.Name]);
                                     APIDLL.dfRealToBCD(resDouble, ref bcd);
                                     APIDLL.dfFieldPutBCD(hFile, ordinal, ref bcd);
                                 }
@@ -526,7 +535,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
                             case "Byte":
                                 try
                                 {
-                                    int resInt = Convert.ToInt32(values[ordinal]);
+                                    int resInt = Convert.ToInt32(values[column.Name]);
                                     APIDLL.dfLongToBCD(resInt, ref bcd);
                                     APIDLL.dfFieldPutBCD(hFile, ordinal, ref bcd);
                                 }
@@ -536,7 +545,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
                             case "Int16":
                                 try
                                 {
-                                    int resInt = Convert.ToInt32(values[ordinal]);
+                                    int resInt = Convert.ToInt32(values[column.Name]);
                                     APIDLL.dfLongToBCD(resInt, ref bcd);
                                     APIDLL.dfFieldPutBCD(hFile, ordinal, ref bcd);
                                 }
@@ -546,7 +555,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
                             case "Int32":
                                 try
                                 {
-                                    int resInt = Convert.ToInt32(values[ordinal]);
+                                    int resInt = Convert.ToInt32(values[column.Name]);
                                     APIDLL.dfLongToBCD(resInt, ref bcd);
                                     APIDLL.dfFieldPutBCD(hFile, ordinal, ref bcd);
                                 }
@@ -556,7 +565,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
                             case "Byte[]":
                                 try
                                 {
-                                    byte[] data = (byte[])values[ordinal];
+                                    byte[] data = (byte[])values[column.Name];
                                     string resString = System.Text.Encoding.ASCII.GetString(data);
 
                                     APIDLL.dfFieldPutString(hFile, ordinal, resString, 0, resString.Length, 0);

@@ -125,7 +125,8 @@ namespace Vallerio.DataSlave.MapEditor
 				Item("E&xit", Keys.None, delegate { Close(); }));
 			ToolStripMenuItem edit = Menu("&Edit",
 				Item("&Delete", Keys.Delete, delegate { _mapEdit.DeleteSelection(); }),
-				Item("&Properties...", Keys.F4, delegate { ShowSelectedProperties(); }));
+				Item("&Properties...", Keys.F4, delegate { ShowSelectedProperties(); }),
+				Item("&Batch Master", Keys.None, delegate { ToggleBatchMaster(); }));
 			ToolStripMenuItem map = Menu("&Map",
 				Item("&Execute", Keys.F5, delegate { ExecuteMap(); }));
 			_toolsMenu = Menu("&Tools");
@@ -388,6 +389,15 @@ namespace Vallerio.DataSlave.MapEditor
 		{
 			if (_mapEdit.SelectedFunction != null) _dataView.ShowFunction(_mapEdit.SelectedFunction, _userSettings.AutoSizeData);
 			else _dataView.Clear();
+		}
+
+		/// <summary>Makes the selected import step drive the map batch by batch, or stop doing so.</summary>
+		private void ToggleBatchMaster()
+		{
+			BatchImportTableFunction function = _mapEdit.SelectedFunction as BatchImportTableFunction;
+			if (function == null) return;
+			function.BatchMaster = !function.BatchMaster;
+			SetDirty(true);
 		}
 
 		private void ShowSelectedProperties()

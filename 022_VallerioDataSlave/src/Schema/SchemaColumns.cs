@@ -48,7 +48,7 @@ namespace Vallerio.DataSlave.Schema
 		/// True when both hold the same column names in the same order, and with compareTypes also
 		/// the same data types.
 		/// </summary>
-		public bool AreIdentical(SchemaColumns columns, bool compareTypes)
+		public bool AreIdentical(SchemaColumns columns, bool compareTypes = false)
 		{
 			if (columns.Count != this.Count)
 				return false;
@@ -191,11 +191,11 @@ namespace Vallerio.DataSlave.Schema
 		public bool IsKey { get { return this._isKey; } set { this._isKey = value; } }
 
 		/// <summary>
-		/// The column's position in the collection that holds it, -1 when it is in none.
+		/// The column's position, counted from 1, in the collection that holds it; -1 when it is in none.
 		/// </summary>
 		public int Ordinal
 		{
-			get { return this._parent == null ? -1 : this._parent.IndexOf(this); }
+			get { return this._parent == null ? -1 : this._parent.IndexOf(this) + 1; }
 		}
 
 		internal SchemaColumns Parent { set { this._parent = value; } }

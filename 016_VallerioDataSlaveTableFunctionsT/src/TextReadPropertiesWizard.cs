@@ -958,7 +958,7 @@ namespace Vallerio.DataSlave.TableFunctions.TextFile
 			TextReadProperties sourceProperties2 = new TextReadProperties();
 			sourceProperties2.Filename = (this.Properties as TextReadProperties).Filename;
 			sourceProperties2.FileType = FileTypes.Fixed;
-			sourceProperties2.Schema.Columns.Add("Line",typeof(string));
+			sourceProperties2.Schema.Columns.Add(new SchemaColumn("Line",typeof(string)));
 			readTable.Properties = sourceProperties2;
 
 			//Call BatchExecute to do the actual work

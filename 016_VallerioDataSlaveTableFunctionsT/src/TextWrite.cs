@@ -195,6 +195,7 @@ namespace Vallerio.DataSlave.TableFunctions.TextFile
 							if (!append || existingFileLength == 0)
 							{
 								file.Write(Helper.CSVCreateHeader(data, props));
+								file.Write(Helper.GetRecordSeparator(props.RecordSeparator));
 							}
 						}
 

@@ -278,7 +278,7 @@ namespace Vallerio.DataSlave.TableFunctions.TextFile
 		/// <summary>
 		/// Returns a copy of the properties with the record separator, qualifier, file type,
 		/// delimiter, header row and schema worked out from the start of the file. A delimiter
-		/// (comma, semicolon or tab) is taken when it splits every line into the same number of
+		/// (comma, semicolon or tab) is taken when it splits the first 20 records into the same number of
 		/// fields, the most fields winning; with none the file is fixed width. The first row is a
 		/// header when its fields are filled, different and not numbers.
 		/// </summary>
@@ -292,34 +292,32 @@ namespace Vallerio.DataSlave.TableFunctions.TextFile
 
 			detected.RecordSeparator = text.Contains("\r\n") ? RecordSeparators.Windows : text.Contains("\n") ? RecordSeparators.Unix : text.Contains("\r") ? RecordSeparators.Mac : detected.RecordSeparator;
 			detected.TextQualifier = !text.Contains("\"") && (text.StartsWith("'") || text.Contains("\n'") || text.Contains("\r'")) ? "'" : "\"";
-			List<string> lines = new List<string>(text.Split(new string[] { GetRecordSeparator(detected.RecordSeparator) }, StringSplitOptions.RemoveEmptyEntries));
-			// the last line may be cut off by the end of the buffer
-			if (lines.Count > 1 && text.Length == buffer.Length)
-				lines.RemoveAt(lines.Count - 1);
-
+			detected.FileType = FileTypes.Delimited;
+			List<string> lines = null;
 			string found = null;
 			int best = 1;
 			foreach (string delimiter in new string[] { ",", ";", "\t" })
 			{
 				detected.FieldDelimiter = delimiter;
-				int count = lines.Count > 0 ? GetFields(lines[0], detected).Length : 0;
-				foreach (string line in lines)
-					count = GetFields(line, detected).Length == count ? count : 0;
+				List<string> records = ReadSample(detected, 20);
+				int count = records.Count > 0 ? GetFields(records[0], detected).Length : 0;
+				foreach (string record in records)
+					count = GetFields(record, detected).Length == count ? count : 0;
 				if (count > best)
 				{
 					best = count;
 					found = delimiter;
+					lines = records;
 				}
 			}
 			detected.FileType = found == null ? FileTypes.Fixed : FileTypes.Delimited;
 			detected.FieldDelimiter = found ?? properties.FieldDelimiter;
 
-			detected.FirstRowHeaders = false;
-			if (detected.FileType == FileTypes.Delimited && lines.Count > 1)
+			detected.FirstRowHeaders = found != null && lines.Count > 1;
+			if (detected.FirstRowHeaders)
 			{
 				string[] fields = GetFields(lines[0], detected);
 				double number;
-				detected.FirstRowHeaders = true;
 				for (int i = 0; i < fields.Length; i++)
 					detected.FirstRowHeaders &= fields[i].Trim() != "" && Array.IndexOf(fields, fields[i]) == i && !double.TryParse(fields[i], out number);
 			}

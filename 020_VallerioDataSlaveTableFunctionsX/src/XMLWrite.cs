@@ -216,14 +216,13 @@ namespace Vallerio.DataSlave.TableFunctions.XML
                     // continue until the document element end tag
                     bool more = true;
                     // The first element read is taken as the root. Copying stops at the end tag
-                    // with that name, which leaves the root open for the new records. A file
-                    // without that end tag makes Read return false at end of file, and the loop
-                    // does not check for it.
+                    // with that name, which leaves the root open for the new records, or at the
+                    // end of the file (an empty root has no end tag).
                     while (more)
                     {
 
                         // read the next node
-                        xmlReader.Read();
+                        more = xmlReader.Read();
 
                         // copy everything to the output
                         switch (xmlReader.NodeType)
@@ -254,8 +253,8 @@ namespace Vallerio.DataSlave.TableFunctions.XML
                             case XmlNodeType.Element:
                                 xmlWriter.WriteStartElement(xmlReader.Prefix, xmlReader.LocalName, xmlReader.NamespaceURI);
                                 // Self-closing elements are closed at once, because no EndElement
-                                // node follows them.
-                                if (xmlReader.IsEmptyElement)
+                                // node follows them; an empty root stays open for the new records.
+                                if (xmlReader.IsEmptyElement && rootName != null)
                                 {
                                     xmlWriter.WriteEndElement();
                                 }

@@ -46,6 +46,9 @@ namespace Vallerio.DataSlave.UI
 				return;
 			// An existing style keeps its columns, so icon settings made on them survive.
 			DataGridTableStyle style = grid.TableStyles.Contains(table.TableName) ? grid.TableStyles[table.TableName] : null;
+			// A style made for other columns (a preview whose columns changed) is made again.
+			for (int c = 0; style != null && c < table.Columns.Count; c++)
+				style = style.GridColumnStyles.Count == table.Columns.Count && style.GridColumnStyles[c].MappingName == table.Columns[c].ColumnName ? style : null;
 			if (style == null)
 			{
 				style = new DataGridTableStyle();

@@ -214,7 +214,9 @@ namespace Vallerio.DataSlave.MapBuilder
         protected override void OnFontChanged(EventArgs e)
         {
             // Only the size of the requested font is kept. The family is always forced back to
-            // Courier New so that every character has the same width.
+            // Courier New so that every character has the same width. Setting the fixed font
+            // raises this again (Mono compares fonts by reference), which ends here.
+            if (Font == fixedFont) return;
             fixedFont = new Font("Courier New", Font.Size);
             Font = fixedFont;
         }

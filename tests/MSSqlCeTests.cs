@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlServerCe;
 using System.IO;
@@ -19,22 +18,6 @@ namespace DataSlave.Tests
 	/// <summary>Against the SQL Server Compact stand-in: each test makes its own .sdf file.</summary>
 	public class MSSqlCeTests
 	{
-		/// <summary>A source step giving the rows it holds.</summary>
-		class Rows : TableFunction
-		{
-			public DataTable Table;
-			public Rows() { Outputs.Add(new FunctionOutput("Output1", "")); }
-			public override bool Execute(OutputStream output) { Outputs[0].Value = Table; return true; }
-		}
-
-		/// <summary>A step keeping the rows of each batch it is given, as "id name".</summary>
-		class Collect : TableFunction
-		{
-			public List<string> Got = new List<string>();
-			public Collect() { Inputs.Add(new FunctionInput("Input1", "", true)); }
-			public override bool Execute(OutputStream output) { Got.AddRange(((DataTable)Inputs[0].Value).Rows.Cast<DataRow>().Select(r => r[0] + " " + r[1])); return true; }
-		}
-
 		private readonly string _file = Path.Combine(Path.GetTempPath(), "dataslave-ce-" + Guid.NewGuid().ToString("N") + ".sdf");
 
 		public MSSqlCeTests()
@@ -53,10 +36,8 @@ namespace DataSlave.Tests
 			foreach (string name in new[] { "Ann", "Bob", "Cid" })
 				source.Rows.Add(source.Rows.Count + 1, name, Guid.NewGuid());
 			string matches = null;
-			Map map = new Map();
-			Rows rows = (Rows)map.Functions.Add(new Rows { Table = source });
-			MSSqlWrite write = (MSSqlWrite)map.Functions.Add(new MSSqlWrite());
-			map.Link(rows.Outputs[0], write.Inputs[0]);
+			MSSqlWrite write = new MSSqlWrite();
+			Map map = TestSink.Chain(new TestSource(source), write);
 			write.Inputs[0].Value = source;
 			TestHome.WhenShown<MSSqlCeWritePropertiesWizard>(w =>
 			{
@@ -75,15 +56,14 @@ namespace DataSlave.Tests
 			Assert.Equal("All source columns map to destination columns", matches);
 			Assert.Contains("3 records Written. (0 deleted, 0 updated, 3 inserted)", Run(map, true));
 
-			Map back = new Map();
-			MSSqlCeRead read = (MSSqlCeRead)back.Functions.Add(new MSSqlCeRead());
-			Collect collect = (Collect)back.Functions.Add(new Collect());
-			read.Properties = new MSSqlCeReadProperties { Database = _file, DatabasePassword = "secret", QueryType = QueryType.Table, Query = "people" };
+			MSSqlCeRead read = new MSSqlCeRead { Properties = new MSSqlCeReadProperties { Database = _file, DatabasePassword = "secret", QueryType = QueryType.Table, Query = "people" } };
+			TestSink sink = new TestSink();
+			Map back = TestSink.Chain(read, sink);
 			read.BatchMaster = true;
 			back.BatchSize = 2;
-			back.Link(read.Outputs[0], collect.Inputs[0]);
-			Assert.Contains("Batch 2...", Run(back, true));
-			Assert.Equal(new[] { "1 Ann", "2 Bob", "3 Cid" }, collect.Got);
+			Run(back, true);
+			Assert.Equal(2, sink.Batches);
+			Assert.Equal(new[] { "1 Ann", "2 Bob", "3 Cid" }, sink.Rows.Select(r => r[0] + " " + r[1]));
 		}
 
 		[Fact]

@@ -143,14 +143,9 @@ namespace DataSlave.Tests
 		/// <summary>MSSqlRead of src, the batch master reading batches of 2, linked into MSSqlWrite.</summary>
 		private Map NewMap(MSSqlWriteProperties writeProps)
 		{
-			Map map = new Map();
-			MSSqlRead read = (MSSqlRead)map.Functions.Add(new MSSqlRead());
-			MSSqlWrite write = (MSSqlWrite)map.Functions.Add(new MSSqlWrite());
-			read.Properties = Props(new MSSqlReadProperties(), r => r.Query = "src");
-			write.Properties = writeProps;
-			read.BatchMaster = true;
+			MSSqlRead read = new MSSqlRead { Properties = Props(new MSSqlReadProperties(), r => r.Query = "src"), BatchMaster = true };
+			Map map = TestSink.Chain(read, new MSSqlWrite { Properties = writeProps });
 			map.BatchSize = 2;
-			Assert.NotNull(map.Link(read.Outputs[0], write.Inputs[0]));
 			return map;
 		}
 

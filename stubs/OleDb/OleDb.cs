@@ -237,7 +237,11 @@ namespace Stubs.OleDb
 		public new OleDbDataReader ExecuteReader(CommandBehavior behavior) => (OleDbDataReader)ExecuteDbDataReader(behavior);
 		protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
 		{
-			if (_connection?.Book != null) return new OleDbDataReader(_connection.Book.Select(CommandText).CreateDataReader());
+			if (_connection?.Book != null)
+			{
+				DataTable rows = _connection.Book.Select(CommandText);
+				return new OleDbDataReader(((behavior & CommandBehavior.SchemaOnly) != 0 ? rows.Clone() : rows).CreateDataReader());
+			}
 			return new OleDbDataReader(Engine().ExecuteReader(behavior));
 		}
 

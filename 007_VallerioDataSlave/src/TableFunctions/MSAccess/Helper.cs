@@ -96,7 +96,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSAccess
         {
             OleDbCommand command = new OleDbCommand();
             command.Connection = connection;
-            if (queryType == QueryType.SqlQuery)
+            if (queryType == QueryType.SQL)
             {
                 command.CommandText = query;
             }

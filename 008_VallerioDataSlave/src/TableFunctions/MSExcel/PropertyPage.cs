@@ -415,7 +415,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSExcel
 						}
 						else if (cboNamedRange.Items.Count > 0)
 						{
-							p.Query = cboNamedRange.Text;
+							p.NamedRange = cboNamedRange.Text;
 							optNamedRange.Checked = true;
 						}
 						else
@@ -494,6 +494,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSExcel
 					{
 						Cursor = Cursors.Default;
 						MessageBox.Show(this,"Invalid Workbook!", Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+						return false;
 					}
 					break;
 

@@ -69,6 +69,7 @@ namespace Vallerio.DataSlave.TableFunctions.OleDb
 			lblConnectionString.Location = new System.Drawing.Point(8, 8);
 			lblConnectionString.Size = new System.Drawing.Size(152, 16);
 			lblConnectionString.Text = "Connection String";
+			butBuildConnectionString.Name = "butBuildConnectionString";
 			butBuildConnectionString.FlatStyle = FlatStyle.System;
 			butBuildConnectionString.Location = new System.Drawing.Point(488, 24);
 			butBuildConnectionString.Size = new System.Drawing.Size(24, 20);

@@ -50,7 +50,8 @@ namespace Stubs.OleDb
 			string provider = Get(b, "Provider"), file = Get(b, "Data Source"), ext = Get(b, "Extended Properties");
 			if (provider.StartsWith("MSDASQL", StringComparison.OrdinalIgnoreCase))
 			{
-				// The ODBC string is either inline (DSN=...;UID=...) or in Extended Properties.
+				// The ODBC string is either inline (DSN=...;UID=...) or in Extended Properties; ODBC rules keep {braces}.
+				b = new DbConnectionStringBuilder(true) { ConnectionString = _cs };
 				b.Remove("Provider");
 				Inner = new OdbcConnection(ext != "" ? ext : b.ConnectionString);
 			}
@@ -112,7 +113,7 @@ namespace Stubs.OleDb
 			{
 				Columns(result, "PROCEDURE_CATALOG", "PROCEDURE_SCHEMA", "PROCEDURE_NAME");
 				if (Inner is OdbcConnection odbc)
-					using (var p = OdbcCatalog(odbc, "SQLPROCEDURES", null, r(1), r(2)))
+					using (var p = OdbcCatalog(odbc, "SQLPROCEDURES", Catalog(odbc), r(1), r(2)))
 						while (p.Read()) result.Rows.Add(null, p["PROCEDURE_SCHEM"], p["PROCEDURE_NAME"]);
 				return result;
 			}
@@ -157,7 +158,7 @@ namespace Stubs.OleDb
 			if (Book != null)
 				foreach (string sheet in Book.SheetNames) list.Add(new[] { null, sheet + "$", "TABLE" });
 			else if (Inner is OdbcConnection odbc)
-				using (var t = OdbcCatalog(odbc, "SQLTABLES", null, null, null, null))
+				using (var t = OdbcCatalog(odbc, "SQLTABLES", Catalog(odbc), null, null, null))
 					while (t.Read()) list.Add(new[] { t["TABLE_SCHEM"] as string, (string)t["TABLE_NAME"], (string)t["TABLE_TYPE"] });
 			else
 				using (var cmd = Inner.CreateCommand())
@@ -168,6 +169,9 @@ namespace Stubs.OleDb
 				}
 			return list;
 		}
+
+		/// <summary>The current database, so that a server's other databases are not listed; null when the driver has none.</summary>
+		static string Catalog(OdbcConnection odbc) => odbc.Database == "" ? null : odbc.Database;
 
 		/// <summary>An ODBC catalog function (SQLTables, SQLProcedures) as a reader. Mono's OdbcConnection.GetSchema
 		/// lacks its metadata resource, so this calls the internal method that GetSchema itself uses.</summary>

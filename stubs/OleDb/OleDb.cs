@@ -1,7 +1,7 @@
 // Stands in for System.Data.OleDb (OleDbConnection, OleDbCommand, OleDbDataReader, OleDbParameter,
 // OleDbParameterCollection, OleDbDataAdapter, OleDbSchemaGuid): under Mono 6.8 `new OleDbConnection()`
 // throws and its finalizer then ends the process. The Provider in the connection string picks the engine:
-// Microsoft.ACE.OLEDB / Microsoft.Jet.OLEDB -> the SQLite file at Data Source (Mono.Data.Sqlite), or, with
+// Microsoft.ACE.OLEDB / Microsoft.Jet.OLEDB / Microsoft.SQLSERVER.CE.OLEDB -> the SQLite file at Data Source (Mono.Data.Sqlite), or, with
 // Extended Properties "Excel ...", the workbook read through ExcelDataReader (ExcelBook.cs, read only);
 // MSDASQL -> System.Data.Odbc. Any other provider throws on Open. OleDbType is System.Data's own enum.
 using System;
@@ -40,7 +40,8 @@ namespace Stubs.OleDb
 
 		static string Get(DbConnectionStringBuilder b, string key) => b.TryGetValue(key, out object v) ? v.ToString() : "";
 		static bool IsJet(string provider) => provider.StartsWith("Microsoft.ACE.OLEDB", StringComparison.OrdinalIgnoreCase)
-			|| provider.StartsWith("Microsoft.Jet.OLEDB", StringComparison.OrdinalIgnoreCase);
+			|| provider.StartsWith("Microsoft.Jet.OLEDB", StringComparison.OrdinalIgnoreCase)
+			|| provider.StartsWith("Microsoft.SQLSERVER.CE.OLEDB", StringComparison.OrdinalIgnoreCase);
 		static bool IsExcel(string extended) => extended.IndexOf("Excel", StringComparison.OrdinalIgnoreCase) >= 0;
 
 		public override void Open()
@@ -50,7 +51,8 @@ namespace Stubs.OleDb
 			string provider = Get(b, "Provider"), file = Get(b, "Data Source"), ext = Get(b, "Extended Properties");
 			if (provider.StartsWith("MSDASQL", StringComparison.OrdinalIgnoreCase))
 			{
-				// The ODBC string is either inline (DSN=...;UID=...) or in Extended Properties.
+				// The ODBC string is either inline (DSN=...;UID=...) or in Extended Properties; ODBC rules keep {braces}.
+				b = new DbConnectionStringBuilder(true) { ConnectionString = _cs };
 				b.Remove("Provider");
 				Inner = new OdbcConnection(ext != "" ? ext : b.ConnectionString);
 			}
@@ -60,7 +62,7 @@ namespace Stubs.OleDb
 				if (IsExcel(ext)) Book = new ExcelBook(file, !Regex.IsMatch(ext, @"HDR\s*=\s*(No|False|0)\b", RegexOptions.IgnoreCase));
 				else Inner = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = file }.ConnectionString);
 			}
-			else throw new InvalidOperationException("The '" + provider + "' provider is not supported here (only Microsoft.ACE.OLEDB, Microsoft.Jet.OLEDB and MSDASQL).");
+			else throw new InvalidOperationException("The '" + provider + "' provider is not supported here (only Microsoft.ACE.OLEDB, Microsoft.Jet.OLEDB, Microsoft.SQLSERVER.CE.OLEDB and MSDASQL).");
 			Inner?.Open();
 			_state = ConnectionState.Open;
 		}
@@ -112,7 +114,7 @@ namespace Stubs.OleDb
 			{
 				Columns(result, "PROCEDURE_CATALOG", "PROCEDURE_SCHEMA", "PROCEDURE_NAME");
 				if (Inner is OdbcConnection odbc)
-					using (var p = OdbcCatalog(odbc, "SQLPROCEDURES", null, r(1), r(2)))
+					using (var p = OdbcCatalog(odbc, "SQLPROCEDURES", Catalog(odbc), r(1), r(2)))
 						while (p.Read()) result.Rows.Add(null, p["PROCEDURE_SCHEM"], p["PROCEDURE_NAME"]);
 				return result;
 			}
@@ -157,7 +159,7 @@ namespace Stubs.OleDb
 			if (Book != null)
 				foreach (string sheet in Book.SheetNames) list.Add(new[] { null, sheet + "$", "TABLE" });
 			else if (Inner is OdbcConnection odbc)
-				using (var t = OdbcCatalog(odbc, "SQLTABLES", null, null, null, null))
+				using (var t = OdbcCatalog(odbc, "SQLTABLES", Catalog(odbc), null, null, null))
 					while (t.Read()) list.Add(new[] { t["TABLE_SCHEM"] as string, (string)t["TABLE_NAME"], (string)t["TABLE_TYPE"] });
 			else
 				using (var cmd = Inner.CreateCommand())
@@ -168,6 +170,9 @@ namespace Stubs.OleDb
 				}
 			return list;
 		}
+
+		/// <summary>The current database, so that a server's other databases are not listed; null when the driver has none.</summary>
+		static string Catalog(OdbcConnection odbc) => odbc.Database == "" ? null : odbc.Database;
 
 		/// <summary>An ODBC catalog function (SQLTables, SQLProcedures) as a reader. Mono's OdbcConnection.GetSchema
 		/// lacks its metadata resource, so this calls the internal method that GetSchema itself uses.</summary>
@@ -237,7 +242,11 @@ namespace Stubs.OleDb
 		public new OleDbDataReader ExecuteReader(CommandBehavior behavior) => (OleDbDataReader)ExecuteDbDataReader(behavior);
 		protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
 		{
-			if (_connection?.Book != null) return new OleDbDataReader(_connection.Book.Select(CommandText).CreateDataReader());
+			if (_connection?.Book != null)
+			{
+				DataTable rows = _connection.Book.Select(CommandText);
+				return new OleDbDataReader(((behavior & CommandBehavior.SchemaOnly) != 0 ? rows.Clone() : rows).CreateDataReader());
+			}
 			return new OleDbDataReader(Engine().ExecuteReader(behavior));
 		}
 

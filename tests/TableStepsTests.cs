@@ -3,32 +3,21 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Vallerio.DataSlave.MapEditor;
 using Vallerio.DataSlave.Mapping;
 using Vallerio.DataSlave.TableFunctions.CustomTable;
 using Vallerio.DataSlave.TableFunctions.Deduplication;
 using Vallerio.DataSlave.TableFunctions.Merge;
 using Vallerio.DataSlave.TableFunctions.Sort;
+using Vallerio.DataSlave.TableFunctions.TextFile;
 using Vallerio.DataSlave.UI.Controls;
+using Vallerio.DataSlave.UI.Controls.Mapping;
 using Xunit;
 
 namespace DataSlave.Tests
 {
 	public class TableStepsTests
 	{
-		/// <summary>Runs act on the first shown form of type T (a modal wizard), then lets it close.</summary>
-		static void WhenShown<T>(Action<T> act) where T : Form
-		{
-			EventHandler idle = null;
-			idle = (s, e) =>
-			{
-				T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
-				if (form == null) return;
-				Application.Idle -= idle;
-				try { act(form); } finally { if (form.Visible) form.Close(); }
-			};
-			Application.Idle += idle;
-		}
-
 		static void Click(Control parent, string text)
 		{
 			foreach (Control c in parent.Controls)
@@ -71,7 +60,7 @@ namespace DataSlave.Tests
 			TestHome.Use();
 			Map map = new Map();
 			CustomTable custom = Add(map, new CustomTable());
-			WhenShown<CustomTablePropertiesWizard>(w =>
+			TestHome.WhenShown<CustomTablePropertiesWizard>(w =>
 			{
 				SchemaEditor2 editor = TestHome.Find<SchemaEditor2>(w);
 				Click(editor, "Add a new column");
@@ -100,28 +89,47 @@ namespace DataSlave.Tests
 		}
 
 		[Fact]
-		public void SortSetInItsWizardOrdersByTwoColumnsOneDescending()
+		public void RowsTypedInTheDataPaneAreSortedByTwoColumnsOneDescendingAndWritten()
 		{
 			TestHome.Use();
-			Map map = new Map();
-			CustomTable custom = Add(map, new CustomTable());
-			custom.Outputs[0].Value = Table("Last Name", new object[] { "Smith", 30 }, new object[] { "Brown", 25 }, new object[] { "Smith", 41 }, new object[] { "Adams", 50 }, new object[] { "Brown", 60 });
-			Sort sort = Add(map, new Sort());
-			map.Link(custom.Outputs[0], sort.Inputs[0]);
-			Assert.True(map.Execute(new OutputStream()));
-
-			WhenShown<SortPropertiesWizard>(w =>
+			string file = Path.Combine(TestHome.Folder, "sorted.txt");
+			using (EditorDialog editor = Program.CreateEditor(null))
 			{
-				ColumnSortEditor editor = TestHome.Find<ColumnSortEditor>(w);
-				Click(editor, "Add new column to the sort order.");
-				Click(editor, "Add new column to the sort order.");
-				Edit(editor, 1, 1, "cboDirection", "Descending");
-				Click(w, "Finish");
-			});
-			Assert.True(sort.DisplayPropertyPage());
-			Assert.True(map.Execute(new OutputStream()));
+				editor.Show();
+				MapEdit mapEdit = TestHome.Find<MapEdit>(editor);
+				Sort sort = new Sort();
+				mapEdit.AddFunction(sort, new System.Drawing.Point(200, 10));
+				TextWrite write = new TextWrite { Properties = new TextWriteProperties { Filename = file } };
+				mapEdit.AddFunction(write, new System.Drawing.Point(400, 10));
+				CustomTable custom = new CustomTable();
+				custom.Outputs[0].Value = Table("Last Name");
+				mapEdit.AddFunction(custom, new System.Drawing.Point(10, 10));
+				editor.Map.Link(custom.Outputs[0], sort.Inputs[0]);
+				editor.Map.Link(sort.Outputs[0], write.Inputs[0]);
+				Action<string, int> type = (name, age) =>
+				{
+					DataGrid grid = TestHome.Find<DataGrid>(TestHome.Find<TableFunctionView>(editor));
+					CurrencyManager rows = (CurrencyManager)grid.BindingContext[grid.DataSource, grid.DataMember];
+					rows.AddNew();
+					((DataRowView)rows.Current).Row.ItemArray = new object[] { name, age };
+					rows.EndCurrentEdit();
+				};
+				type("Smith", 30); type("Brown", 25); type("Smith", 41);
+				editor.ExecuteMap();
+				type("Adams", 50); type("Brown", 60);
 
-			Assert.Equal(new[] { "Adams 50", "Brown 60", "Brown 25", "Smith 41", "Smith 30" }, Rows(sort.Outputs[0].Value, "{0} {1}"));
+				TestHome.WhenShown<SortPropertiesWizard>(w =>
+				{
+					ColumnSortEditor columns = TestHome.Find<ColumnSortEditor>(w);
+					Click(columns, "Add new column to the sort order.");
+					Click(columns, "Add new column to the sort order.");
+					Edit(columns, 1, 1, "cboDirection", "Descending");
+					Click(w, "Finish");
+				});
+				Assert.True(sort.DisplayPropertyPage());
+				Assert.True(editor.ExecuteMap(), editor.OutputText);
+			}
+			Assert.Equal(new[] { "\"Adams\",50", "\"Brown\",60", "\"Brown\",25", "\"Smith\",41", "\"Smith\",30" }, File.ReadAllLines(file));
 		}
 
 		[Fact]
@@ -156,7 +164,7 @@ namespace DataSlave.Tests
 			Assert.False(map.Execute(new OutputStream()));
 
 			// Name against Name (the first choices), with a score of 89: "Jon Smith" scores 88, "Mary Jones" 90.
-			WhenShown<DeduplicationPropertiesWizard>(w =>
+			TestHome.WhenShown<DeduplicationPropertiesWizard>(w =>
 			{
 				Click(w, "Next >>");
 				w.Controls.Find("txtMatchScore", true)[0].Text = "89";

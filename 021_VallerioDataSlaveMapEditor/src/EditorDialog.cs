@@ -360,6 +360,8 @@ namespace Vallerio.DataSlave.MapEditor
 			Cursor = Cursors.WaitCursor;
 			bool result = _map.Execute(_output);
 			Cursor = Cursors.Default;
+			// The run made new tables, so the pane is built again rather than kept.
+			_dataView.Clear();
 			ShowSelectedData();
 			return result;
 		}

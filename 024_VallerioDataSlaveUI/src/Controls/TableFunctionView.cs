@@ -82,6 +82,8 @@ namespace Vallerio.DataSlave.UI.Controls {
 
 		public void Clear() {
 			if (_tabControl.TabPages.Count > 0) {
+				// Deselecting first moves the focus off the pages; Mono fails to remove a page holding it.
+				_tabControl.SelectedIndex = -1;
 				_tabControl.TabPages.Clear();
 			}
 		}
@@ -97,9 +99,7 @@ namespace Vallerio.DataSlave.UI.Controls {
 
 			_function = function;
 
-			if (_tabControl.TabPages.Count > 0) {
-				_tabControl.TabPages.Clear();
-			}
+			Clear();
 
 			TabPage page;
 

@@ -1,7 +1,13 @@
 using System;
+using System.Data;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Vallerio.DataSlave.MapEditor;
+using Vallerio.DataSlave.Schema;
+using Vallerio.DataSlave.TableFunctions.CustomTable;
+using Vallerio.DataSlave.TableFunctions.Sort;
+using Vallerio.DataSlave.TableFunctions.TextFile;
 using Vallerio.DataSlave.UI.Controls;
 using Xunit;
 
@@ -22,6 +28,38 @@ namespace DataSlave.Tests
 				Assert.Contains("Merge", items);
 				Assert.Equal(Vallerio.DataSlave.Runtime.AddIns.Cast<Vallerio.DataSlave.Extensibility.AddIn>().Count(a => typeof(Vallerio.DataSlave.Mapping.TableFunction).IsAssignableFrom(a.Type)), items.Length);
 			}
+		}
+	
+		[Fact]
+		public void AMapMadeInTheWindowIsSavedOpenedAgainAndRunWithItsMessagesShown()
+		{
+			TestHome.Use();
+			string output = Path.Combine(TestHome.Folder, "window.txt"), mapFile = Path.Combine(TestHome.Folder, "window.dsmap");
+			File.Delete(output);
+			using (EditorDialog editor = Program.CreateEditor(null))
+			{
+				editor.Show();
+				CustomTable custom = (CustomTable)editor.AddFunction(typeof(CustomTable));
+				DataTable rows = new DataTable();
+				rows.Columns.Add("Name", typeof(string));
+				rows.Rows.Add("Turing"); rows.Rows.Add("Hopper"); rows.Rows.Add("Lovelace");
+				custom.Outputs[0].Value = rows;
+				Sort sort = (Sort)editor.AddFunction(typeof(Sort));
+				((SortProperties)sort.Properties).ColumnSorting.Add(new ColumnSort("Name"));
+				TextWrite write = (TextWrite)editor.AddFunction(typeof(TextWrite));
+				write.Properties = new TextWriteProperties { Filename = output };
+				editor.Map.Link(custom.Outputs[0], sort.Inputs[0]);
+				editor.Map.Link(sort.Outputs[0], write.Inputs[0]);
+				Assert.True(editor.Dirty);
+				Assert.True(editor.SaveMap(mapFile));
+
+				editor.NewMap();
+				editor.OpenMap(mapFile);
+				Assert.False(editor.Dirty);
+				Assert.True(editor.ExecuteMap(), editor.OutputText);
+				Assert.Contains("Executing", editor.OutputText);
+			}
+			Assert.Equal(new[] { "\"Hopper\"", "\"Lovelace\"", "\"Turing\"" }, File.ReadAllLines(output));
 		}
 	}
 }

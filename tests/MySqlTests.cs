@@ -22,7 +22,7 @@ namespace DataSlave.Tests
 		private readonly List<string> _tables = new List<string>();
 
 		[Fact]
-		public void MapReadsTwoBatchesAndInsertsThenUpdatesByKey()
+		public void MapReadsTwoBatchesAndInsertsThenSavedAndOpenedUpdatesByKey()
 		{
 			string src = Table("(1,'a'),(2,'b'),(3,'c'),(4,'d'),(5,'e')"), dst = Table("");
 			Map map = NewMap(Props(new MySqlReadProperties(), r => r.Query = src), Props(new MySqlWriteProperties(), w => w.Table = dst));
@@ -30,6 +30,10 @@ namespace DataSlave.Tests
 			Assert.Equal("1a 2b 3c 4d 5e", Rows(dst));
 
 			Sql("UPDATE " + src + " SET name = CONCAT(name, 'x') WHERE id > 1");
+			string file = System.IO.Path.GetTempFileName();
+			map.Save(file);
+			map = Map.Load(file);
+			System.IO.File.Delete(file);
 			Assert.Contains("2 records Written. (0 deleted, 2 updated, 0 inserted)", Run(map));
 			Assert.Equal("1a 2bx 3cx 4dx 5ex", Rows(dst));
 		}

@@ -90,7 +90,7 @@ namespace Vallerio.DataSlave.TableFunctions.MySql
 		}
 
 		/// <summary>
-		/// Each column as name (op null), name + op + parameter, or parameter (op null); with a
+		/// Each column as its name (op ""), name + op + parameter, or parameter (op null); with a
 		/// command, the parameters are added to it.
 		/// </summary>
 		private static string List(SchemaColumns columns, string op, string separator, MySqlCommand cmd)
@@ -99,7 +99,7 @@ namespace Vallerio.DataSlave.TableFunctions.MySql
 			foreach (SchemaColumn column in columns)
 			{
 				string param = "?Param" + column.Ordinal;
-				if (cmd != null && !cmd.Parameters.Contains(param))
+				if (cmd != null)
 					cmd.Parameters.AddWithValue(param, null);
 				items.Add(op == null ? param : QuoteName(column.Name) + (op == "" ? "" : op + param));
 			}

@@ -9,6 +9,7 @@ using Vallerio.DataSlave.TableFunctions.CustomTable;
 using Vallerio.DataSlave.TableFunctions.Sort;
 using Vallerio.DataSlave.TableFunctions.TextFile;
 using Vallerio.DataSlave.UI.Controls;
+using Vallerio.DataSlave.UI.Controls.Mapping;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -48,16 +49,16 @@ namespace DataSlave.Tests
 				((SortProperties)sort.Properties).ColumnSorting.Add(new ColumnSort("Name"));
 				TextWrite write = (TextWrite)editor.AddFunction(typeof(TextWrite));
 				write.Properties = new TextWriteProperties { Filename = output };
-				editor.Map.Link(custom.Outputs[0], sort.Inputs[0]);
-				editor.Map.Link(sort.Outputs[0], write.Inputs[0]);
-				Assert.True(editor.Dirty);
+				TestHome.Find<MapEdit>(editor).Map.Link(custom.Outputs[0], sort.Inputs[0]);
+				TestHome.Find<MapEdit>(editor).Map.Link(sort.Outputs[0], write.Inputs[0]);
+				Assert.EndsWith("* - " + EditorDialog.ProductName, editor.Text);
 				Assert.True(editor.SaveMap(mapFile));
 
 				editor.NewMap();
 				editor.OpenMap(mapFile);
-				Assert.False(editor.Dirty);
-				Assert.True(editor.ExecuteMap(), editor.OutputText);
-				Assert.Contains("Executing", editor.OutputText);
+				Assert.StartsWith("window.dsmap - ", editor.Text);
+				Assert.True(editor.ExecuteMap(), TestHome.Field(editor, "_outputBox").ToString());
+				Assert.Contains("Executing", TestHome.Field(editor, "_outputBox").ToString());
 			}
 			Assert.Equal(new[] { "\"Hopper\"", "\"Lovelace\"", "\"Turing\"" }, File.ReadAllLines(output));
 		}

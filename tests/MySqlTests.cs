@@ -24,7 +24,7 @@ namespace DataSlave.Tests
 		[Fact]
 		public void MapReadsTwoBatchesAndInsertsThenSavedAndOpenedUpdatesByKey()
 		{
-			string src = Table("(1,'a'),(2,'b'),(3,'c'),(4,'d'),(5,'e')"), dst = Table("");
+			string src = Table(1, "a", 2, "b", 3, "c", 4, "d", 5, "e"), dst = Table();
 			Map map = NewMap(Props(new MySqlReadProperties(), r => r.Query = src), Props(new MySqlWriteProperties(), w => w.Table = dst));
 			Assert.Contains("Batch 2...", Run(map));
 			Assert.Equal("1a 2b 3c 4d 5e", Rows(dst));
@@ -41,7 +41,7 @@ namespace DataSlave.Tests
 		[Fact]
 		public void RemoveExistingRowsEmptiesTheTableOnTheFirstBatchOnly()
 		{
-			string src = Table("(1,'a'),(2,'b'),(3,'c'),(4,'d')"), dst = Table("(9,'z')");
+			string src = Table(1, "a", 2, "b", 3, "c", 4, "d"), dst = Table(9, "z");
 			Map map = NewMap(Props(new MySqlReadProperties(), r => { r.QueryType = QueryType.SQL; r.Query = "SELECT id, name FROM " + src + " WHERE id > 1"; }),
 				Props(new MySqlWriteProperties(), w => { w.Table = dst; w.RemoveExistingRows = true; }), 2);
 			Assert.Contains("1 records Written. (0 deleted, 0 updated, 1 inserted)", Run(map));
@@ -51,7 +51,7 @@ namespace DataSlave.Tests
 		[Fact]
 		public void ReadWizardReportsAWrongPasswordListsDatabasesAndTablesAndPreviewsRows()
 		{
-			string src = Table("(1,'a'),(2,'b')"), error = null;
+			string src = Table(1, "a", 2, "b"), error = null;
 			string[] databases = null, tables = null;
 			DataTable preview = null;
 			MySqlRead read = new MySqlRead();
@@ -109,7 +109,7 @@ namespace DataSlave.Tests
 			Assert.True(write.DisplayPropertyPage());
 			Assert.Equal(name, ((MySqlWriteProperties)write.Properties).Table);
 			Assert.Equal("All source columns map to destination columns", matches);
-			Assert.Equal("id int(11) PRI,name varchar(20) ,amount decimal(28,8) ", Scalar("SELECT GROUP_CONCAT(CONCAT_WS(' ', COLUMN_NAME, COLUMN_TYPE, COLUMN_KEY) ORDER BY ORDINAL_POSITION) FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = '" + name + "'"));
+			Assert.Equal("id int(11) PRI,name varchar(20) ,amount decimal(28,8) ", Scalar("SELECT GROUP_CONCAT(CONCAT_WS(' ', COLUMN_NAME, COLUMN_TYPE, COLUMN_KEY) ORDER BY ORDINAL_POSITION) FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = ?p0", name));
 		}
 
 		public void Dispose()
@@ -118,14 +118,14 @@ namespace DataSlave.Tests
 				Sql("DROP TABLE IF EXISTS " + table);
 		}
 
-		/// <summary>A new table (id key, name) with the rows given as SQL values.</summary>
-		private string Table(string values)
+		/// <summary>A new table (id key, name) with the rows given as id, name pairs.</summary>
+		private string Table(params object[] rows)
 		{
 			string name = "ds_" + Guid.NewGuid().ToString("N").Substring(0, 12);
 			_tables.Add(name);
 			Sql("CREATE TABLE " + name + " (id INT PRIMARY KEY, name VARCHAR(20))");
-			if (values != "")
-				Sql("INSERT INTO " + name + " VALUES " + values);
+			for (int i = 0; i < rows.Length; i += 2)
+				Sql("INSERT INTO " + name + " VALUES (?p0, ?p1)", rows[i], rows[i + 1]);
 			return name;
 		}
 
@@ -166,18 +166,21 @@ namespace DataSlave.Tests
 			return Scalar("SELECT GROUP_CONCAT(id, name ORDER BY id SEPARATOR ' ') FROM " + table);
 		}
 
-		private static string Scalar(string sql)
+		private static string Scalar(string sql, params object[] values)
 		{
 			using (MySqlConnection cn = new MySqlConnection(Connection))
 			{
 				cn.Open();
-				return Convert.ToString(new MySqlCommand(sql, cn).ExecuteScalar());
+				MySqlCommand command = new MySqlCommand(sql, cn);
+				for (int i = 0; i < values.Length; i++)
+					command.Parameters.AddWithValue("?p" + i, values[i]);
+				return Convert.ToString(command.ExecuteScalar());
 			}
 		}
 
-		private static void Sql(string sql)
+		private static void Sql(string sql, params object[] values)
 		{
-			Scalar(sql);
+			Scalar(sql, values);
 		}
 
 		private static void Connect(WizardDialog w, string password)

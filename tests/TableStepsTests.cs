@@ -104,8 +104,8 @@ namespace DataSlave.Tests
 				CustomTable custom = new CustomTable();
 				custom.Outputs[0].Value = Table("Last Name");
 				mapEdit.AddFunction(custom, new System.Drawing.Point(10, 10));
-				editor.Map.Link(custom.Outputs[0], sort.Inputs[0]);
-				editor.Map.Link(sort.Outputs[0], write.Inputs[0]);
+				mapEdit.Map.Link(custom.Outputs[0], sort.Inputs[0]);
+				mapEdit.Map.Link(sort.Outputs[0], write.Inputs[0]);
 				Action<string, int> type = (name, age) =>
 				{
 					DataGrid grid = TestHome.Find<DataGrid>(TestHome.Find<TableFunctionView>(editor));
@@ -127,7 +127,7 @@ namespace DataSlave.Tests
 					Click(w, "Finish");
 				});
 				Assert.True(sort.DisplayPropertyPage());
-				Assert.True(editor.ExecuteMap(), editor.OutputText);
+				Assert.True(editor.ExecuteMap(), TestHome.Field(editor, "_outputBox").ToString());
 			}
 			Assert.Equal(new[] { "\"Adams\",50", "\"Brown\",60", "\"Brown\",25", "\"Smith\",41", "\"Smith\",30" }, File.ReadAllLines(file));
 		}

@@ -22,14 +22,11 @@ namespace Vallerio.DataSlave.TableFunctions.Validate
 		private Map _columnMap;
 
 		// Construction
-		/// <summary>
-		/// Without its embedded icon the step shows the base set's pass icon.
-		/// </summary>
 		static Validate()
 		{
 			string resource = "Vallerio.DataSlave.TableFunctions.Validate.validate" + (IconCache.IsXPorLater ? "_xp.ico" : ".ico");
 			Assembly assembly = Assembly.GetExecutingAssembly();
-			_iconIndex = assembly.GetManifestResourceStream(resource) == null ? (int)Icons.Pass : IconCache.AddIcons(
+			_iconIndex = IconCache.AddIcons(
 				new Icon(assembly.GetManifestResourceStream(resource), 16, 16),
 				new Icon(assembly.GetManifestResourceStream(resource), 32, 32),
 				new Icon(assembly.GetManifestResourceStream(resource), 48, 48));

@@ -227,16 +227,6 @@ namespace Vallerio.DataSlave.MapEditor
 		//
 		// Maps
 		//
-		public Map Map
-		{
-			get { return _map; }
-		}
-
-		public bool Dirty
-		{
-			get { return _dirty; }
-		}
-
 		private void SetMap(Map map, string filename)
 		{
 			_map = map;
@@ -379,11 +369,6 @@ namespace Vallerio.DataSlave.MapEditor
 		private void Output_LineWritten(object sender, OutputEventArgs e)
 		{
 			_outputBox.AppendText(e.Text + Environment.NewLine);
-		}
-
-		public string OutputText
-		{
-			get { return _outputBox.Text; }
 		}
 
 		/// <summary>Shows the selected function's output rows in the data pane.</summary>

@@ -20,6 +20,8 @@ namespace Vallerio.DataSlave.ActiveXScripting
 		public ScriptEngine()
 		{
 			_scriptControl = new ScriptControlClass();
+			_scriptControl.DScriptControlSource_Event_Error += new DScriptControlSource_ErrorEventHandler(_scriptControl_DScriptControlSource_Event_Error);
+			_scriptControl.DScriptControlSource_Event_Timeout += new DScriptControlSource_TimeoutEventHandler(_scriptControl_DScriptControlSource_Event_Timeout);
 			_scriptObjects = new ScriptObjects();
 			_scriptCode = new ScriptCode();
 		}

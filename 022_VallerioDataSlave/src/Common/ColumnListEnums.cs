@@ -103,7 +103,6 @@ namespace Vallerio.DataSlave.Common
 		Query = 8,
 		Sql = 9,
 		QueryText = 10,
-		SqlQuery = 11,
 		TableOrView = 12,
 		Text = 13
 	}

@@ -24,8 +24,6 @@ namespace Vallerio.DataSlave.Mapping
 		private int _batchCycle;
 		private int _batchSize = 1000;
 		private bool _stop;
-		private bool _dirty;
-		private string _fileName = string.Empty;
 		private string _errorDescription = string.Empty;
 
 		// Construction
@@ -69,16 +67,6 @@ namespace Vallerio.DataSlave.Mapping
 		}
 
 		/// <summary>
-		/// True when the map changed after it was made, opened or saved.
-		/// </summary>
-		public bool Dirty { get { return this._dirty; } }
-
-		/// <summary>
-		/// The file the map was last opened from or saved to; empty for a new map.
-		/// </summary>
-		public string FileName { get { return this._fileName; } }
-
-		/// <summary>
 		/// Why the last execution failed: the failing function's name and ErrorDescription.
 		/// </summary>
 		public string ErrorDescription { get { return this._errorDescription; } }
@@ -91,12 +79,6 @@ namespace Vallerio.DataSlave.Mapping
 		public event LinkQueryEventHandler LinkQuery;
 		public event MapLoadSaveEventHandler Opened;
 		public event MapLoadSaveEventHandler Saved;
-
-		public override void OnChanged()
-		{
-			this._dirty = true;
-			base.OnChanged();
-		}
 
 		private void Item_Removed(int index, object value)
 		{
@@ -328,8 +310,6 @@ namespace Vallerio.DataSlave.Mapping
 			XmlDocument document = new XmlDocument();
 			this.SaveToXmlNode(document.AppendChild(document.CreateElement("Map")));
 			document.Save(fileName);
-			this._fileName = fileName;
-			this._dirty = false;
 			if (this.Saved != null)
 				this.Saved(this, new MapLoadSaveEventArgs(fileName));
 		}
@@ -342,8 +322,6 @@ namespace Vallerio.DataSlave.Mapping
 			XmlDocument document = new XmlDocument();
 			document.Load(fileName);
 			this.LoadFromXmlNode(document.DocumentElement);
-			this._fileName = fileName;
-			this._dirty = false;
 			if (this.Opened != null)
 				this.Opened(this, new MapLoadSaveEventArgs(fileName));
 		}

@@ -26,14 +26,11 @@ namespace Vallerio.DataSlave.TableFunctions.Transform
 		private Map _columnMap;
 
 		// Construction
-		/// <summary>
-		/// Without its embedded icon the step shows the base set's transformed-table icon.
-		/// </summary>
 		static Transform()
 		{
 			string resource = "Vallerio.DataSlave.TableFunctions.Transform.transform" + (IconCache.IsXPorLater ? "_xp.ico" : ".ico");
 			Assembly assembly = Assembly.GetExecutingAssembly();
-			_iconIndex = assembly.GetManifestResourceStream(resource) == null ? (int)Icons.TableTransformed : IconCache.AddIcons(
+			_iconIndex = IconCache.AddIcons(
 				new Icon(assembly.GetManifestResourceStream(resource), 16, 16),
 				new Icon(assembly.GetManifestResourceStream(resource), 32, 32),
 				new Icon(assembly.GetManifestResourceStream(resource), 48, 48));

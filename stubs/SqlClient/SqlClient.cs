@@ -67,9 +67,7 @@ namespace Stubs.SqlClient
 	public sealed class SqlCommand : EngineCommand<SqlDataReader, SqlParameterCollection, SqlParameter>
 	{
 		public SqlCommand() { }
-		public SqlCommand(string cmdText) : base(cmdText, null) { }
 		public SqlCommand(string cmdText, SqlConnection connection) : base(cmdText, connection) { }
-		public SqlCommand(string cmdText, SqlConnection connection, SqlTransaction transaction) : base(cmdText, connection) { Transaction = transaction; }
 	}
 
 	public sealed class SqlDataReader : EngineReader { }
@@ -79,21 +77,10 @@ namespace Stubs.SqlClient
 	public sealed class SqlParameter : EngineParameter
 	{
 		public SqlParameter() { }
-		public SqlParameter(string parameterName, object value) { ParameterName = parameterName; Value = value; }
-		public SqlParameter(string parameterName, SqlDbType dbType) { ParameterName = parameterName; SqlDbType = dbType; }
-		public SqlDbType SqlDbType { get; set; } = SqlDbType.NVarChar;
 	}
 
 	public sealed class SqlParameterCollection : EngineParameters<SqlParameter>
 	{
-		public SqlParameter Add(string parameterName, SqlDbType dbType) => Add(new SqlParameter(parameterName, dbType));
-	}
-
-	public sealed class SqlDataAdapter : DbDataAdapter
-	{
-		public SqlDataAdapter() { }
-		public SqlDataAdapter(SqlCommand selectCommand) { SelectCommand = selectCommand; }
-		public SqlDataAdapter(string selectCommandText, SqlConnection connection) : this(new SqlCommand(selectCommandText, connection)) { }
 	}
 
 	public sealed class SqlException : DbException

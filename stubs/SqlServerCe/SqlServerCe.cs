@@ -47,10 +47,9 @@ namespace System.Data.SqlServerCe
 
 	public sealed class SqlCeEngine : IDisposable
 	{
-		public SqlCeEngine() { }
 		public SqlCeEngine(string connectionString) { LocalConnectionString = connectionString; }
 
-		public string LocalConnectionString { get; set; }
+		public string LocalConnectionString { get; }
 
 		public void CreateDatabase()
 		{
@@ -67,9 +66,7 @@ namespace System.Data.SqlServerCe
 	public sealed class SqlCeCommand : EngineCommand<SqlCeDataReader, SqlCeParameterCollection, SqlCeParameter>
 	{
 		public SqlCeCommand() { }
-		public SqlCeCommand(string commandText) : base(commandText, null) { }
 		public SqlCeCommand(string commandText, SqlCeConnection connection) : base(commandText, connection) { }
-		public SqlCeCommand(string commandText, SqlCeConnection connection, SqlCeTransaction transaction) : base(commandText, connection) { Transaction = transaction; }
 	}
 
 	public sealed class SqlCeDataReader : EngineReader { }
@@ -79,21 +76,10 @@ namespace System.Data.SqlServerCe
 	public sealed class SqlCeParameter : EngineParameter
 	{
 		public SqlCeParameter() { }
-		public SqlCeParameter(string parameterName, object value) { ParameterName = parameterName; Value = value; }
-		public SqlCeParameter(string parameterName, SqlDbType dbType) { ParameterName = parameterName; SqlDbType = dbType; }
-		public SqlDbType SqlDbType { get; set; } = SqlDbType.NVarChar;
 	}
 
 	public sealed class SqlCeParameterCollection : EngineParameters<SqlCeParameter>
 	{
-		public SqlCeParameter Add(string parameterName, SqlDbType dbType) => Add(new SqlCeParameter(parameterName, dbType));
-	}
-
-	public sealed class SqlCeDataAdapter : DbDataAdapter
-	{
-		public SqlCeDataAdapter() { }
-		public SqlCeDataAdapter(SqlCeCommand selectCommand) { SelectCommand = selectCommand; }
-		public SqlCeDataAdapter(string selectCommandText, SqlCeConnection connection) : this(new SqlCeCommand(selectCommandText, connection)) { }
 	}
 
 	public sealed class SqlCeException : DbException

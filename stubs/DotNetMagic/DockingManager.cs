@@ -18,19 +18,11 @@ namespace Crownwood.DotNetMagic.Docking
 		}
 
 		private ContainerControl _host;
-		private VisualStyle _style;
 		private ArrayList _panels = new ArrayList();
 
 		public DockingManager(ContainerControl host, VisualStyle style)
 		{
 			_host = host;
-			_style = style;
-		}
-
-		public VisualStyle Style
-		{
-			get { return _style; }
-			set { _style = value; }
 		}
 
 		/// <summary>

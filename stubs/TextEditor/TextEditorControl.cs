@@ -11,8 +11,6 @@ namespace Vallerio.TextEditor
 		private TextBox _box = new TextBox();
 		private TextEditorProperties _properties = new TextEditorProperties();
 		private TextDocument _document = new TextDocument();
-		private string _highlighting;
-
 		public TextEditorControl()
 		{
 			_box.Multiline = true;
@@ -49,9 +47,9 @@ namespace Vallerio.TextEditor
 		/// <summary>
 		/// Only remembers the language name ("VBScript", "C#", ...); no colouring is done.
 		/// </summary>
+		/// <summary>A plain text box has no highlighting.</summary>
 		public void SetHighlighting(string name)
 		{
-			_highlighting = name;
 		}
 
 		private void Box_KeyPress(object sender, KeyPressEventArgs e)

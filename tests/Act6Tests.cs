@@ -14,13 +14,6 @@ namespace DataSlave.Tests
 	public class Act6Tests
 	{
 		/// <summary>A source step giving the rows it holds.</summary>
-		class Rows : TableFunction
-		{
-			public DataTable Table;
-			public Rows() { Outputs.Add(new FunctionOutput("Output1", "")); }
-			public override bool Execute(OutputStream output) { Outputs[0].Value = Table; return true; }
-		}
-
 		/// <summary>A database with group G1 "Customers" holding contact C1 "Ann", and C2 "Bob" in no group.</summary>
 		static string Database()
 		{
@@ -44,7 +37,7 @@ namespace DataSlave.Tests
 			foreach (string row in rows)
 				table.Rows.Add(row.Split(','));
 			Map map = new Map();
-			Rows source = new Rows { Table = table };
+			TestSource source = new TestSource(table);
 			Act6Write write = new Act6Write();
 			map.Functions.Add(source);
 			map.Functions.Add(write);

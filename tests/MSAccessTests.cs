@@ -36,13 +36,6 @@ namespace DataSlave.Tests
 		}
 
 		/// <summary>A source step giving the rows it holds.</summary>
-		internal class Rows : TableFunction
-		{
-			public DataTable Table;
-			public Rows() { Outputs.Add(new FunctionOutput("Output1", "")); }
-			public override bool Execute(OutputStream output) { Outputs[0].Value = Table; return true; }
-		}
-
 		internal static DataTable Table(string columns, params object[][] rows)
 		{
 			DataTable table = new DataTable();
@@ -64,7 +57,7 @@ namespace DataSlave.Tests
 		internal static string Write(ExportTableFunction write, DataTable rows)
 		{
 			Map map = new Map();
-			Rows source = new Rows { Table = rows };
+			TestSource source = new TestSource(rows);
 			map.Functions.Add(source);
 			map.Functions.Add(write);
 			map.Link(source.Outputs[0], write.Inputs[0]);
@@ -78,34 +71,6 @@ namespace DataSlave.Tests
 			map.Functions.Add(read);
 			Assert.Equal("", Run(map));
 			return ((DataTable)read.Outputs[0].Value).Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)).ToArray();
-		}
-
-		/// <summary>Shows the wizard and does the user's part, answering in turn each dialog that opens meanwhile; its result.</summary>
-		internal static DialogResult Drive(WizardDialog wizard, Action<Func<string, Control>> user, params Action<Form>[] dialogs)
-		{
-			Exception error = null;
-			Form answered = wizard;
-			int next = 0;
-			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
-			timer.Tick += delegate
-			{
-				Form top = Application.OpenForms.Count == 0 ? answered : Application.OpenForms[Application.OpenForms.Count - 1];
-				if (top == answered || next == dialogs.Length) return;
-				answered = top;
-				try { dialogs[next++](top); }
-				catch (Exception e) { error = e; top.Close(); }
-			};
-			timer.Start();
-			wizard.Shown += delegate
-			{
-				try { user(name => wizard.Controls.Find(name, true).Single()); }
-				catch (Exception e) { error = e; wizard.Close(); }
-			};
-			DialogResult result = wizard.ShowDialog();
-			timer.Dispose();
-			if (error != null) throw error;
-			Assert.Equal(dialogs.Length, next);
-			return result;
 		}
 
 		internal static void Click(Control button) { ((Button)button).PerformClick(); }
@@ -153,7 +118,7 @@ namespace DataSlave.Tests
 			source.PrimaryKey = new[] { source.Columns[0] };
 			using (MSAccessWritePropertiesWizard wizard = new MSAccessWritePropertiesWizard(source))
 			{
-				Assert.Equal(DialogResult.OK, Drive(wizard, find =>
+				Assert.Equal(DialogResult.OK, TestHome.Drive(wizard, find =>
 				{
 					Click(find("butCreate"));
 					Click(find("butNext"));
@@ -191,7 +156,7 @@ namespace DataSlave.Tests
 			using (MSAccessReadPropertiesWizard wizard = new MSAccessReadPropertiesWizard())
 			{
 				DataTable preview = null;
-				Assert.Equal(DialogResult.OK, Drive(wizard, find =>
+				Assert.Equal(DialogResult.OK, TestHome.Drive(wizard, find =>
 				{
 					find("txtDatabase").Text = file;
 					Click(find("butNext"));

@@ -56,7 +56,7 @@ namespace DataSlave.Tests
 			using (ReadExcelPropertiesWizard wizard = new ReadExcelPropertiesWizard())
 			{
 				DataTable preview = null;
-				Assert.Equal(DialogResult.OK, Drive(wizard, find =>
+				Assert.Equal(DialogResult.OK, TestHome.Drive(wizard, find =>
 				{
 					find("txtWorkbook").Text = book + ".missing";
 					Click(find("butNext"));

@@ -44,13 +44,13 @@ namespace DataSlave.Tests
 				Field<TextBox>(w, "_txtDatabasePassword").Text = "secret";
 				SaveAs(Field<SaveFileDialog>(w, "_sfdSaveAs"), _file);
 				Field<Button>(w, "_butCreate").PerformClick();
-				Next(w);
-				OnShown("NameDialog", d => { ((NameDialog)d).ObjectName = "people"; d.DialogResult = DialogResult.OK; });
-				OnShown("SQLDialog", d => d.DialogResult = DialogResult.OK);
-				OnShown("MessageBoxForm", d => d.DialogResult = DialogResult.OK);
+				TestHome.Next(w);
+				TestHome.OnShown("NameDialog", d => { ((NameDialog)d).ObjectName = "people"; d.DialogResult = DialogResult.OK; });
+				TestHome.OnShown("SQLDialog", d => d.DialogResult = DialogResult.OK);
+				TestHome.OnShown("MessageBoxForm", d => d.DialogResult = DialogResult.OK);
 				Field<Button>(w, "_butCreateTable").PerformClick();
 				matches = Field<Label>(w, "_lblMatches").Text;
-				Next(w);
+				TestHome.Next(w);
 			});
 			Assert.True(write.DisplayPropertyPage());
 			Assert.Equal("All source columns map to destination columns", matches);
@@ -76,13 +76,13 @@ namespace DataSlave.Tests
 			TestHome.WhenShown<MSSqlCeReadPropertiesWizard>(w =>
 			{
 				Field<TextBox>(w, "_txtDatabase").Text = _file;
-				Next(w);
+				TestHome.Next(w);
 				DatabaseView view = Field<DatabaseView>(w, "_dbvDatabase");
 				tree = Tree(view);
 				view.SelectItem(new DatabaseItem(QueryType.Table, "t"));
-				Next(w);
+				TestHome.Next(w);
 				preview = Field<DataGrid>(w, "_grdPreview").DataSource as DataTable;
-				Next(w);
+				TestHome.Next(w);
 			});
 			Assert.True(read.DisplayPropertyPage());
 			Assert.Equal("Tables(t) SQL()", tree);

@@ -81,17 +81,17 @@ namespace DataSlave.Tests
 			TestHome.WhenShown<MSSqlReadPropertiesWizard>(w =>
 			{
 				Field<TextBox>(w, "txtServer").Text = _server;
-				Next(w);
+				TestHome.Next(w);
 				ComboBox cbo = Field<ComboBox>(w, "cboDatabase");
 				databases = cbo.Items.Cast<string>().ToArray();
 				cbo.SelectedItem = "shop";
-				Next(w);
+				TestHome.Next(w);
 				DatabaseView view = Field<DatabaseView>(w, "dbvDatabase");
 				tree = Tree(view);
 				view.SelectItem(new DatabaseItem(QueryType.Table, "src"));
-				Next(w);
+				TestHome.Next(w);
 				preview = Field<DataGrid>(w, "grdPreview").DataSource as DataTable;
-				Next(w);
+				TestHome.Next(w);
 			});
 			Assert.True(read.DisplayPropertyPage());
 			Assert.Equal(new[] { "other", "shop" }, databases);
@@ -112,18 +112,18 @@ namespace DataSlave.Tests
 			write.Inputs[0].Value = source;
 			TestHome.WhenShown<MSSqlWritePropertiesWizard>(w =>
 			{
-				Next(w);
-				OnShown("NameDialog", d => { ((NameDialog)d).ObjectName = "sales"; d.DialogResult = DialogResult.OK; });
-				OnShown("SQLDialog", d => d.DialogResult = DialogResult.OK);
-				OnShown("MessageBoxForm", d => d.DialogResult = DialogResult.OK);
+				TestHome.Next(w);
+				TestHome.OnShown("NameDialog", d => { ((NameDialog)d).ObjectName = "sales"; d.DialogResult = DialogResult.OK; });
+				TestHome.OnShown("SQLDialog", d => d.DialogResult = DialogResult.OK);
+				TestHome.OnShown("MessageBoxForm", d => d.DialogResult = DialogResult.OK);
 				Field<Button>(w, "butCreateDatabase").PerformClick();
-				Next(w);
-				OnShown("NameDialog", d => { ((NameDialog)d).ObjectName = "items"; d.DialogResult = DialogResult.OK; });
-				OnShown("SQLDialog", d => d.DialogResult = DialogResult.OK);
-				OnShown("MessageBoxForm", d => d.DialogResult = DialogResult.OK);
+				TestHome.Next(w);
+				TestHome.OnShown("NameDialog", d => { ((NameDialog)d).ObjectName = "items"; d.DialogResult = DialogResult.OK; });
+				TestHome.OnShown("SQLDialog", d => d.DialogResult = DialogResult.OK);
+				TestHome.OnShown("MessageBoxForm", d => d.DialogResult = DialogResult.OK);
 				Field<Button>(w, "butCreateTable").PerformClick();
 				matches = Field<Label>(w, "lblMatches").Text;
-				Next(w);
+				TestHome.Next(w);
 			});
 			Assert.True(write.DisplayPropertyPage());
 			MSSqlWriteProperties p = (MSSqlWriteProperties)write.Properties;
@@ -183,24 +183,5 @@ namespace DataSlave.Tests
 			return (T)TestHome.Field(owner, name);
 		}
 
-		internal static void Next(WizardDialog w)
-		{
-			((Button)typeof(WizardDialog).GetField("butNext", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(w)).PerformClick();
-		}
-
-		/// <summary>Runs the action on the next window of the class named that opens (for dialogs and message boxes).</summary>
-		internal static void OnShown(string type, Action<Form> action)
-		{
-			Timer timer = new Timer();
-			timer.Interval = 100;
-			timer.Tick += delegate
-			{
-				Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == type);
-				if (form == null) return;
-				timer.Stop();
-				action(form);
-			};
-			timer.Start();
-		}
 	}
 }

@@ -58,20 +58,20 @@ namespace DataSlave.Tests
 			TestHome.WhenShown<MySqlReadPropertiesWizard>(w =>
 			{
 				Connect(w, "wrong");
-				OnShown("MessageBoxForm", box => { error = (string)TestHome.Field(box, "msgbox_text"); box.DialogResult = DialogResult.OK; });
-				Next(w);
+				TestHome.OnShown("MessageBoxForm", box => { error = (string)TestHome.Field(box, "msgbox_text"); box.DialogResult = DialogResult.OK; });
+				TestHome.Next(w);
 				((TextBox)TestHome.Field(w, "txtPassword")).Text = "dataslave";
-				Next(w);
+				TestHome.Next(w);
 				ComboBox cbo = (ComboBox)TestHome.Field(w, "cboDatabase");
 				databases = cbo.Items.Cast<string>().ToArray();
 				cbo.SelectedItem = "dataslave_test";
-				Next(w);
+				TestHome.Next(w);
 				DatabaseView view = (DatabaseView)TestHome.Field(w, "dbvDatabase");
 				view.SelectItem(new DatabaseItem(QueryType.Table, src));
 				tables = new[] { view.SelectedItem.Name };
-				Next(w);
+				TestHome.Next(w);
 				preview = ((DataGrid)TestHome.Field(w, "grdPreview")).DataSource as DataTable;
-				Next(w);
+				TestHome.Next(w);
 			});
 			Assert.True(read.DisplayPropertyPage());
 			Assert.Contains("Access denied for user 'dataslave'", error);
@@ -96,15 +96,15 @@ namespace DataSlave.Tests
 			TestHome.WhenShown<MySqlWritePropertiesWizard>(w =>
 			{
 				Connect(w, "dataslave");
-				Next(w);
+				TestHome.Next(w);
 				((ComboBox)TestHome.Field(w, "cboDatabase")).SelectedItem = "dataslave_test";
-				Next(w);
-				OnShown("NameDialog", d => { ((NameDialog)d).ObjectName = name; d.DialogResult = DialogResult.OK; });
-				OnShown("SQLDialog", d => d.DialogResult = DialogResult.OK);
-				OnShown("MessageBoxForm", d => d.DialogResult = DialogResult.OK);
+				TestHome.Next(w);
+				TestHome.OnShown("NameDialog", d => { ((NameDialog)d).ObjectName = name; d.DialogResult = DialogResult.OK; });
+				TestHome.OnShown("SQLDialog", d => d.DialogResult = DialogResult.OK);
+				TestHome.OnShown("MessageBoxForm", d => d.DialogResult = DialogResult.OK);
 				((Button)TestHome.Field(w, "butCreateTable")).PerformClick();
 				matches = ((Label)TestHome.Field(w, "lblMatches")).Text;
-				Next(w);
+				TestHome.Next(w);
 			});
 			Assert.True(write.DisplayPropertyPage());
 			Assert.Equal(name, ((MySqlWriteProperties)write.Properties).Table);
@@ -190,24 +190,5 @@ namespace DataSlave.Tests
 			((TextBox)TestHome.Field(w, "txtPassword")).Text = password;
 		}
 
-		private static void Next(WizardDialog w)
-		{
-			((Button)typeof(WizardDialog).GetField("butNext", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(w)).PerformClick();
-		}
-
-		/// <summary>Runs the action on the next window of the class named that opens (for dialogs and message boxes).</summary>
-		private static void OnShown(string type, Action<Form> action)
-		{
-			Timer timer = new Timer();
-			timer.Interval = 100;
-			timer.Tick += delegate
-			{
-				Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == type);
-				if (form == null) return;
-				timer.Stop();
-				action(form);
-			};
-			timer.Start();
-		}
 	}
 }

@@ -87,7 +87,7 @@ namespace DataSlave.Tests
 			using (OleDbReadPropertiesWizard wizard = new OleDbReadPropertiesWizard())
 			{
 				DataTable preview = null;
-				Assert.Equal(DialogResult.OK, Drive(wizard, find =>
+				Assert.Equal(DialogResult.OK, TestHome.Drive(wizard, find =>
 				{
 					Click(find("butBuildConnectionString"));
 					Assert.Equal(cs, find("txtConnectionString").Text);
@@ -118,7 +118,7 @@ namespace DataSlave.Tests
 			source.PrimaryKey = new[] { source.Columns[0] };
 			using (OleDbWritePropertiesWizard wizard = new OleDbWritePropertiesWizard(source))
 			{
-				Assert.Equal(DialogResult.OK, Drive(wizard, find =>
+				Assert.Equal(DialogResult.OK, TestHome.Drive(wizard, find =>
 				{
 					find("txtConnectionString").Text = cs;
 					Click(find("butNext"));

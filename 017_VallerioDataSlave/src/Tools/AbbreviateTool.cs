@@ -11,8 +11,10 @@ using Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions.Abbreviate;
 namespace Vallerio.DataSlave.Tools
 {
 	/// <summary>
-	/// Tool that opens the abbreviation editor dialog.
+	/// Tool that opens the abbreviation editor dialog. The attribute lists it without creating it,
+	/// so a library that cannot be written is reported when the tool is run.
 	/// </summary>
+	[Addin("Abbreviation Editor", "Provides a dialog that allows a user to administer abbreviation groups and individual abbreviations.", "Vallerio Software Ltd.", "2.1")]
 	public class AbbreviateTool : Vallerio.DataSlave.Mapping.Tool, IAddIn
 	{
 		#region IAddin Properties

@@ -9,8 +9,11 @@ using Vallerio.DataSlave.Mapping;
 namespace Vallerio.DataSlave.Tools
 {
 	/// <summary>
-	/// Add-in that opens the editor for the shared name definitions used by the name split.
+	/// Add-in that opens the editor for the shared name definitions used by the name split. The
+	/// attribute lists it without creating it, so definitions that cannot be written are reported
+	/// when the tool is run.
 	/// </summary>
+	[Addin("Name Definitions Editor", "Provides a dialog that allows a user to administer name definitions as used by the name split function.", "Vallerio Software Ltd.", "2.1")]
 	public class NameSplitTool : Tool, IAddIn
 	{
 		/// <summary>

@@ -74,7 +74,7 @@ namespace Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions
 			try
 			{
 				// Values outside -32768..32767 throw OverflowException, and a null input gives 0.
-				base.Outputs[0].Value = Convert.ToInt16(base.Inputs[0].Value);
+				base.Outputs[0].Value = Convert.ToInt16(base.Inputs[0].Value is string ? Convert.ToDecimal(base.Inputs[0].Value) : base.Inputs[0].Value);
 			}
 			catch
 			{

@@ -16,6 +16,7 @@ namespace Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions.Abbrevi
         /// again, and this flag stops the recursion.
         /// </summary>
         bool _holdCheckUpdate = false;
+        bool _holdRefresh = false;
 
         public AbbreviationEditor()
         {
@@ -149,7 +150,21 @@ namespace Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions.Abbrevi
         public override void Refresh()
         {
             base.Refresh();
-            RefreshTree();
+            if (!_holdRefresh)
+            {
+                RefreshTree();
+            }
+        }
+
+        /// <summary>
+        /// Mono refreshes a control whose enabled state changes, as when a dialog opened here
+        /// disables the window; that refresh must not rebuild the tree under the open dialog.
+        /// </summary>
+        protected override void OnEnabledChanged(EventArgs e)
+        {
+            _holdRefresh = true;
+            base.OnEnabledChanged(e);
+            _holdRefresh = false;
         }
 
         private void ChangeMade()
@@ -371,6 +386,7 @@ namespace Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions.Abbrevi
                 {
                     group.GroupName = dialog.GroupName;
                     this.tvwAbbreviations.SelectedNode.Text = group.GroupName;
+                    this.tvwAbbreviations.SelectedNode.Name = group.GroupName;
                     ChangeMade();
                 }
             }

@@ -125,7 +125,8 @@ namespace Vallerio.DataSlave.MapEditor
 				Item("E&xit", Keys.None, delegate { Close(); }));
 			ToolStripMenuItem edit = Menu("&Edit",
 				Item("&Delete", Keys.Delete, delegate { _mapEdit.DeleteSelection(); }),
-				Item("&Properties...", Keys.F4, delegate { ShowSelectedProperties(); }));
+				Item("&Properties...", Keys.F4, delegate { ShowSelectedProperties(); }),
+				Item("&Batch Master", Keys.None, delegate { ToggleBatchMaster(); }));
 			ToolStripMenuItem map = Menu("&Map",
 				Item("&Execute", Keys.F5, delegate { ExecuteMap(); }));
 			_toolsMenu = Menu("&Tools");
@@ -226,19 +227,10 @@ namespace Vallerio.DataSlave.MapEditor
 		//
 		// Maps
 		//
-		public Map Map
-		{
-			get { return _map; }
-		}
-
-		public bool Dirty
-		{
-			get { return _dirty; }
-		}
-
 		private void SetMap(Map map, string filename)
 		{
 			_map = map;
+			_map.FunctionExecuting += new FunctionExecutionEventHandler(Map_FunctionExecuting);
 			_filename = filename;
 			_mapEdit.Map = map;
 			_variableEditor.Variables = map.Variables;
@@ -358,8 +350,20 @@ namespace Vallerio.DataSlave.MapEditor
 			Cursor = Cursors.WaitCursor;
 			bool result = _map.Execute(_output);
 			Cursor = Cursors.Default;
+			// The run made new tables, so the pane is built again rather than kept.
+			_dataView.Clear();
 			ShowSelectedData();
 			return result;
+		}
+
+		/// <summary>A function whose mode is PromptExecute runs only when the user agrees.</summary>
+		private void Map_FunctionExecuting(object sender, FunctionExecutionEventArgs e)
+		{
+			TableFunction function = e.Function as TableFunction;
+			if (function != null && function.ExecutionMode == ExecutionModes.PromptExecute)
+			{
+				e.Cancel = MessageBox.Show(this, "Execute " + function.Name + "?", ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes;
+			}
 		}
 
 		private void Output_LineWritten(object sender, OutputEventArgs e)
@@ -367,16 +371,20 @@ namespace Vallerio.DataSlave.MapEditor
 			_outputBox.AppendText(e.Text + Environment.NewLine);
 		}
 
-		public string OutputText
-		{
-			get { return _outputBox.Text; }
-		}
-
 		/// <summary>Shows the selected function's output rows in the data pane.</summary>
 		private void ShowSelectedData()
 		{
 			if (_mapEdit.SelectedFunction != null) _dataView.ShowFunction(_mapEdit.SelectedFunction, _userSettings.AutoSizeData);
 			else _dataView.Clear();
+		}
+
+		/// <summary>Makes the selected import step drive the map batch by batch, or stop doing so.</summary>
+		private void ToggleBatchMaster()
+		{
+			BatchImportTableFunction function = _mapEdit.SelectedFunction as BatchImportTableFunction;
+			if (function == null) return;
+			function.BatchMaster = !function.BatchMaster;
+			SetDirty(true);
 		}
 
 		private void ShowSelectedProperties()

@@ -200,7 +200,8 @@ namespace DataSlave.Tests
 		[Fact]
 		public void OfficeToolsStartTheStandInsOnceRegisteredAndReportThemMissingBefore()
 		{
-			Assert.DoesNotContain(typeof(MSAccessTool), Tools());
+			Assert.Contains(typeof(MSAccessTool), Tools());
+			Assert.Equal("MS Access is not installed.", Assert.Throws<TargetInvocationException>(() => Activator.CreateInstance(typeof(MSAccessTool))).InnerException.Message);
 			Assert.Equal("MS Excel is not installed.", Assert.Throws<TargetInvocationException>(() => Activator.CreateInstance(typeof(MSExcelTool))).InnerException.Message);
 
 			string folder = Environment.CurrentDirectory;
@@ -208,7 +209,7 @@ namespace DataSlave.Tests
 			try
 			{
 				Process.Start("mono", "Stubs.exe office-register").WaitForExit();
-				Assert.Contains(typeof(MSAccessTool), Tools());
+				Tools();
 				using (EditorDialog editor = Program.CreateEditor(null))
 				{
 					ToolStripItemCollection menu = ((ToolStripMenuItem)TestHome.Field(editor, "_toolsMenu")).DropDownItems;

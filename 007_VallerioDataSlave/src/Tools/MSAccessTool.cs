@@ -12,6 +12,7 @@ using static Vallerio.DataSlave.Runtime;
 
 namespace Vallerio.DataSlave.Tools
 {
+	[Addin("MS Access Launcher", "Launches MS Access", "Vallerio Software Ltd.", "2.1")]
 	public class MSAccessTool : Mapping.Tool, IAddIn
 	{
 		#region IAddIn Members

@@ -185,7 +185,8 @@ namespace Vallerio.DataSlave.MapEditor
 			Function function = (Function)Activator.CreateInstance(type);
 			function.Pinned = _userSettings.PinnedByDefault;
 			if (function is ExportTableFunction) ((TableFunction)function).ExecutionMode = _userSettings.ExportDefaultMode;
-			_mapEdit.AddFunction(function, new Point(20 + 30 * (_map.Functions.Count % 10), 20 + 30 * (_map.Functions.Count % 10)));
+			int count = _map.Functions.Count;
+			_mapEdit.AddFunction(function, new Point(20 + 240 * (count % 3), 20 + 140 * (count / 3 % 4)));
 			if (_userSettings.AutoShowProperties) function.DisplayPropertyPage();
 			return function;
 		}

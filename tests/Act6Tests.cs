@@ -14,13 +14,6 @@ namespace DataSlave.Tests
 	public class Act6Tests
 	{
 		/// <summary>A source step giving the rows it holds.</summary>
-		class Rows : TableFunction
-		{
-			public DataTable Table;
-			public Rows() { Outputs.Add(new FunctionOutput("Output1", "")); }
-			public override bool Execute(OutputStream output) { Outputs[0].Value = Table; return true; }
-		}
-
 		/// <summary>A database with group G1 "Customers" holding contact C1 "Ann", and C2 "Bob" in no group.</summary>
 		static string Database()
 		{
@@ -44,7 +37,7 @@ namespace DataSlave.Tests
 			foreach (string row in rows)
 				table.Rows.Add(row.Split(','));
 			Map map = new Map();
-			Rows source = new Rows { Table = table };
+			TestSource source = new TestSource(table);
 			Act6Write write = new Act6Write();
 			map.Functions.Add(source);
 			map.Functions.Add(write);
@@ -105,28 +98,13 @@ namespace DataSlave.Tests
 			Assert.Contains("Failed to open database", map.ErrorDescription);
 		}
 
-		/// <summary>Runs the wizard, doing the user's part once it shows; its result.</summary>
-		static DialogResult Drive(WizardDialog wizard, Action<Func<string, Control>> user)
-		{
-			Exception error = null;
-			wizard.Shown += delegate
-			{
-				try { user(name => wizard.Controls.Find(name, true).Single()); }
-				catch (Exception e) { error = e; wizard.Close(); }
-			};
-			DialogResult result = wizard.ShowDialog();
-			if (error != null)
-				throw error;
-			return result;
-		}
-
 		[Fact]
 		public void WriteWizardOpensTheDatabaseAndCreatesTheGroupToWriteTo()
 		{
 			string path = Database();
 			using (Act6WritePropertiesWizard wizard = new Act6WritePropertiesWizard())
 			{
-				Assert.Equal(DialogResult.OK, Drive(wizard, find =>
+				Assert.Equal(DialogResult.OK, TestHome.Drive(wizard, find =>
 				{
 					find("txtDatabase").Text = path;
 					((Button)find("butNext")).PerformClick();
@@ -152,7 +130,7 @@ namespace DataSlave.Tests
 			using (Act6ReadPropertiesWizard wizard = new Act6ReadPropertiesWizard())
 			{
 				DataTable preview = null;
-				Assert.Equal(DialogResult.OK, Drive(wizard, find =>
+				Assert.Equal(DialogResult.OK, TestHome.Drive(wizard, find =>
 				{
 					find("txtDatabase").Text = path;
 					((Button)find("butNext")).PerformClick();

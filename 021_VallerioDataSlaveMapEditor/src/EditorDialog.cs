@@ -125,7 +125,8 @@ namespace Vallerio.DataSlave.MapEditor
 				Item("E&xit", Keys.None, delegate { Close(); }));
 			ToolStripMenuItem edit = Menu("&Edit",
 				Item("&Delete", Keys.Delete, delegate { _mapEdit.DeleteSelection(); }),
-				Item("&Properties...", Keys.F4, delegate { ShowSelectedProperties(); }));
+				Item("&Properties...", Keys.F4, delegate { ShowSelectedProperties(); }),
+				Item("&Batch Master", Keys.None, delegate { ToggleBatchMaster(); }));
 			ToolStripMenuItem map = Menu("&Map",
 				Item("&Execute", Keys.F5, delegate { ExecuteMap(); }));
 			_toolsMenu = Menu("&Tools");
@@ -184,7 +185,8 @@ namespace Vallerio.DataSlave.MapEditor
 			Function function = (Function)Activator.CreateInstance(type);
 			function.Pinned = _userSettings.PinnedByDefault;
 			if (function is ExportTableFunction) ((TableFunction)function).ExecutionMode = _userSettings.ExportDefaultMode;
-			_mapEdit.AddFunction(function, new Point(20 + 30 * (_map.Functions.Count % 10), 20 + 30 * (_map.Functions.Count % 10)));
+			int count = _map.Functions.Count;
+			_mapEdit.AddFunction(function, new Point(20 + 240 * (count % 3), 20 + 140 * (count / 3 % 4)));
 			if (_userSettings.AutoShowProperties) function.DisplayPropertyPage();
 			return function;
 		}
@@ -226,16 +228,6 @@ namespace Vallerio.DataSlave.MapEditor
 		//
 		// Maps
 		//
-		public Map Map
-		{
-			get { return _map; }
-		}
-
-		public bool Dirty
-		{
-			get { return _dirty; }
-		}
-
 		private void SetMap(Map map, string filename)
 		{
 			_map = map;
@@ -359,6 +351,8 @@ namespace Vallerio.DataSlave.MapEditor
 			Cursor = Cursors.WaitCursor;
 			bool result = _map.Execute(_output);
 			Cursor = Cursors.Default;
+			// The run made new tables, so the pane is built again rather than kept.
+			_dataView.Clear();
 			ShowSelectedData();
 			return result;
 		}
@@ -378,16 +372,20 @@ namespace Vallerio.DataSlave.MapEditor
 			_outputBox.AppendText(e.Text + Environment.NewLine);
 		}
 
-		public string OutputText
-		{
-			get { return _outputBox.Text; }
-		}
-
 		/// <summary>Shows the selected function's output rows in the data pane.</summary>
 		private void ShowSelectedData()
 		{
 			if (_mapEdit.SelectedFunction != null) _dataView.ShowFunction(_mapEdit.SelectedFunction, _userSettings.AutoSizeData);
 			else _dataView.Clear();
+		}
+
+		/// <summary>Makes the selected import step drive the map batch by batch, or stop doing so.</summary>
+		private void ToggleBatchMaster()
+		{
+			BatchImportTableFunction function = _mapEdit.SelectedFunction as BatchImportTableFunction;
+			if (function == null) return;
+			function.BatchMaster = !function.BatchMaster;
+			SetDirty(true);
 		}
 
 		private void ShowSelectedProperties()

@@ -3,11 +3,10 @@ using System.Data;
 using System.Data.Odbc;
 using System.Linq;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using Vallerio.DataSlave.Common;
 using Vallerio.DataSlave.Mapping;
 using Vallerio.DataSlave.TableFunctions.Odbc;
-using Vallerio.DataSlave.UI.Controls;
-using Vallerio.DataSlave.UI.Wizard;
 using Xunit;
 
 namespace DataSlave.Tests
@@ -72,24 +71,11 @@ namespace DataSlave.Tests
 			Assert.Contains("Data source name not found", map.ErrorDescription);
 		}
 
-		/// <summary>Runs the wizard, doing the user's part once it shows; its result.</summary>
-		static DialogResult Drive(WizardDialog wizard, Action<Func<string, Control>> user)
-		{
-			Exception error = null;
-			wizard.Shown += delegate
-			{
-				try { user(name => wizard.Controls.Find(name, true).Single()); }
-				catch (Exception e) { error = e; wizard.Close(); }
-			};
-			DialogResult result = wizard.ShowDialog();
-			if (error != null)
-				throw error;
-			return result;
-		}
-
-		/// <summary>Page 1 of both wizards: the DSN from the list, and the login.</summary>
+		/// <summary>Page 1 of both wizards: the DSN from the list (listed in the test run's own registry as setup.sh lists it), and the login.</summary>
 		static void Connect(Func<string, Control> find)
 		{
+			Registry.LocalMachine.CreateSubKey(@"Software\ODBC\ODBC.INI\ODBC Data Sources").SetValue(Dsn, "MariaDB Unicode");
+			((Button)find("butRefresh")).PerformClick();
 			ComboBox dsns = (ComboBox)find("cboSystemDSN");
 			dsns.SelectedIndex = dsns.Items.IndexOf(Dsn);
 			find("txtUserId").Text = find("txtPassword").Text = "dataslave";
@@ -103,7 +89,7 @@ namespace DataSlave.Tests
 			using (OdbcReadPropertiesWizard wizard = new OdbcReadPropertiesWizard())
 			{
 				DataTable preview = null;
-				Assert.Equal(DialogResult.OK, Drive(wizard, find =>
+				Assert.Equal(DialogResult.OK, TestHome.Drive(wizard, find =>
 				{
 					Connect(find);
 					TreeView tree = TestHome.Find<TreeView>(find("dbvDatabase"));
@@ -129,7 +115,7 @@ namespace DataSlave.Tests
 			using (OdbcWritePropertiesWizard wizard = new OdbcWritePropertiesWizard(source))
 			{
 				string matches = null;
-				Assert.Equal(DialogResult.OK, Drive(wizard, find =>
+				Assert.Equal(DialogResult.OK, TestHome.Drive(wizard, find =>
 				{
 					Connect(find);
 					ComboBox tables = (ComboBox)find("cboTable");

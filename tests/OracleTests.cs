@@ -70,20 +70,6 @@ namespace DataSlave.Tests
 			Assert.Contains("ORA-12154", map.ErrorDescription);
 		}
 
-		/// <summary>Runs the action on the next window of the class named that opens (for dialogs and message boxes).</summary>
-		static void OnShown(string type, Action<Form> action)
-		{
-			Timer timer = new Timer { Interval = 100 };
-			timer.Tick += delegate
-			{
-				Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == type);
-				if (form == null) return;
-				timer.Stop();
-				action(form);
-			};
-			timer.Start();
-		}
-
 		[Fact]
 		public void WriteWizardCreatesTheMatchingTableAndChoosesIt()
 		{
@@ -96,18 +82,14 @@ namespace DataSlave.Tests
 			using (OracleWritePropertiesWizard wizard = new OracleWritePropertiesWizard(source))
 			{
 				string matches = null;
-				wizard.Shown += delegate
+				Assert.Equal(DialogResult.OK, TestHome.Drive(wizard, find =>
 				{
-					Func<string, Control> find = name => wizard.Controls.Find(name, true).Single();
 					find("txtServer").Text = "ORCL";
 					((Button)find("butNext")).PerformClick();
-					OnShown("NameDialog", d => { ((NameDialog)d).ObjectName = "ITEMS"; d.DialogResult = DialogResult.OK; });
-					OnShown("MessageBoxForm", d => d.DialogResult = DialogResult.OK);
 					((Button)find("butCreateTable")).PerformClick();
 					matches = find("lblMatches").Text;
 					((Button)find("butNext")).PerformClick();
-				};
-				Assert.Equal(DialogResult.OK, wizard.ShowDialog());
+				}, d => { ((NameDialog)d).ObjectName = "ITEMS"; d.DialogResult = DialogResult.OK; }, box => box.DialogResult = DialogResult.OK));
 				Assert.Equal("All source columns map to destination columns", matches);
 				Assert.Equal("ITEMS", ((OracleWriteProperties)wizard.Properties).Table);
 			}

@@ -1,5 +1,5 @@
 // Stands in for System.Data.OleDb (OleDbConnection, OleDbCommand, OleDbDataReader, OleDbParameter,
-// OleDbParameterCollection, OleDbDataAdapter, OleDbSchemaGuid): under Mono 6.8 `new OleDbConnection()`
+// OleDbParameterCollection, OleDbSchemaGuid): under Mono 6.8 `new OleDbConnection()`
 // throws and its finalizer then ends the process. The Provider in the connection string picks the engine:
 // Microsoft.ACE.OLEDB / Microsoft.Jet.OLEDB / Microsoft.SQLSERVER.CE.OLEDB -> the SQLite file at Data Source (Mono.Data.Sqlite), or, with
 // Extended Properties "Excel ...", the workbook read through ExcelDataReader (ExcelBook.cs, read only);
@@ -15,6 +15,7 @@ using System.IO;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
+using Stubs.SqliteEngine;
 
 namespace Stubs.OleDb
 {
@@ -280,103 +281,20 @@ namespace Stubs.OleDb
 		}
 	}
 
-	public sealed class OleDbParameter : DbParameter
+	public sealed class OleDbParameter : EngineParameter
 	{
-		public OleDbParameter() { }
-		public OleDbParameter(string name, object value) { ParameterName = name; Value = value; }
-		public OleDbParameter(string name, OleDbType type) { ParameterName = name; OleDbType = type; }
-
 		public OleDbType OleDbType { get; set; } = OleDbType.VarWChar;
-		public override DbType DbType { get; set; } = DbType.Object;
-		public override ParameterDirection Direction { get; set; } = ParameterDirection.Input;
-		public override bool IsNullable { get; set; }
-		public override string ParameterName { get; set; } = "";
-		public override int Size { get; set; }
-		public override string SourceColumn { get; set; } = "";
-		public override bool SourceColumnNullMapping { get; set; }
-		public override DataRowVersion SourceVersion { get; set; } = DataRowVersion.Current;
-		public override object Value { get; set; }
-		public override void ResetDbType() { }
 	}
 
-	public sealed class OleDbParameterCollection : DbParameterCollection
+	public sealed class OleDbParameterCollection : EngineParameters<OleDbParameter>
 	{
-		readonly List<OleDbParameter> _list = new List<OleDbParameter>();
-
-		public OleDbParameter Add(string name, OleDbType type) { var p = new OleDbParameter(name, type); _list.Add(p); return p; }
-		public OleDbParameter AddWithValue(string name, object value) { var p = new OleDbParameter(name, value); _list.Add(p); return p; }
-		public override int Add(object value) { _list.Add((OleDbParameter)value); return _list.Count - 1; }
-		public override void AddRange(Array values) { foreach (object v in values) Add(v); }
-		public override int Count => _list.Count;
-		public override object SyncRoot => _list;
-		public override void Clear() { _list.Clear(); }
-		public override bool Contains(object value) => _list.Contains(value as OleDbParameter);
-		public override bool Contains(string name) => IndexOf(name) >= 0;
-		public override void CopyTo(Array array, int index) { ((ICollection)_list).CopyTo(array, index); }
-		public override IEnumerator GetEnumerator() => _list.GetEnumerator();
-		public override int IndexOf(object value) => _list.IndexOf(value as OleDbParameter);
-		public override int IndexOf(string name) => _list.FindIndex(p => p.ParameterName == name);
-		public override void Insert(int index, object value) { _list.Insert(index, (OleDbParameter)value); }
-		public override void Remove(object value) { _list.Remove(value as OleDbParameter); }
-		public override void RemoveAt(int index) { _list.RemoveAt(index); }
-		public override void RemoveAt(string name) { _list.RemoveAt(Find(name)); }
-		protected override DbParameter GetParameter(int index) => _list[index];
-		protected override DbParameter GetParameter(string name) => _list[Find(name)];
-		protected override void SetParameter(int index, DbParameter value) { _list[index] = (OleDbParameter)value; }
-		protected override void SetParameter(string name, DbParameter value) { _list[Find(name)] = (OleDbParameter)value; }
-
-		int Find(string name)
-		{
-			int i = IndexOf(name);
-			if (i < 0) throw new IndexOutOfRangeException("An OleDbParameter with ParameterName '" + name + "' is not contained by this OleDbParameterCollection.");
-			return i;
-		}
+		public OleDbParameter Add(string name, OleDbType type) => Add(new OleDbParameter { ParameterName = name, OleDbType = type });
 	}
 
 	/// <summary>Hands every call on to the engine's reader (SQLite, ODBC, or a DataTableReader for Excel).</summary>
-	public sealed class OleDbDataReader : DbDataReader
+	public sealed class OleDbDataReader : EngineReader
 	{
-		readonly DbDataReader _r;
-		internal OleDbDataReader(DbDataReader reader) { _r = reader; }
-
-		public override int Depth => _r.Depth;
-		public override int FieldCount => _r.FieldCount;
-		public override bool HasRows => _r.HasRows;
-		public override bool IsClosed => _r.IsClosed;
-		public override int RecordsAffected => _r.RecordsAffected;
-		public override object this[int i] => _r[i];
-		public override object this[string name] => _r[name];
-		public override void Close() { _r.Close(); }
-		public override DataTable GetSchemaTable() => _r.GetSchemaTable();
-		public override bool NextResult() => _r.NextResult();
-		public override bool Read() => _r.Read();
-		public override bool GetBoolean(int i) => _r.GetBoolean(i);
-		public override byte GetByte(int i) => _r.GetByte(i);
-		public override long GetBytes(int i, long offset, byte[] buffer, int at, int length) => _r.GetBytes(i, offset, buffer, at, length);
-		public override char GetChar(int i) => _r.GetChar(i);
-		public override long GetChars(int i, long offset, char[] buffer, int at, int length) => _r.GetChars(i, offset, buffer, at, length);
-		public override string GetDataTypeName(int i) => _r.GetDataTypeName(i);
-		public override DateTime GetDateTime(int i) => _r.GetDateTime(i);
-		public override decimal GetDecimal(int i) => _r.GetDecimal(i);
-		public override double GetDouble(int i) => _r.GetDouble(i);
-		public override IEnumerator GetEnumerator() => new DbEnumerator(this);
-		public override Type GetFieldType(int i) => _r.GetFieldType(i);
-		public override float GetFloat(int i) => _r.GetFloat(i);
-		public override Guid GetGuid(int i) => _r.GetGuid(i);
-		public override short GetInt16(int i) => _r.GetInt16(i);
-		public override int GetInt32(int i) => _r.GetInt32(i);
-		public override long GetInt64(int i) => _r.GetInt64(i);
-		public override string GetName(int i) => _r.GetName(i);
-		public override int GetOrdinal(string name) => _r.GetOrdinal(name);
-		public override string GetString(int i) => _r.GetString(i);
-		public override object GetValue(int i) => _r.GetValue(i);
-		public override int GetValues(object[] values) => _r.GetValues(values);
-		public override bool IsDBNull(int i) => _r.IsDBNull(i);
+		internal OleDbDataReader(DbDataReader reader) { Inner = reader; }
 	}
 
-	public sealed class OleDbDataAdapter : DbDataAdapter
-	{
-		public OleDbDataAdapter() { }
-		public OleDbDataAdapter(OleDbCommand selectCommand) { SelectCommand = selectCommand; }
-	}
 }

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Vallerio.DataSlave.Mapping;
 using Vallerio.DataSlave.TableFunctions.Transform;
 using Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions;
@@ -57,6 +58,31 @@ namespace DataSlave.Tests
 			transform.Inputs[0].Value = Ages();
 			Assert.True(opened.Execute(new OutputStream()));
 			Assert.Equal(new object[] { "Alan", 41 }, ((DataTable)transform.Outputs[0].Value).Rows[1].ItemArray);
+		}
+
+		[Fact]
+		public void TransformAndValidatePagesListOnlyTheirOwnColumnFunctionsEachOnce()
+		{
+			TestHome.Use();
+			foreach (TableFunction step in new TableFunction[] { new Transform(), new Vallerio.DataSlave.TableFunctions.Validate.Validate() })
+			{
+				Type kind = step is Transform ? typeof(TransformFunction) : typeof(ValidateFunction);
+				string[] listed = null;
+				TestHome.WhenShown<Vallerio.DataSlave.UI.DataSlaveForm>(form =>
+				{
+					ComboBox functions = TestHome.Find<ComboBox>(form);
+					listed = functions.Items.Cast<string>().ToArray();
+					functions.SelectedItem = "ActiveX Script";
+					Button[] buttons = functions.Parent.Controls.OfType<Button>().ToArray();
+					buttons.First(b => b.Text == "Add").PerformClick();
+					buttons.First(b => b.Text == "OK").PerformClick();
+				});
+				Assert.True(step.DisplayPropertyPage());
+				Assert.Equal(listed.Distinct(), listed);
+				Assert.Equal(Vallerio.DataSlave.Runtime.AddIns.Cast<Vallerio.DataSlave.Extensibility.AddIn>().Where(a => kind.IsAssignableFrom(a.Type)).Select(a => a.Name), listed);
+				Map columns = step is Transform ? ((Transform)step).ColumnMap : ((Vallerio.DataSlave.TableFunctions.Validate.Validate)step).ColumnMap;
+				Assert.IsAssignableFrom(kind, columns.Functions.Cast<Function>().Single());
+			}
 		}
 
 		[Fact]

@@ -9,11 +9,18 @@ namespace DataSlave.Tests
 	public class EditorDialogsTests
 	{
 		[Fact]
-		public void OptionsChangedOnOkAreSavedAndSeenAfterARestart()
+		public void OptionsAreSavedOnOkOnlyAndSeenAfterARestart()
 		{
 			TestHome.Use();
+			string file = System.IO.Path.Combine(Vallerio.DataSlave.Runtime.ApplicationFolder, "MachineSettings.xml");
+			System.IO.File.Delete(file);
 			using (EditorDialog editor = Program.CreateEditor(null))
 			{
+				TestHome.WhenShown<OptionsDialog>(dialog => ((Button)TestHome.Field(dialog, "butCancel")).PerformClick());
+				editor.ShowOptions();
+				Assert.False(System.IO.File.Exists(file));
+				Vallerio.DataSlave.Runtime.Initialize();
+
 				bool before = new UserSettingsProbe().AutoExecute;
 				TestHome.WhenShown<OptionsDialog>(dialog =>
 				{
@@ -22,6 +29,8 @@ namespace DataSlave.Tests
 				});
 				editor.ShowOptions();
 				Assert.Equal(!before, new UserSettingsProbe().AutoExecute);
+				Assert.True(System.IO.File.Exists(file));
+				Vallerio.DataSlave.Runtime.Initialize();
 			}
 		}
 

@@ -37,10 +37,14 @@ namespace DataSlave.Tests
 			return p;
 		}
 
+		/// <summary>Runs the read from its map saved and opened again.</summary>
 		static string[] Read(OdbcReadProperties p)
 		{
-			Map map = new Map();
-			map.Functions.Add(new OdbcRead()).Properties = p;
+			Map saved = new Map();
+			saved.Functions.Add(new OdbcRead()).Properties = p;
+			string file = System.IO.Path.GetTempFileName();
+			saved.Save(file);
+			Map map = Map.Load(file);
 			Assert.True(map.Execute(new OutputStream()), map.ErrorDescription);
 			return ((DataTable)map.Functions[0].Outputs[0].Value).Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)).ToArray();
 		}

@@ -121,12 +121,14 @@ namespace Vallerio.DataSlave
 			return value.ToString();
 		}
 
-		/// <summary>True when the file can be written (created if it does not exist yet).</summary>
+		/// <summary>True when the file can be written (a file created to find out is removed again).</summary>
 		public static bool IsFileWritable(string path)
 		{
 			try
 			{
+				bool existed = File.Exists(path);
 				using (new FileStream(path, FileMode.OpenOrCreate, FileAccess.ReadWrite)) { }
+				if (!existed) File.Delete(path);
 				return true;
 			}
 			catch (Exception)

@@ -101,7 +101,7 @@ namespace Vallerio.DataSlave.Common
 		TableNames = 6,
 		Preview = 7,
 		Query = 8,
-		Sql = 9,
+		Sql = SQL, // the same typed-SQL choice under the name some connectors use
 		QueryText = 10,
 		TableOrView = 12,
 		Text = 13

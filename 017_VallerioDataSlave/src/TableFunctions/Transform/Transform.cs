@@ -175,7 +175,7 @@ namespace Vallerio.DataSlave.TableFunctions.Transform
 			ArrayList types = new ArrayList();
 			foreach (AddIn addIn in AddIns)
 			{
-				if (typeof(ColumnFunction).IsAssignableFrom(addIn.Type))
+				if ((transform ? typeof(TransformFunction) : typeof(ValidateFunction)).IsAssignableFrom(addIn.Type))
 				{
 					functions.Items.Add(addIn.Name);
 					types.Add(addIn.Type);

@@ -62,5 +62,38 @@ namespace DataSlave.Tests
 			}
 			Assert.Equal(new[] { "\"Hopper\"", "\"Lovelace\"", "\"Turing\"" }, File.ReadAllLines(output));
 		}
+
+		[Fact]
+		public void WithoutAutoExecuteRowsTypedAfterAPropertyPageLandInItsNewColumns()
+		{
+			TestHome.Use();
+			using (EditorDialog editor = Program.CreateEditor(null))
+			{
+				editor.Show();
+				((UserSettings)TestHome.Field(editor, "_userSettings")).AutoExecute = false;
+				Sort sort = (Sort)editor.AddFunction(typeof(Sort));
+				CustomTable custom = (CustomTable)editor.AddFunction(typeof(CustomTable));
+				TestHome.Find<MapEdit>(editor).Map.Link(custom.Outputs[0], sort.Inputs[0]);
+				TestHome.WhenShown<CustomTablePropertiesWizard>(w =>
+				{
+					SchemaEditor2 columns = TestHome.Find<SchemaEditor2>(w);
+					foreach (ToolStripItem add in TestHome.Find<ToolStrip>(columns).Items) if (add.ToolTipText == "Add a new column") add.PerformClick();
+					EditableListView list = TestHome.Find<EditableListView>(columns);
+					list.StartEditing(columns.Controls.Find("txtName", true)[0], list.Items[1], 0);
+					columns.Controls.Find("txtName", true)[0].Text = "Town";
+					list.EndEditing(true);
+					TestHome.Next(w);
+				});
+				((ToolStripMenuItem)editor.MainMenuStrip.Items[1]).DropDownItems.Cast<ToolStripItem>().First(i => i.Text == "&Properties...").PerformClick();
+
+				DataGrid grid = TestHome.Find<DataGrid>(TestHome.Find<TableFunctionView>(editor));
+				CurrencyManager rows = (CurrencyManager)grid.BindingContext[grid.DataSource, grid.DataMember];
+				rows.AddNew();
+				((DataRowView)rows.Current).Row.ItemArray = new object[] { "Ann", "Leeds" };
+				rows.EndCurrentEdit();
+				Assert.True(editor.ExecuteMap(), TestHome.Field(editor, "_outputBox").ToString());
+				Assert.Equal("Ann|Leeds", string.Join("|", ((DataTable)sort.Outputs[0].Value).Rows[0].ItemArray));
+			}
+		}
 	}
 }

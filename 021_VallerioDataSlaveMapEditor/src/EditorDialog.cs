@@ -396,6 +396,7 @@ namespace Vallerio.DataSlave.MapEditor
 			{
 				SetDirty(true);
 				if (_userSettings.AutoExecute) ExecuteMap();
+				else { _dataView.Clear(); ShowSelectedData(); }
 			}
 		}
 

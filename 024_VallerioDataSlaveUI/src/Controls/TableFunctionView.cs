@@ -84,7 +84,11 @@ namespace Vallerio.DataSlave.UI.Controls {
 			if (_tabControl.TabPages.Count > 0) {
 				// Deselecting first moves the focus off the pages; Mono fails to remove a page holding it.
 				_tabControl.SelectedIndex = -1;
+				TabPage[] pages = new TabPage[_tabControl.TabPages.Count];
+				((System.Collections.ICollection)_tabControl.TabPages).CopyTo(pages, 0);
 				_tabControl.TabPages.Clear();
+				foreach (TabPage page in pages)
+					page.Dispose();
 			}
 		}
 

@@ -114,15 +114,14 @@ namespace Vallerio.DataSlave.TableFunctions.Validate.ValidateFunctions
 
 				// Unlike Transform, raw input values are passed rather than ScriptVariable
 				// wrappers, and the script's boolean result decides validity.
-				bool ok = (bool)_scriptEngine.Run("Validate", ref args);
+				bool ok = Convert.ToBoolean(_scriptEngine.Run("Validate", ref args));
 
 				if (!ok) 
 				{
 					Outputs[0].Value = false;
 					// Only the first input is quoted in the reason, even when several inputs
-					// exist; this throws if there are no inputs or the first value is null, and
-					// that lands in the catch.
-					InvalidReason = "'" + Inputs[0].Value.ToString() + "' failed script validation: " + Name;
+					// exist; this throws if there are no inputs, and that lands in the catch.
+					InvalidReason = "'" + Convert.ToString(Inputs[0].Value) + "' failed script validation: " + Name;
 				}
 				// A false script result still returns true, because invalid data is reported
 				// through the output rather than as an execution error.

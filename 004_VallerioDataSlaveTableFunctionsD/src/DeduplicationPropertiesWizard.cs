@@ -104,7 +104,7 @@ namespace Vallerio.DataSlave.TableFunctions.Deduplication {
                     this.lblTestResult.Text = "Unique : 0";
 
                     // This is the value to fall back to if the first score typed on this page is
-                    // over 100.
+                    // outside 0..100.
                     this._previousMatch = properties.MatchScore;
 
                     this.helpWizard.SetHelpKeyword(this, @"Using_DB\UD_De-Duplicate_Matching.htm");
@@ -200,9 +200,9 @@ namespace Vallerio.DataSlave.TableFunctions.Deduplication {
 
                 int value = 0;
                 int.TryParse(this.txtMatchScore.Text, out value);
-                // Anything over 100 is rejected by putting back the last accepted score. That
+                // Anything outside 0..100 is rejected by putting back the last accepted score. That
                 // assignment re-enters this handler, and the held guard makes it a no-op.
-                if (value <= 100) {
+                if (value >= 0 && value <= 100) {
                     ((DeduplicationProperties)this.Properties).MatchScore = value;
                     this.tbrMatchScore.Value = value;
                     this._previousMatch = value;

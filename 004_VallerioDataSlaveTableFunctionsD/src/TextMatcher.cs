@@ -357,19 +357,19 @@ namespace Vallerio.DataSlave.TableFunctions.Deduplication {
                         builder.Append('e');
                         break;
 
-                    case 'Ì':
+                    case 'Ì': case 'Í': case 'í':
                     case 'Î': case 'Ï': case 'ì':
                     case 'î': case 'ï':
                         builder.Append('i');
                         break;
 
-                    case 'Ò':
+                    case 'Ò': case 'Ó': case 'ó':
                     case 'Ô': case 'Ö': case 'ò':
                     case 'ô': case 'ö':
                         builder.Append('o');
                         break;
 
-                    case 'Ù':
+                    case 'Ù': case 'Ú': case 'ú':
                     case 'Û': case 'Ü': case 'ù':
                     case 'û': case 'ü':
                         builder.Append('u');

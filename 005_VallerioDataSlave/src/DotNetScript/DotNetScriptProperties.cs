@@ -227,6 +227,8 @@ namespace Vallerio.DataSlave.DotNetScript
 			if (sbling == null)
 				return defaultValue;
 			// An element with no child node, such as an empty element, makes FirstChild null here.
+			if (sbling.FirstChild == null)
+				return string.Empty;
 			return sbling.FirstChild.Value;
 		}
 

@@ -119,8 +119,9 @@ namespace Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions.DotNetS
                   output.WriteLine("Compiling script...");
                }
 
-               _script = (this.Properties as DotNetScriptProperties).CreateScript();
-               _script.Compile();
+               Script script = (this.Properties as DotNetScriptProperties).CreateScript();
+               script.Compile();
+               _script = script;
 
                if (output != null)
                {

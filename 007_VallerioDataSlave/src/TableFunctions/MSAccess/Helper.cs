@@ -128,6 +128,8 @@ namespace Vallerio.DataSlave.TableFunctions.MSAccess
 				columnType = ADOX.DataTypeEnum.adBoolean;
 			else if( type == typeof(sbyte) )
 				columnType = ADOX.DataTypeEnum.adTinyInt;
+			else if( type == typeof(byte) )
+				columnType = ADOX.DataTypeEnum.adUnsignedTinyInt;
 			else if( type == typeof(Int16) )
 				columnType = ADOX.DataTypeEnum.adSmallInt;
 			else if( type == typeof(Int32) )

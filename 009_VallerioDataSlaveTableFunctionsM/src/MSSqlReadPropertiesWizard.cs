@@ -61,7 +61,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSSql
 			InitializeComponent();
 
 			// Initialize Generic variables
-			base.Properties = new MSSqlWriteProperties();
+			base.Properties = new MSSqlReadProperties();
 			base.TotalPages = 4;
 
 			if(Preferences.HelpEnabled)

@@ -497,6 +497,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSSql
 					// Otherwise the list from the last visit is kept.
 					if (_page1Changed)
 					{
+						_page2Changed = true;
 						_holdUpdates = true;
 						try
 						{
@@ -542,7 +543,8 @@ namespace Vallerio.DataSlave.TableFunctions.MSSql
 					// column.
 					butCreateTable.Enabled = (_source != null && _source.Columns.Count > 0);
 
-					// Tables are reloaded only after the database selection changed on page 2.
+					// Tables are reloaded only after the database selection changed on page 2 or
+					// the database list was reloaded.
 					if (_page2Changed)
 					{
 						this.Cursor = Cursors.WaitCursor;
@@ -899,7 +901,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSSql
 								string[] parts = item.Split('.');
 								// For example, "dbo.NewTable" splits into { "dbo", "NewTable" }
 								// and matches "NewTable".
-								if (parts[parts.Length - 1] == tableName)
+								if (parts[parts.Length - 1] == tableName || item == tableName || item.EndsWith("." + tableName, StringComparison.Ordinal))
 								{
 									found = item;
 									break;

@@ -542,6 +542,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSSqlCe
 				if (ddlManager.CreateTable(conn, _source, name) == false)
 				{
 					MessageBox.Show(this, "Failed to create Table " + name + "\r\n\r\n" + ddlManager.LastError, Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+					return;
 				}
 				else
 				{

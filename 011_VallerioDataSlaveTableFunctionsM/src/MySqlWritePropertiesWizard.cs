@@ -438,6 +438,7 @@ namespace Vallerio.DataSlave.TableFunctions.MySql {
 							// Properties already holds that value.
 							if (cboDatabase.Items.Contains(properties.Database)) {
 								cboDatabase.SelectedIndex = cboDatabase.Items.IndexOf(properties.Database);
+								_page2Changed = true;
 							}
 							else {
 								// The hold is released before falling back to the first item. That

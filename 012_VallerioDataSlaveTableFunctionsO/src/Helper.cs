@@ -225,7 +225,7 @@ namespace Vallerio.DataSlave.TableFunctions.Odbc
             }
             finally
             {
-                if (cn != null)
+                if (cn != null && cn.State != 0)
                     cn.Close();
             }
             return tables;
@@ -274,7 +274,7 @@ namespace Vallerio.DataSlave.TableFunctions.Odbc
             }
             finally
             {
-                if (cn != null)
+                if (cn != null && cn.State != 0)
                     cn.Close();
             }
             return tables;
@@ -644,13 +644,15 @@ namespace Vallerio.DataSlave.TableFunctions.Odbc
                 }
             }
             catch (Exception)
-            {}
+            {
+                table = null;
+            }
             finally
             {
-                if (cn != null)
+                if (cn != null && cn.State != 0)
                     cn.Close();
             }
-            // Null when the connection or the column schema could not be opened.
+            // Null when the connection could not be opened or the schema could not be read.
             return table;
         }
 

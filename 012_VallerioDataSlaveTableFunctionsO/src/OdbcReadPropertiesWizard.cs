@@ -693,32 +693,40 @@ namespace Vallerio.DataSlave.TableFunctions.Odbc
 			if (properties.DsnType == DsnTypes.SystemDSN)
 			{
 				optSystemDSN.Checked = true;
-				// Released before the index is set, so picking the first available DSN, when the
-				// saved one is missing, also stores it in the properties. That
-				// SelectedIndexChanged also clears the user id and password boxes. DisplayPage
-				// then fills them again from the properties.
-				_holdUpdates = false;
+				// Held while the saved DSN is selected, so its user id and password stay.
+				// Released only when the first available DSN is picked instead, so that choice
+				// is stored in the properties and its SelectedIndexChanged clears the user id
+				// and password.
 
 				if (cboSystemDSN.Items.Contains(properties.DSN))
 					cboSystemDSN.SelectedIndex = cboSystemDSN.Items.IndexOf(properties.DSN);
-				else if (cboSystemDSN.Items.Count > 0)
-					cboSystemDSN.SelectedIndex = 0;
+				else
+				{
+					_holdUpdates = false;
+					if (cboSystemDSN.Items.Count > 0)
+						cboSystemDSN.SelectedIndex = 0;
+				}
+				_holdUpdates = false;
 			}
 			else if (properties.DsnType == DsnTypes.UserDSN)
 			{
 				optUserDSN.Checked = true;
-				_holdUpdates = false;
 
 				if (cboUserDSN.Items.Contains(properties.DSN))
 					cboUserDSN.SelectedIndex = cboUserDSN.Items.IndexOf(properties.DSN);
-				else if (cboUserDSN.Items.Count > 0)
-					cboUserDSN.SelectedIndex = 0;
+				else
+				{
+					_holdUpdates = false;
+					if (cboUserDSN.Items.Count > 0)
+						cboUserDSN.SelectedIndex = 0;
+				}
+				_holdUpdates = false;
 			}
 			else
 			{
 				optFileDSN.Checked = true;
-				_holdUpdates = false;
 				txtFileDSN.Text = properties.DSN;
+				_holdUpdates = false;
 			}
 
 			RefreshPage1State();

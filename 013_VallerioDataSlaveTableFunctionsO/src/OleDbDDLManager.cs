@@ -248,9 +248,6 @@ namespace Vallerio.DataSlave.TableFunctions.OleDb
                             case OleDbType.Char:
                             case OleDbType.Guid:
                             case OleDbType.LongVarChar:
-                            // LongVarBinary is mapped to string here, unlike VarBinary and Binary
-                            // below.
-                            case OleDbType.LongVarBinary:
                             case OleDbType.LongVarWChar:
                             case OleDbType.VarChar:
                             case OleDbType.VarWChar:
@@ -280,6 +277,8 @@ namespace Vallerio.DataSlave.TableFunctions.OleDb
                             case OleDbType.UnsignedTinyInt:
                                 columnType = typeof(Byte);
                                 break;
+                            // LongVarBinary is mapped to Byte[] here, like VarBinary and Binary.
+                            case OleDbType.LongVarBinary:
                             case OleDbType.VarBinary:
                             case OleDbType.Binary:
                                 columnType = typeof(Byte[]);
@@ -292,10 +291,10 @@ namespace Vallerio.DataSlave.TableFunctions.OleDb
                         {
                             schemaColumn.DataType = columnType;
                             // String columns take their length from CHARACTER_MAXIMUM_LENGTH;
-                            // int.Parse throws on an empty value, and the catch below then
-                            // swallows it, so the whole schema comes back null.
-                            if (columnType == typeof(string))
-                                schemaColumn.Length = int.Parse(row["CHARACTER_MAXIMUM_LENGTH"].ToString());
+                            // an empty or non-numeric value leaves the length unset.
+                            int maxLength;
+                            if (columnType == typeof(string) && int.TryParse(row["CHARACTER_MAXIMUM_LENGTH"].ToString(), out maxLength))
+                                schemaColumn.Length = maxLength;
                             schemaTable.Columns.Add(schemaColumn);
                         }
                     }

@@ -282,7 +282,7 @@ namespace Vallerio.DataSlave.TableFunctions.TextFile
 						// A date column's width comes from formatting one sample date, not from
 						// the row data. The sample uses two-digit day and hour values, so with the
 						// default format every date gives 17 characters.
-						maxLength = Convert.ToDateTime("30 September 2000 23:59:59").ToString(props.DateFormat).Length;
+						maxLength = new DateTime(2000, 9, 30, 23, 59, 59).ToString(props.DateFormat).Length;
 					}
 					else
 					{

@@ -375,13 +375,13 @@ namespace Vallerio.DataSlave.TableFunctions.TextFile
 			XmlNode dateFormatNode = node.SelectSingleNode("DateFormat");
 			if (dateFormatNode != null)
 			{
-				_dateFormat = dateFormatNode.FirstChild.Value;
+				_dateFormat = dateFormatNode.InnerText;
 			}
 
 			XmlNode encodingNode = node.SelectSingleNode("Encoding");
 			if (encodingNode != null)
 			{
-				_encoding = encodingNode.FirstChild.Value;
+				_encoding = encodingNode.InnerText;
 			}
 
 			XmlNode schemaNode = node.SelectSingleNode("Schema");

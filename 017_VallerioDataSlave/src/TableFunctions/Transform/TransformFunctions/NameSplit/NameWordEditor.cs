@@ -256,8 +256,8 @@ namespace Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions.NameSpl
 
 		/// <summary>
 		/// CheckOnClick toggles each button, so every handler unchecks the other two to keep them
-		/// behaving as one choice. Unchecking fires those handlers again, but they do nothing for
-		/// an unchecked button.
+		/// behaving as one choice. Unchecking fires those handlers again; an unchecked button is
+		/// checked again only when neither of the other two is checked.
 		/// </summary>
 		private void butTitles_CheckedChanged(object sender, EventArgs e)
 		{
@@ -267,6 +267,7 @@ namespace Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions.NameSpl
 				butPostNominalLetters.Checked = false;
 				RefreshPage();
 			}
+			else if (!butLastNamePrefixes.Checked && !butPostNominalLetters.Checked) butTitles.Checked = true;
 		}
 
 		private void butLastNamePrefixes_CheckedChanged(object sender, EventArgs e)
@@ -277,6 +278,7 @@ namespace Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions.NameSpl
 				butPostNominalLetters.Checked = false;
 				RefreshPage();
 			}
+			else if (!butTitles.Checked && !butPostNominalLetters.Checked) butLastNamePrefixes.Checked = true;
 		}
 
 		private void butPostNominalLetters_CheckedChanged(object sender, EventArgs e)
@@ -287,6 +289,7 @@ namespace Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions.NameSpl
 				butLastNamePrefixes.Checked = false;
 				RefreshPage();
 			}
+			else if (!butTitles.Checked && !butLastNamePrefixes.Checked) butPostNominalLetters.Checked = true;
 		}
 
 		private void lstWords_SelectedIndexChanged(object sender, EventArgs e)

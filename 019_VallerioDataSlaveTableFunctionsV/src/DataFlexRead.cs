@@ -153,9 +153,9 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
                     _dataTable.LoadDataRow(record, true);
                     this.UpdateProcessing();
                 }
-                // ReadRecord takes the record number by ref and can move it, so this compares the
-                // number actually reached, not the rows loaded, with the record count.
-                if (_recordNumber >= _rowsTotal)
+                // ReadRecord takes the record number by ref and can move it past gaps, so this
+                // compares the records actually read, not the number reached, with the record count.
+                if (this.ObjectsProcessed >= _rowsTotal)
                 {
                     this.BatchDataExhausted = true;
                 }

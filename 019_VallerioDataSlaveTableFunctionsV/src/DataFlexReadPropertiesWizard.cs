@@ -169,7 +169,11 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
           }
 
           _holdUpdates = true;
-          // Throws if the saved index is beyond the table's current index count.
+          // A saved index beyond the table's current index count falls back to no key.
+          if (properties.PrimaryKeyIndex >= indexCount)
+          {
+            properties.PrimaryKeyIndex = -1;
+          }
           this.cboPrimaryKeyIndex.SelectedIndex = properties.PrimaryKeyIndex + 1;
 
           // Called explicitly because updates are held, so the change handler will not refresh the

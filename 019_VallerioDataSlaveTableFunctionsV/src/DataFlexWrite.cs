@@ -306,7 +306,10 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
                             updateCount++;
                         }
 
-                        Helper.TransactionCommit();
+                        if (!beganTransaction)
+                        {
+                            Helper.TransactionCommit();
+                        }
                         this.UpdateProcessing();
                     }
                     else

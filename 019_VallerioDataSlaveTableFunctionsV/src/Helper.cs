@@ -566,7 +566,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
                                 try
                                 {
                                     byte[] data = (byte[])values[column.Name];
-                                    string resString = System.Text.Encoding.ASCII.GetString(data);
+                                    string resString = System.Text.Encoding.Default.GetString(data);
 
                                     APIDLL.dfFieldPutString(hFile, ordinal, resString, 0, resString.Length, 0);
                                 }
@@ -649,7 +649,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
                     case "Byte[]":
                         sb = new StringBuilder((int)c.Length);
                         APIDLL.dfFieldGetString(hFile, counter, sb, 0, c.Length);
-                        ret[counter] = System.Text.Encoding.ASCII.GetBytes(sb.ToString());
+                        ret[counter] = System.Text.Encoding.Default.GetBytes(sb.ToString());
                         break;
 
                     default:

@@ -226,13 +226,13 @@ namespace Vallerio.DataSlave.TableFunctions.XML
             XmlNode nodeDateFormat = node.SelectSingleNode("DateFormat");
             if (nodeDateFormat != null)
             {
-                _dateFormat = nodeDateFormat.FirstChild.Value;    
+                _dateFormat = nodeDateFormat.InnerText;    
             }
 
             XmlNode nodeEncoding = node.SelectSingleNode("Encoding");
             if (nodeEncoding != null)
             {
-                _encoding = nodeEncoding.FirstChild.Value;
+                _encoding = nodeEncoding.InnerText;
             }
 
             XmlNode nodeDocElement = node.SelectSingleNode("DocumentElementName");

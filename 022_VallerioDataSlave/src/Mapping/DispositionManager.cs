@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Data;
+using System.Globalization;
 using System.Xml;
 using Vallerio.DataSlave.Common;
 using Vallerio.DataSlave.Schema;
@@ -149,14 +150,15 @@ namespace Vallerio.DataSlave.Mapping
                         // The filter is a format template with one numbered placeholder per
                         // column, built once and reused for every row. For columns A (string) and
                         // B (int) it is "[A] = '{0}' AND [B] = {1}".
-                        filter.Append("[" + column.Name + "] = ");
+                        if (column.DataType != typeof(byte[]))
+                            filter.Append("[" + column.Name + "] = ");
 
                         if (column.DataType == typeof(DateTime))
                             filter.Append("#{" + columnIndex.ToString() + "}#");
-                        else if (column.DataType == typeof(string))
+                        else if (column.DataType == typeof(string) || column.DataType == typeof(Guid))
                             filter.Append("'{" + columnIndex.ToString() + "}'");
                         else if (column.DataType == typeof(byte[]))
-                            filter.Append("'{" + columnIndex.ToString() + "}'");
+                            filter.Append("true");
                         else
                             filter.Append("{" + columnIndex.ToString() + "}");
 
@@ -199,7 +201,7 @@ namespace Vallerio.DataSlave.Mapping
 						{
 							// Quotes are doubled so a value containing an apostrophe does not end
 							// the quoted literal in the filter expression.
-							values[index++] = ((DateTime) row[column.Name]).ToString("dd MMM yyyy HH:mm:ss").Replace("'", "''");
+							values[index++] = ((DateTime) row[column.Name]).ToString("dd MMM yyyy HH:mm:ss.fffffff", CultureInfo.InvariantCulture).Replace("'", "''");
 						}
 						else
 						{
@@ -212,15 +214,44 @@ namespace Vallerio.DataSlave.Mapping
 				// null, the same result as no match.
 				DataRow[] foundRows = this._dispositions.Select(string.Format(sql, values));
 				
-				if (foundRows.Length == 0)
-					return null;
+				foreach (DataRow foundRow in foundRows)
+				{
+					if (this.BinaryKeysMatch(foundRow, row))
+						return foundRow;
+				}
 
-				return foundRows[0];
+				return null;
 			}
 			catch (Exception)
 			{
 				return null;
 			}
+		}
+
+		private bool BinaryKeysMatch(DataRow stored, DataRow row)
+		{
+			foreach (SchemaColumn column in this._schema)
+			{
+				if (column.DataType != typeof(byte[]))
+					continue;
+
+				byte[] a = stored[column.Name] as byte[];
+				byte[] b = row[column.Name] as byte[];
+				if (a == null || b == null)
+				{
+					if (a != b)
+						return false;
+					continue;
+				}
+				if (a.Length != b.Length)
+					return false;
+				for (int i = 0; i < a.Length; i++)
+				{
+					if (a[i] != b[i])
+						return false;
+				}
+			}
+			return true;
 		}
 		#endregion
 

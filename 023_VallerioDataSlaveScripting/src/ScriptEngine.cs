@@ -18,14 +18,15 @@ namespace Vallerio.DataSlave.Scripting
     // Class members used to store information about the scripting model:
     MSScriptControl.ScriptControlClass _scriptControl;
     /// <summary>
-    /// Neither field is assigned in the constructor, so Objects is null and execution fails until
-    /// both are set.
+    /// The code field is not assigned in the constructor, so execution fails until Code is set.
     /// </summary>
     private ScriptObjects _scriptObjects;
 		private ScriptCode _scriptCode;
 
 		public ScriptEngine()
 		{
+      _scriptControl = new MSScriptControl.ScriptControlClass();
+      _scriptObjects = new ScriptObjects();
     }
 
     // An internal event handler for Scripting Errors:

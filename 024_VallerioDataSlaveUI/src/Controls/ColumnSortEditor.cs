@@ -80,6 +80,7 @@ namespace Vallerio.DataSlave.UI.Controls {
         /// </summary>
         public void SetColumns(StringCollection availableColumns, ColumnSortCollection sortColumns) {
             this._columnNames.Clear();
+            this._columnOrder.Clear();
             foreach (string fieldName in availableColumns) {
                 this._columnNames.Add(fieldName);
                 this._columnOrder.Add(fieldName);
@@ -99,6 +100,7 @@ namespace Vallerio.DataSlave.UI.Controls {
             while (columnsToRemove.Count > 0) {
                 this._columnSorting.Remove(columnsToRemove.Pop());
             }
+            this.elvColumns.Items.Clear();
             foreach (ColumnSort column in this._columnSorting) {
                 ListViewItem item = new ListViewItem(
                     new string[] { column.ColumnName, column.Direction.ToString() }

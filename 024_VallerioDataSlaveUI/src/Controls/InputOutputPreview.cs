@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using System.Globalization;
 using Vallerio.DataSlave.Mapping;
 
 namespace Vallerio.DataSlave.UI.Controls
@@ -419,7 +420,7 @@ namespace Vallerio.DataSlave.UI.Controls
 					object newCastedValue = (object)CastValue(e.DisplayText, e.Item.SubItems[1].Text);
 					// If the parsed value prints differently from what was typed, DisplayText is
 					// replaced by the value read back from the row.
-					string newStringValue = newCastedValue.ToString();
+					string newStringValue = newCastedValue == null ? e.DisplayText : newCastedValue.ToString();
 
 					// If the CastValue returns a different string then update the control text (e.g. empty string typed)
 					if (newStringValue != e.DisplayText)
@@ -477,8 +478,8 @@ namespace Vallerio.DataSlave.UI.Controls
 				case "Single":
 				case "Double":
 				case "Decimal":
-					// Allows at most one '-', and only at the start. Allows at most one '.', never
-					// before the '-'.
+					// Allows at most one '-', and only at the start. Allows at most one decimal
+					// separator of the current culture, never before the '-'.
 					if (e.KeyChar == '-')
 					{
 						if (txtValue.Text.IndexOf('-') > -1)
@@ -486,9 +487,9 @@ namespace Vallerio.DataSlave.UI.Controls
 						else if (txtValue.SelectionStart != 0)
 							e.Handled = true;
 					}
-					else if (e.KeyChar == '.')
+					else if (e.KeyChar.ToString() == NumberFormatInfo.CurrentInfo.NumberDecimalSeparator)
 					{
-						if (txtValue.Text.IndexOf('.') > -1)
+						if (txtValue.Text.IndexOf(NumberFormatInfo.CurrentInfo.NumberDecimalSeparator) > -1)
 							e.Handled = true;
 						else if (txtValue.Text.IndexOf('-') > -1 && txtValue.SelectionStart <= txtValue.Text.IndexOf('-'))
 							e.Handled = true;

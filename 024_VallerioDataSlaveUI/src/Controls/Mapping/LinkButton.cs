@@ -72,7 +72,7 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
       _rectConnector = Rectangle.Empty;
       _rectText = RectangleF.Empty;
       _dragging = false;
-      _iconIndex = 0;
+      _iconIndex = -1;
       _toolTipText = "";
     }
     #endregion

@@ -41,8 +41,8 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
 			{
 				if(_container != value)
 				{
-					_container = value;
 					this.Clear();
+					_container = value;
 				}
 			}
 		}
@@ -144,6 +144,7 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
 								if(_masterFrame == mrf)
 								{
 									_masterFrame = null;
+									_masterControl = null;
 									setNew = true;
 								}
 

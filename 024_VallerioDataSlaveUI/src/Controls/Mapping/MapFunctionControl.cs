@@ -1009,6 +1009,11 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
 		}
 		void _collapseTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
 		{
+			if (this.InvokeRequired)
+			{
+				BeginInvoke(new System.Timers.ElapsedEventHandler(_collapseTimer_Elapsed), sender, e);
+				return;
+			}
 			// AutoReset is left at its default of true, so stopping here makes each timer fire
 			// only once.
 			_collapseTimer.Stop();
@@ -1016,6 +1021,11 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
 		}
 		void _expandTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
 		{
+			if (this.InvokeRequired)
+			{
+				BeginInvoke(new System.Timers.ElapsedEventHandler(_expandTimer_Elapsed), sender, e);
+				return;
+			}
 			_expandTimer.Stop();
 			Expanded = true;
 		}

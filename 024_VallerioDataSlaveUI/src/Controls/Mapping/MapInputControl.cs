@@ -84,6 +84,13 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping	{
 			// Passing the same input again returns early, so event handlers are not attached
 			// twice.
 			if(_mapInput == mapInput) return;
+			if(_mapInput != null) {
+				_mapInput.NameChanged -= new EventHandler(_mapInput_Changed);
+				_mapInput.IconIndexChanged -= new EventHandler(_mapInput_Changed);
+				_mapInput.CanLinkChanged -= new EventHandler(_mapInput_Changed);
+				_mapInput.LocationChanged -= new EventHandler(_mapInput_LocationChanged);
+				_mapInput.ValueChanged -= new EventHandler(_mapInput_ValueChanged);
+			}
 			_mapInput = mapInput;
 			// Clearing the input removes the child control and the Tag guid, so GetLinkPoint then
 			// returns Point.Empty.
@@ -106,8 +113,8 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping	{
 				}
 				_inputControl.DragData = (IDragData) _mapInput;
 
-				// These handlers are attached to each new input but never removed from the old
-				// one.
+				// These handlers are attached to each new input and removed from the old one
+				// above.
 				_mapInput.NameChanged += new EventHandler(_mapInput_Changed);
 				_mapInput.IconIndexChanged += new EventHandler(_mapInput_Changed);
 				_mapInput.CanLinkChanged += new EventHandler(_mapInput_Changed);

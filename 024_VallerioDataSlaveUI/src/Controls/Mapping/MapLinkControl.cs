@@ -65,6 +65,16 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping {
 		}
 		public void SetLink(Link link) {
 			if(link == _link) return;
+			if(_sourceControl != null) {
+				_sourceControl.Move -= new EventHandler(_control_MoveResizeRefresh);
+				_sourceControl.ControlRefreshed -= new EventHandler(_control_MoveResizeRefresh);
+			}
+			if(_targetControl != null) {
+				_targetControl.Move -= new EventHandler(_control_MoveResizeRefresh);
+				_targetControl.ControlRefreshed -= new EventHandler(_control_MoveResizeRefresh);
+			}
+			_sourceControl = null;
+			_targetControl = null;
 			_link = link;
 			// The ends can only be resolved once the link is parented to a MapDesignerControl;
 			// before that the link is stored but not drawn.
@@ -211,6 +221,7 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping {
 			RefreshControl();
 		}
 		protected override void OnPaint(PaintEventArgs e)	{
+			if(this.Region == null) { base.OnPaint(e); return; }
 			if(Selected) {
 				using(SolidBrush pathBrush = new SolidBrush(Theme.Highlight)) {
 					// Fills only the region, so the control's rectangular bounds never paint over

@@ -92,6 +92,15 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
             // second time.
             if (_mapOutput == mapOutput) return;
 
+            if (_mapOutput != null)
+            {
+                _mapOutput.NameChanged -= new EventHandler(_mapOutput_Changed);
+                _mapOutput.IconIndexChanged -= new EventHandler(_mapOutput_Changed);
+                _mapOutput.CanLinkChanged -= new EventHandler(_mapOutput_Changed);
+                _mapOutput.LocationChanged -= new EventHandler(_mapOutput_LocationChanged);
+                _mapOutput.ValueChanged -= new EventHandler(_mapOutput_ValueChanged);
+            }
+
             _mapOutput = mapOutput;
 
             if (_mapOutput == null)

@@ -48,6 +48,17 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
         {
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && _control != null)
+            {
+                _control.Move -= new EventHandler(_control_Move);
+                _control.Resize -= new EventHandler(_control_Resize);
+            }
+
+            base.Dispose(disposing);
+        }
+
         /// <summary>
         /// One static width is shared by every frame, and ring thickness, handle size and control
         /// inset all derive from it.
@@ -129,6 +140,12 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
             {
                 if (_control != value)
                 {
+                    if (_control != null)
+                    {
+                        _control.Move -= new EventHandler(_control_Move);
+                        _control.Resize -= new EventHandler(_control_Resize);
+                    }
+
                     _control = value;
 
                     // The frame follows the control's later moves and resizes. With a null control

@@ -284,9 +284,14 @@ namespace Vallerio.DataSlave.UI.Controls
 
 		private void _items_Cleared(object sender, EventArgs e)
 		{
-			// The child controls are dropped without being disposed and stay subscribed to their
-			// items' TextChanged and VisibleChanged events.
+			// The child controls are removed from the panel and then disposed.
+			Control[] controls = new Control[this.pnlView.Controls.Count];
+			this.pnlView.Controls.CopyTo(controls, 0);
 			this.pnlView.Controls.Clear();
+			foreach(Control control in controls)
+			{
+				control.Dispose();
+			}
 		}
 
 		#endregion

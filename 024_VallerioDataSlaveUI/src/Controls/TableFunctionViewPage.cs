@@ -394,9 +394,10 @@ namespace Vallerio.DataSlave.UI.Controls
             {
                 for (int colIndex = 0; colIndex < _table.Columns.Count; colIndex++)
                 {
-                    if (_table.Rows[rowIndex].RowState == DataRowState.Deleted)
+                    DataRow dataRow = ((DataRowView)_currencyManager.List[rowIndex]).Row;
+                    if (dataRow.RowState == DataRowState.Deleted)
                         continue;
-                    string v = _table.Rows[rowIndex][colIndex].ToString().ToLower();
+                    string v = dataRow[colIndex].ToString().ToLower();
                     if (v.IndexOf(findtext) >= 0)
                     {
                         _grid.Select(rowIndex);

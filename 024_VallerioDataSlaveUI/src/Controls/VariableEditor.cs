@@ -267,7 +267,7 @@ namespace Vallerio.DataSlave.UI.Controls
 			if (this.tbrCommands.Visible == false)
 				return;
 
-			this.btnAdd.Enabled = this._allowAdd;
+			this.btnAdd.Enabled = this._allowAdd && this._variables != null;
 
 			// Remove needs at least one selected row, whatever AllowRemove says.
 			if (elvVariables.SelectedItems.Count == 0)

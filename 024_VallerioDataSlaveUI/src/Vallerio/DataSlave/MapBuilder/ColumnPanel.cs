@@ -213,6 +213,7 @@ namespace Vallerio.DataSlave.MapBuilder
         //and family in case the user requests something crazy.)
         protected override void OnFontChanged(EventArgs e)
         {
+            base.OnFontChanged(e);
             // Only the size of the requested font is kept. The family is always forced back to
             // Courier New so that every character has the same width.
             if (Font == fixedFont) return;

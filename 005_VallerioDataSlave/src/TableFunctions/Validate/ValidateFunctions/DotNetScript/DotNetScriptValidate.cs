@@ -118,8 +118,9 @@ namespace Vallerio.DataSlave.TableFunctions.Validate.ValidateFunctions.DotNetScr
                   output.WriteLine("Compiling script...");
                }
 
-               _script = (this.Properties as DotNetScriptProperties).CreateScript();
-               _script.Compile();
+               Script script = (this.Properties as DotNetScriptProperties).CreateScript();
+               script.Compile();
+               _script = script;
 
                if (output != null)
                {

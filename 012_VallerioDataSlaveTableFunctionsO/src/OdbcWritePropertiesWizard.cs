@@ -680,41 +680,44 @@ namespace Vallerio.DataSlave.TableFunctions.Odbc
 			if(properties.DsnType == DsnTypes.SystemDSN)
 			{
 				optSystemDSN.Checked = true;
-				// Cleared before the index is restored, so the selection handler stores the DSN
-				// and clears the credentials. DisplayPage reloads the user id and password after
-				// this call returns.
-				_holdUpdates = false;
+				// Held while the saved DSN is selected, so its user id and password stay.
+				// Released only when the first available DSN is picked instead, so that choice
+				// is stored in the properties and its SelectedIndexChanged clears the user id
+				// and password.
 
 				if(cboSystemDSN.Items.Contains(properties.DSN))
 				{
 					cboSystemDSN.SelectedIndex = cboSystemDSN.Items.IndexOf(properties.DSN);
 				}
-				else if(cboSystemDSN.Items.Count > 0)
+				else
 				{
-					cboSystemDSN.SelectedIndex = 0;
+					_holdUpdates = false;
+					if(cboSystemDSN.Items.Count > 0)
+						cboSystemDSN.SelectedIndex = 0;
 				}
+				_holdUpdates = false;
 			}
 			else if(properties.DsnType == DsnTypes.UserDSN)
 			{
 				optUserDSN.Checked = true;
-				_holdUpdates = false;
 
 				if(cboUserDSN.Items.Contains(properties.DSN))
 				{
 					cboUserDSN.SelectedIndex = cboUserDSN.Items.IndexOf(properties.DSN);
 				}
-				else if(cboUserDSN.Items.Count > 0)
+				else
 				{
-					cboUserDSN.SelectedIndex = 0;
+					_holdUpdates = false;
+					if(cboUserDSN.Items.Count > 0)
+						cboUserDSN.SelectedIndex = 0;
 				}
+				_holdUpdates = false;
 			}
 			else 
 			{
 				optFileDSN.Checked = true;
-				// Setting the file path after clearing the hold runs txtFileDSN_TextChanged, which
-				// stores the DSN and clears the credential boxes.
-				_holdUpdates = false;
 				txtFileDSN.Text = properties.DSN;
+				_holdUpdates = false;
 			}
 
 			RefreshPage1State();		

@@ -113,6 +113,7 @@ namespace Vallerio.DataSlave.TableFunctions.Act6
 					// If the database has changed then re-open and reload groups.
 					if (_page1Changed)
 					{
+						_page2Changed = true;
 						this.Cursor = Cursors.WaitCursor;
 				
 						// Populating and selecting nodes raises AfterSelect; holding updates stops

@@ -443,6 +443,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSSql
 					// Otherwise the existing list and selection are kept.
 					if(_page1Changed)
 					{
+						_page2Changed = true;
 						// Avoid saving anything to the object somehow
 						_holdUpdates = true;
 

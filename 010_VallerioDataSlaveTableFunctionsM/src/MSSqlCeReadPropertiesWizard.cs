@@ -264,6 +264,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSSqlCe
 					// going back and forth keeps the user's selection and typed SQL.
 					if (_page1Changed)
 					{
+						_page2Changed = true;
 						_holdUpdates = true;
 							
 						try

@@ -367,6 +367,7 @@ namespace Vallerio.DataSlave.TableFunctions.MySql
 					conn = new MySqlConnection(Helper.GetConnectionString(props));
 					if (_page1Changed == true)
 					{
+						_page2Changed = true;
 						_holdUpdates = true;
 
 						try

@@ -385,6 +385,7 @@ namespace Vallerio.DataSlave.TableFunctions.Odbc
 					//   makes the database work similar to the rest of the wizard.
 					if (_page1Changed)
 					{
+						_page2Changed = true;
 						// While set, every change handler skips writing to the properties, so the
 						// list can be rebuilt without the stored query being overwritten by the
 						// selections the rebuild itself makes.

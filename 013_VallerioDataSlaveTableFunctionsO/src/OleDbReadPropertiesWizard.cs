@@ -122,6 +122,7 @@ namespace Vallerio.DataSlave.TableFunctions.OleDb
 					// and the saved source is selected again when it is still there.
 					if (_page1Changed)
 					{
+						_page2Changed = true;
 						_holdUpdates = true;
 						try
 						{

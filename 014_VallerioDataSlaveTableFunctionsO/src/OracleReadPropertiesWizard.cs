@@ -127,6 +127,7 @@ namespace Vallerio.DataSlave.TableFunctions.Oracle
 					// selection.
 					if(_page1Changed)
 					{
+						_page2Changed = true;
 						_holdUpdates = true;
 						try
 						{

@@ -379,6 +379,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSAccess
 						 // changed since the last visit. Otherwise the user's selection is kept.
 						 if (_page1Changed)
 						 {
+							 _page2Changed = true;
 							 _holdUpdates = true;
 
 							 try

@@ -357,6 +357,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSExcel
 					// user's choices on this page are kept.
 					if (_page1Changed)
 					{
+						_page2Changed = true;
 						Cursor = Cursors.WaitCursor;
 						// Filling the combo boxes below raises SelectedIndexChanged and
 						// CheckedChanged. While this flag is set, those handlers leave Properties

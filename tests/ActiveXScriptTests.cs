@@ -88,6 +88,13 @@ namespace DataSlave.Tests
 			Assert.Equal("Smith", ((DataTable)step.Outputs[0].Value).Rows.Cast<DataRow>().Single()["Last"]);
 			DataRow invalid = ((DataTable)step.Outputs[1].Value).Rows.Cast<DataRow>().Single();
 			Assert.Equal("'Li' failed script validation: ActiveX Script", invalid["Reason"]);
+
+			// A number returned counts as true unless it is 0, as in the dialog's test.
+			ValidateScript number = new ValidateScript();
+			Validate numberStep = Step<Validate>(People(), number, 1);
+			Edit<ValidateScriptDialog>(number, "JavaScript", "function Validate(Value1)\n{\n  return Value1.length - 2;\n}");
+			Assert.True(numberStep.Execute(null), numberStep.ErrorDescription);
+			Assert.Equal("Smith", ((DataTable)numberStep.Outputs[0].Value).Rows.Cast<DataRow>().Single()["Last"]);
 		}
 
 		[Fact]

@@ -110,6 +110,27 @@ namespace DataSlave.Tests
 		}
 
 		[Fact]
+		public void BothWizardsOpenedOnASavedStepKeepItsLoginWhenTheDsnsAreListedAgain()
+		{
+			Registry.LocalMachine.CreateSubKey(@"Software\ODBC\ODBC.INI\ODBC Data Sources").SetValue(Dsn, "MariaDB Unicode");
+			OdbcReadPropertiesWizard read = new OdbcReadPropertiesWizard { Properties = Login(new OdbcReadProperties()) };
+			OdbcWritePropertiesWizard write = new OdbcWritePropertiesWizard(new DataTable()) { Properties = Login(new OdbcWriteProperties()) };
+			foreach (Vallerio.DataSlave.UI.Wizard.WizardDialog wizard in new Vallerio.DataSlave.UI.Wizard.WizardDialog[] { read, write })
+				using (wizard)
+				{
+					TestHome.Drive(wizard, find =>
+					{
+						Assert.Equal("dataslave", find("txtUserId").Text);
+						((Button)find("butRefresh")).PerformClick();
+						Assert.Equal(Dsn, find("cboSystemDSN").Text);
+						Assert.Equal("dataslave", find("txtPassword").Text);
+						wizard.Close();
+					});
+					Assert.Equal("dataslave", ((OdbcProperties)wizard.Properties).Password);
+				}
+		}
+
+		[Fact]
 		public void WriteWizardListsTheTablesAndMatchesTheSourceColumns()
 		{
 			Sql("DROP TABLE IF EXISTS odbc_wiz_dst", "CREATE TABLE odbc_wiz_dst (id INT PRIMARY KEY, name VARCHAR(20))", "SELECT 1");

@@ -197,5 +197,23 @@ namespace DataSlave.Tests
 			Assert.Equal(new[] { "John Smith", "Jon Smith" }, Rows(opened.Functions[2].Outputs[0].Value, "{0}"));
 			Assert.Equal(new[] { "Mary Jones", "Peter Brown" }, Rows(opened.Functions[2].Outputs[1].Value, "{1}"));
 		}
+
+		[Fact]
+		public void ADispositionIsFoundAgainForARowWithAGuidATimeWithMillisecondsAndBytes()
+		{
+			TestHome.Use();
+			DataTable rows = new DataTable();
+			rows.Columns.Add("Id", typeof(Guid));
+			rows.Columns.Add("Seen", typeof(DateTime));
+			rows.Columns.Add("Photo", typeof(byte[]));
+			rows.Rows.Add(Guid.NewGuid(), new DateTime(2020, 5, 6, 7, 8, 9, 250), new byte[] { 1, 200 });
+			rows.Rows.Add(Guid.NewGuid(), new DateTime(2020, 5, 6, 7, 8, 9, 750), new byte[] { 1, 201 });
+			DispositionManager dispositions = new Deduplication().DispositionManager;
+			dispositions.SetSchema(rows);
+			dispositions.SetDisposition(rows.Rows[0], 2);
+			dispositions.SetDisposition(rows.Rows[0], 1);
+			Assert.Equal(1, dispositions.GetDisposition(rows.Rows[0]));
+			Assert.Equal(0, dispositions.GetDisposition(rows.Rows[1]));
+		}
 	}
 }

@@ -84,6 +84,23 @@ namespace DataSlave.Tests
 		}
 
 		[Fact]
+		public void AMapSavedWithNoDateFormatOpensAndWritesItsDateColumn()
+		{
+			string file = Path.Combine(Folder("dates"), "dates.csv"), saved = Path.ChangeExtension(file, ".xml");
+			DataTable rows = new DataTable();
+			rows.Columns.Add("Born", typeof(DateTime));
+			rows.Rows.Add(new DateTime(1990, 5, 1));
+			Map map = new Map();
+			map.Functions.Add(new Vallerio.DataSlave.TableFunctions.CustomTable.CustomTable()).Outputs[0].Value = rows;
+			map.Functions.Add(new TextWrite()).Properties = new TextWriteProperties { Filename = file, DateFormat = "" };
+			map.Link(map.Functions[0].Outputs[0], map.Functions[1].Inputs[0]);
+			map.Save(saved);
+			Map opened = Map.Load(saved);
+			Assert.True(opened.Execute(new OutputStream()), opened.ErrorDescription);
+			Assert.Equal(new DateTime(1990, 5, 1).ToString() + "\r\n", File.ReadAllText(file));
+		}
+
+		[Fact]
 		public void EachFileOfTheFolderIsOneVerticalRecordWithItsFilenameAndIsNotArchivedWithoutALicence()
 		{
 			string folder = Folder("vertical");

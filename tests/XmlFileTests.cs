@@ -64,6 +64,17 @@ namespace DataSlave.Tests
 		}
 
 		[Fact]
+		public void AMapSavedWithNoDateFormatOpensAndWritesTheDatesInTheirDefaultForm()
+		{
+			string csv = Csv("nodateformat", "Ann,1990-05-01\r\n");
+			string saved = Path.ChangeExtension(csv, ".dsmap");
+			WriteMap(csv, new XMLWriteProperties { Filename = Path.ChangeExtension(csv, ".xml"), DocumentElementName = "People", ElementName = "Person", DateFormat = "" }).Save(saved);
+			Map map = Map.Load(saved);
+			Assert.True(map.Execute(new OutputStream()), map.ErrorDescription);
+			Assert.Equal(new[] { "Ann|" + new DateTime(1990, 5, 1) }, Rows(Path.ChangeExtension(csv, ".xml")));
+		}
+
+		[Fact]
 		public void AppendingToAFileWrittenWithNoRowsAddsTheRows()
 		{
 			string csv = Csv("empty", "");

@@ -553,6 +553,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex {
 				}
 				else {
 					MessageBox.Show(this, @"Failed to create Table " + tableName, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+					return;
 				}
 
 				// refresh lists

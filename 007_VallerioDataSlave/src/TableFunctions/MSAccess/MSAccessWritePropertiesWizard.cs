@@ -701,12 +701,12 @@ namespace Vallerio.DataSlave.TableFunctions.MSAccess
 				{
 					MessageBox.Show(this, "Failed to create Table " + tableName +"\r\n\r\n" + mgr.LastError,
 						this.Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+					return;
 				}
 				
-				// The combo is updated even when creation failed. When the name is already listed,
-				// the selected index may not change and no event fires, so the match is refreshed
-				// explicitly. When the name is new, selecting it raises SelectedIndexChanged,
-				// which refreshes the match.
+				// When the name is already listed, the selected index may not change and no event
+				// fires, so the match is refreshed explicitly. When the name is new, selecting it
+				// raises SelectedIndexChanged, which refreshes the match.
 				if (cboTable.Items.Contains(tableName))
 				{
 					cboTable.SelectedIndex = cboTable.Items.IndexOf(tableName);

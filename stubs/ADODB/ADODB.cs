@@ -24,7 +24,7 @@ namespace ADODB
 		/// <summary>0 when closed, 1 when open (ADO's ObjectStateEnum).</summary>
 		public int State => Db != null && Db.State == ConnectionState.Open ? 1 : 0;
 
-		// 012 Helper calls Open (one argument) and OpenSchema (two) through Type.InvokeMember.
+		// The ODBC Helper calls Open (one argument) and OpenSchema (two) through Type.InvokeMember.
 		public void Open(string connectionString) { Open(connectionString, "", "", 0); }
 
 		public void Open(string connectionString, string userId, string password, int options)

@@ -1,5 +1,5 @@
 // Stands in for the ADOX COM library ("Microsoft ADO Ext. 2.8 for DDL and Security"), which has no Linux build.
-// Only what the project calls (022 ADOXDDLHelper, 007 MSAccess Helper and write wizard, 012 OdbcDDLManager).
+// Only what the project calls (ADOXDDLHelper, the MS Access Helper and write wizard, OdbcDDLManager).
 // The catalog is read through the OLE DB stand-in's schema rowsets (Stubs.OleDb); Tables.Append and Delete run
 // CREATE TABLE / DROP TABLE there, and Catalog.Create makes a new empty Access-type (SQLite) database file.
 using System;

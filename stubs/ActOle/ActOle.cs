@@ -1,5 +1,5 @@
 // Stands in for the ACT! 6 contact manager's OLE object model (COM type library ActOle), as used by
-// 001's Act6Database and Act6Contacts. A database is an XML file at the database path:
+// the ACT! 6 part's Act6Database and Act6Contacts. A database is an XML file at the database path:
 //   <ActDatabase multiUser="false">
 //     <User name="Chris" password="secret"/>                      (checked by ValidateUser)
 //     <ContactFields><Field id="1" type="1" length="12" label="UniqueID"/>...</ContactFields>

@@ -1,5 +1,5 @@
 // Stands in for the Microsoft Script Control (msscript.ocx, COM type library MSScriptControl),
-// as used by 002's ActiveXScripting.ScriptEngine. JScript runs on the Jint interpreter; VBScript
+// as used by ActiveXScripting.ScriptEngine. JScript runs on the Jint interpreter; VBScript
 // has no engine here and fails through the script error path.
 using System;
 using System.Runtime.InteropServices;

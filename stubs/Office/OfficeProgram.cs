@@ -1,4 +1,4 @@
-// Stands in for the MS Access and MS Excel programs that 007's MSAccessTool and 008's
+// Stands in for the MS Access and MS Excel programs that MSAccessTool and
 // MSExcelTool launch: it opens and names the file it is given.
 using System;
 using System.Windows.Forms;
@@ -24,8 +24,8 @@ namespace Stubs.Office
 		}
 
 		/// <summary>
-		/// Registers a launcher script the way Office registers its program, for 007's and 008's
-		/// tools. They cut the registered text at its first '/', so the script is named without a
+		/// Registers a launcher script the way Office registers its program, for MSAccessTool and
+		/// MSExcelTool. They cut the registered text at its first '/', so the script is named without a
 		/// folder and is found in the current folder.
 		/// </summary>
 		public static void Register(string progId, string clsid, string script)

@@ -1,4 +1,4 @@
-// Stands in for Oracle's ODP.NET client Oracle.DataAccess.Client, as used by 014's Oracle add-ins, wizards, Helper
+// Stands in for Oracle's ODP.NET client Oracle.DataAccess.Client, as used by the Oracle add-ins, wizards, Helper
 // and DDL manager. No Oracle server can be had here, so the work is handed on to SQLite (Stubs.SqliteEngine): the
 // folder DATASLAVE_ORACLE_FOLDER (default <local application data>/DataSlave/Oracle) holds one SQLite file per data
 // source, "Data Source=NAME" being NAME.db there (an empty file will do); a name without a file can't be resolved.

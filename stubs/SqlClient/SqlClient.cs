@@ -1,4 +1,4 @@
-// Stands in for the SQL Server client System.Data.SqlClient, as used by 009's MSSql add-ins, wizards, Helper and
+// Stands in for the SQL Server client System.Data.SqlClient, as used by the MSSql add-ins, wizards, Helper and
 // DDL manager. No SQL Server can be had here, so the work is handed on to SQLite (Stubs.SqliteEngine):
 //   the folder DATASLAVE_SQLSERVER_FOLDER (default <local application data>/DataSlave/SqlServer) holds one
 //   sub-folder per server ("Data Source"); a server without a folder can't be reached. Each database

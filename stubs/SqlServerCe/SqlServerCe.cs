@@ -1,4 +1,4 @@
-// Stands in for SQL Server Compact 3.5's client System.Data.SqlServerCe (native, Windows only), as used by 010's
+// Stands in for SQL Server Compact 3.5's client System.Data.SqlServerCe (native, Windows only), as used by the
 // MSSqlCe add-ins, wizards, Helper and DDL manager. Each .sdf file is a SQLite database (Stubs.SqliteEngine):
 // "Data Source" is its path. SqlCeEngine.CreateDatabase makes the file and keeps a hash of the password given
 // ("Password", "Pwd" or "ssce:database password") in the file's header (application_id); Open refuses a missing

@@ -1,5 +1,5 @@
 // Stands in for the vendor's update web service (SOAP 1.1, namespace http://vallerio.co.uk/)
-// that 021's UpdateServices.UpdateService client calls: UpdateAvailable and GetUpdateURL.
+// that the MapEditor's UpdateServices.UpdateService client calls: UpdateAvailable and GetUpdateURL.
 using System;
 using System.Net;
 using System.Security;

@@ -1,4 +1,4 @@
-/* Stand-in for apidll.dll, the native DataFlex API that 019 (APIDLL.cs, Helper.cs) calls.
+/* Stand-in for apidll.dll, the native DataFlex API that the VisualDataFlex part (APIDLL.cs, Helper.cs) calls.
    Only the entry points Helper.cs uses. Own plain-text storage:
    file list (.cfg): lines "<file number> <name>"; table <name> is <open path>/<name>.tab with
    lines "F type length decimals name", "I field..." (index 1.. segments; index 0 is Recnum) and

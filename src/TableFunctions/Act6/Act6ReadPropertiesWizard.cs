@@ -251,15 +251,15 @@ namespace Vallerio.DataSlave.TableFunctions.Act6
 				case 3:
 
 					// Validate at least one field checked
-					int q = 0;
+					int checkedCount = 0;
 					for (int i=0; i<clbFields.Items.Count; i++)
 					{
 						if (clbFields.GetItemChecked(i))
 						{
-							q++;
+							checkedCount++;
 						}
 					}
-					if (q == 0)
+					if (checkedCount == 0)
 					{
 						MessageBox.Show(this, "You must select at least one field.", 
 							Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -267,7 +267,7 @@ namespace Vallerio.DataSlave.TableFunctions.Act6
 					}
 
 					// Get all checked items
-					short[] fieldIds = new short[q];
+					short[] fieldIds = new short[checkedCount];
 					int idx = 0;
 					for (int i=0; i<clbFields.Items.Count; i++)
 					{

@@ -150,14 +150,14 @@ namespace Vallerio.DataSlave.TableFunctions.Act6
 					return (false);
 				}
 				// Retrieve the source data table from the input parameter
-				if (((Parameter)Inputs[0]).Value == null)
+				if (Inputs[0].Value == null)
 				{			
 					ErrorDescription = "No input records to write";
 					return (false);
 				}
 
 				// Get source data table from the input
-				DataTable sourceData = ((Parameter)Inputs[0]).Value as DataTable;
+				DataTable sourceData = Inputs[0].Value as DataTable;
 				SchemaTable sourceSchema = DataHelper.CreateSchema(sourceData);
 
 				// Get destination data table schema from the ACT! 6 database
@@ -190,7 +190,7 @@ namespace Vallerio.DataSlave.TableFunctions.Act6
 				// The deletion count is added to the work size only on the first batch cycle.
 				// Later cycles that also remove existing contacts do not count those deletions in
 				// the work size.
-				if (p.RemoveExisting && ((Map)Parent).BatchCycle == 1)
+				if (p.RemoveExisting && Parent.BatchCycle == 1)
 				{
 					// Opening with the group limits both the count and the deletions to that
 					// group's contacts.

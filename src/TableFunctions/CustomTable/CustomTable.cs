@@ -36,7 +36,7 @@ namespace Vallerio.DataSlave.TableFunctions.CustomTable
 			base.Properties = new CustomTableProperties();
 
 			Outputs.Add(new FunctionOutput("Custom Records", "Records manually created."));
-			(Outputs[0] as FunctionOutput).Value = new DataTable();
+			Outputs[0].Value = new DataTable();
 			
 			IconIndex = _iconIndex;
 			SaveData = true;
@@ -99,9 +99,9 @@ namespace Vallerio.DataSlave.TableFunctions.CustomTable
 			base.BeginProcessing(1);
 			
 			// A non-DataTable value is passed through untouched; processing still begins and ends.
-			if ((Outputs[0] as FunctionOutput).Value is DataTable)
+			if (Outputs[0].Value is DataTable)
 			{
-				DataTable table = (Outputs[0] as FunctionOutput).Value as DataTable;
+				DataTable table = Outputs[0].Value as DataTable;
 				// Clone copies only the columns, so the rows are re-added from their item arrays
 				// and AcceptChanges marks them Unchanged; the output holds a fresh table rather
 				// than the one being edited.
@@ -111,7 +111,7 @@ namespace Vallerio.DataSlave.TableFunctions.CustomTable
 					newTable.Rows.Add(row.ItemArray);
 				newTable.AcceptChanges();
 
-				(Outputs[0] as FunctionOutput).Value = newTable;
+				Outputs[0].Value = newTable;
 			}
 
 			base.UpdateProcessing();
@@ -123,13 +123,13 @@ namespace Vallerio.DataSlave.TableFunctions.CustomTable
 
 		protected override bool ShowPropertyPage()
 		{
-			bool newGuid = false;
+			bool accepted = false;
 			bool defaultSchema = true;
 
 			// Only a table that already holds rows opens the wizard without the default schema.
-			if ((Outputs[0] as FunctionOutput).Value != null && 
-				(Outputs[0] as FunctionOutput).Value is DataTable &&
-				((Outputs[0] as FunctionOutput).Value as DataTable).Rows.Count > 0) 
+			if (Outputs[0].Value != null && 
+				Outputs[0].Value is DataTable &&
+				(Outputs[0].Value as DataTable).Rows.Count > 0) 
 				defaultSchema = false;
 
 			CustomTablePropertiesWizard propertyPage = new CustomTablePropertiesWizard(defaultSchema);
@@ -141,22 +141,22 @@ namespace Vallerio.DataSlave.TableFunctions.CustomTable
 			{
 				Properties = propertyPage.Properties as Properties;
 	
-				DataTable oldTable = (Outputs[0] as FunctionOutput).Value as DataTable;
+				DataTable oldTable = Outputs[0].Value as DataTable;
 				// An empty table is replaced outright before the schema is applied; a table with
 				// rows keeps them and is updated in place.
 				if (oldTable.Rows.Count == 0)
 				{
-					(Outputs[0] as FunctionOutput).Value = new DataTable();
+					Outputs[0].Value = new DataTable();
 				}
-				Common.DataHelper.UpdateTableWithSchema((Outputs[0] as FunctionOutput).Value as DataTable, 
+				Common.DataHelper.UpdateTableWithSchema(Outputs[0].Value as DataTable, 
 					(Properties as CustomTableProperties).Schema);
 				
-				newGuid = true;
+				accepted = true;
 			}
 			propertyPage.Dispose();
 
 			// True only when the dialog was accepted.
-			return newGuid;
+			return accepted;
 		}
 
 		public override void Reset()
@@ -168,19 +168,19 @@ namespace Vallerio.DataSlave.TableFunctions.CustomTable
 			base.LoadFromXmlNode(node);
 
 			CustomTableProperties props = Properties as CustomTableProperties;
-			if ((Outputs[0] as FunctionOutput).Value != null)
+			if (Outputs[0].Value != null)
 			{
-				DataTable oldTable = (Outputs[0] as FunctionOutput).Value as DataTable;
+				DataTable oldTable = Outputs[0].Value as DataTable;
 				
 				// A loaded table with no columns gets rebuilt from the saved schema, so its column
 				// layout survives a reload.
 				if (oldTable.Columns.Count == 0 && 
 					props.Schema.Columns.Count > 0)
 				{
-					(Outputs[0] as FunctionOutput).Value = new DataTable();
+					Outputs[0].Value = new DataTable();
 					
 					Vallerio.DataSlave.Common.DataHelper.UpdateTableWithSchema(
-						(Outputs[0] as FunctionOutput).Value as DataTable, props.Schema);
+						Outputs[0].Value as DataTable, props.Schema);
 				}
 			}
 		}

@@ -43,13 +43,13 @@ namespace Vallerio.DataSlave.TableFunctions.Deduplication
 			this.Inputs.Add(new FunctionInput("Source", "Source data that duplicates are to be filtered.", true));
 
 			// add the reference input
-			this.Inputs.Add(new FunctionInput("Reference", "Reference data that source data will be compared against.", true, 36));
+			this.Inputs.Add(new FunctionInput("Reference", "Reference data that source data will be compared against.", true, (int)Icons.TableSearch));
 
 			// add the unique output
-			this.Outputs.Add(new FunctionOutput("Unique", "Records that are not duplicates.", 27));
+			this.Outputs.Add(new FunctionOutput("Unique", "Records that are not duplicates.", (int)Icons.Table));
 
 			// add the duplicate output
-			this.Outputs.Add(new FunctionOutput("Duplicate", "Records that are duplicates.", 28));
+			this.Outputs.Add(new FunctionOutput("Duplicate", "Records that are duplicates.", (int)Icons.Tables));
 		
 			this.Properties = new DeduplicationProperties();
 
@@ -60,8 +60,8 @@ namespace Vallerio.DataSlave.TableFunctions.Deduplication
 			// in Execute, so they must stay in step with it.
 			_dispositions = new Disposition[3];
 			_dispositions[0] = Disposition.Default;
-			_dispositions[1] = new Disposition(1, 43, "Unique", "The record/s is always considered unique.");
-			_dispositions[2] = new Disposition(2, 45, "Duplicate", "The record/s is always considered a duplicate.");
+			_dispositions[1] = new Disposition(1, (int)Icons.Pass2, "Unique", "The record/s is always considered unique.");
+			_dispositions[2] = new Disposition(2, (int)Icons.Warning, "Duplicate", "The record/s is always considered a duplicate.");
 		}
 
 		#endregion Constructor
@@ -173,9 +173,9 @@ namespace Vallerio.DataSlave.TableFunctions.Deduplication
 
 				// Inputs[1] supplies the rows compared against. Each row of Inputs[0] is
 				// classified.
-				DataTable refMatchTmp = this.Inputs[1].Value as DataTable;
-				DataTable sourceTmp = this.Inputs[0].Value as DataTable;
-				int totalrecords = sourceTmp.Rows.Count;
+				DataTable referenceTable = this.Inputs[1].Value as DataTable;
+				DataTable sourceTable = this.Inputs[0].Value as DataTable;
+				int totalrecords = sourceTable.Rows.Count;
 
 				//check that the matched columns exist, and it not, exit function
 				for (int i = 0; i < properties.Columns.Count; i++)
@@ -183,7 +183,7 @@ namespace Vallerio.DataSlave.TableFunctions.Deduplication
 					// Item1 names a column in the source table and Item2 a column in the reference
 					// table. A missing name on either side stops the run before any output is
 					// built.
-					if (!sourceTmp.Columns.Contains(properties.Columns[i].Item1) || !refMatchTmp.Columns.Contains(properties.Columns[i].Item2))
+					if (!sourceTable.Columns.Contains(properties.Columns[i].Item1) || !referenceTable.Columns.Contains(properties.Columns[i].Item2))
 					{
 						this.ErrorDescription = "Invalid columns to be matched";
 						return false;
@@ -193,14 +193,14 @@ namespace Vallerio.DataSlave.TableFunctions.Deduplication
 				this.BeginProcessing(totalrecords);
 
 				string tableName = this.Outputs[0].Name;
-				validResults = DataHelper.CreateTable(sourceTmp, tableName);
+				validResults = DataHelper.CreateTable(sourceTable, tableName);
 
 				tableName = this.Outputs[1].Name;
 				// Duplicate rows are written with the match text at index 0 and the source values
 				// from index 1 on (see the row built below).
-				duplicateResults = DataHelper.CreateTable(sourceTmp, tableName, new DataColumn("Score", typeof(string)));
+				duplicateResults = DataHelper.CreateTable(sourceTable, tableName, new DataColumn("Score", typeof(string)));
 
-				_dispositionManager.SetSchema(sourceTmp);
+				_dispositionManager.SetSchema(sourceTable);
 
 				// these tables load the data manually, begin it here.
 				validResults.BeginLoadData();
@@ -210,7 +210,7 @@ namespace Vallerio.DataSlave.TableFunctions.Deduplication
 				TextMatcher matcher = new TextMatcher();
 				matcher.InitialsOptimisation = properties.OptimizeForInitials;
 
-				foreach (DataRow sourceRecord in sourceTmp.Rows)
+				foreach (DataRow sourceRecord in sourceTable.Rows)
 				{
 					if (this.StopProcessing)
 						break;
@@ -228,7 +228,7 @@ namespace Vallerio.DataSlave.TableFunctions.Deduplication
 					else
 					{
 						// find duplicates in the reference table
-						foreach (DataRow refRecord in refMatchTmp.Rows)
+						foreach (DataRow refRecord in referenceTable.Rows)
 						{
 							// match value
 							float matchScore = 0;
@@ -321,8 +321,8 @@ namespace Vallerio.DataSlave.TableFunctions.Deduplication
 				if (properties.RetainFirstDuplicate)
 				{
 					// remove additional duplicate records here
-					DataTable tmp = duplicateResults.Clone();
-					tmp.BeginLoadData();
+					DataTable laterDuplicates = duplicateResults.Clone();
+					laterDuplicates.BeginLoadData();
 
 					// Rows marked Deleted stay in the collection, so the indexes i and j keep
 					// pointing at the same rows during the pass.
@@ -365,7 +365,7 @@ namespace Vallerio.DataSlave.TableFunctions.Deduplication
 									// match found, so remove
 									if (matchFound)
 									{
-										tmp.LoadDataRow(compareRow.ItemArray, true);
+										laterDuplicates.LoadDataRow(compareRow.ItemArray, true);
 										// Deleting marks the row so that later outer iterations
 										// skip it and it never starts its own group.
 										compareRow.Delete();
@@ -376,11 +376,11 @@ namespace Vallerio.DataSlave.TableFunctions.Deduplication
 					}
 					
 					// The counts are recomputed because rows moved between outputs.
-					duplicateCount = tmp.Rows.Count;
+					duplicateCount = laterDuplicates.Rows.Count;
 					validRecordCount = validResults.Rows.Count;
-					// Only the rows copied into tmp remain as duplicates; the first row of each
-					// group is left out.
-					duplicateResults = tmp;
+					// Only the rows copied into laterDuplicates remain as duplicates; the first row
+					// of each group is left out.
+					duplicateResults = laterDuplicates;
 				}
 
 				// close this because we dont know the state of data load

@@ -199,11 +199,11 @@ namespace Vallerio.DataSlave.TableFunctions.DotNetScript
 
             // Outputs are matched by table name, so the script must add or rename tables to match
             // output names; unmatched outputs keep their old value.
-            foreach (FunctionOutput output2 in this.Outputs)
+            foreach (FunctionOutput functionOutput in this.Outputs)
             {
-               if (scriptInput.Tables.Contains(output2.Name))
+               if (scriptInput.Tables.Contains(functionOutput.Name))
                {
-                  output2.Value = scriptInput.Tables[output2.Name];
+                  functionOutput.Value = scriptInput.Tables[functionOutput.Name];
                }
             }
 

@@ -157,7 +157,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSAccess
 					_connection.Open();
 					_cmdSelect = Helper.BuildSelectCommand(properties.Query, properties.QueryType, _connection);
 					_tableSchema = DataHelper.CreateDataTable(_cmdSelect, "RecordsRead");
-					_reader = (OleDbDataReader)_cmdSelect.ExecuteReader();
+					_reader = _cmdSelect.ExecuteReader();
 					BeginProcessing(0);
 				}
 

@@ -100,7 +100,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSAccess
 			MSAccessWritePropertiesWizard wiz = new MSAccessWritePropertiesWizard(inputTable);
 
 			wiz.Text = this.Name + " Properties";
-			wiz.Properties = (object)this.Properties.Clone();
+			wiz.Properties = this.Properties.Clone();
 			if (wiz.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 			{
 				this.Properties = wiz.Properties as Properties;
@@ -191,7 +191,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSAccess
 				conn.Open();
 
 				// Remove records from the target
-				if (msProperties.RemoveExistingRows && (this.Parent as Map).BatchCycle == 1)
+				if (msProperties.RemoveExistingRows && this.Parent.BatchCycle == 1)
 				{
 					OleDbCommand removeCommand = new OleDbCommand("DELETE FROM [" + msProperties.Table.Replace("]", "]]") + "]", conn);
 					recordsDeleted = removeCommand.ExecuteNonQuery();
@@ -202,7 +202,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSAccess
 				OleDbCommand insertCommand = DataHelper.BuildInsertSQL(mergedSchema, conn, true);
 				OleDbCommand updateCommand = DataHelper.BuildUpdateSQL(mergedSchema, conn, true);
 
-				DataTable maxLengths = conn.GetSchema("DataSourceInformation");
+				DataTable dataSourceInformation = conn.GetSchema("DataSourceInformation");
 
 				// Write records
 				BeginProcessing(recordsToWrite.Rows.Count);

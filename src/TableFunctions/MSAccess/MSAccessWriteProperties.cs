@@ -150,85 +150,85 @@ namespace Vallerio.DataSlave.TableFunctions.MSAccess
 		{
 			if (_database != null && _database != "")
 			{
-				XmlNode text = node.OwnerDocument.CreateElement("Database");
-				text.AppendChild(node.OwnerDocument.CreateTextNode(_database));
-				node.AppendChild(text);
+				XmlNode element = node.OwnerDocument.CreateElement("Database");
+				element.AppendChild(node.OwnerDocument.CreateTextNode(_database));
+				node.AppendChild(element);
 			}
 			if (_username != null & _username != "")
 			{
-				XmlNode text = node.OwnerDocument.CreateElement("Username");
-				text.AppendChild(node.OwnerDocument.CreateTextNode(_username));
-				node.AppendChild(text);
+				XmlNode element = node.OwnerDocument.CreateElement("Username");
+				element.AppendChild(node.OwnerDocument.CreateTextNode(_username));
+				node.AppendChild(element);
 			}
 			if (_password != null & _password != "")
 			{
-				XmlNode text = node.OwnerDocument.CreateElement("Password");
-				text.AppendChild(node.OwnerDocument.CreateTextNode(_password));
-				node.AppendChild(text);
+				XmlNode element = node.OwnerDocument.CreateElement("Password");
+				element.AppendChild(node.OwnerDocument.CreateTextNode(_password));
+				node.AppendChild(element);
 			}
             if (_systemDatabase != null & _systemDatabase != "")
             {
-                XmlNode text = node.OwnerDocument.CreateElement("SystemDatabase");
-                text.AppendChild(node.OwnerDocument.CreateTextNode(_systemDatabase));
-                node.AppendChild(text);
+                XmlNode element = node.OwnerDocument.CreateElement("SystemDatabase");
+                element.AppendChild(node.OwnerDocument.CreateTextNode(_systemDatabase));
+                node.AppendChild(element);
             }
 			if (_databasePassword != null & _databasePassword != "")
 			{
-				XmlNode text = node.OwnerDocument.CreateElement("DatabasePassword");
-				text.AppendChild(node.OwnerDocument.CreateTextNode(_databasePassword));
-				node.AppendChild(text);
+				XmlNode element = node.OwnerDocument.CreateElement("DatabasePassword");
+				element.AppendChild(node.OwnerDocument.CreateTextNode(_databasePassword));
+				node.AppendChild(element);
 			}
 			if (_table != null & _table != "")
 			{
-				XmlNode text = node.OwnerDocument.CreateElement("Table");
-				text.AppendChild(node.OwnerDocument.CreateTextNode(_table));
-				node.AppendChild(text);
+				XmlNode element = node.OwnerDocument.CreateElement("Table");
+				element.AppendChild(node.OwnerDocument.CreateTextNode(_table));
+				node.AppendChild(element);
 			}
 			if (_removeExistingRows)
 			{
-				XmlNode text = node.OwnerDocument.CreateElement("RemoveExistingRows");
-				text.AppendChild(node.OwnerDocument.CreateTextNode("True"));
-				node.AppendChild(text);
+				XmlNode element = node.OwnerDocument.CreateElement("RemoveExistingRows");
+				element.AppendChild(node.OwnerDocument.CreateTextNode("True"));
+				node.AppendChild(element);
 			}
 		}
 
 
 		public override void LoadFromXmlNode(XmlNode node)
 		{
-			XmlNode text;
-			text = node.SelectSingleNode("Database");
-			if (text != null)
+			XmlNode element;
+			element = node.SelectSingleNode("Database");
+			if (element != null)
 			{
-				_database = text.FirstChild.Value;
+				_database = element.FirstChild.Value;
 			}
 
-			text = node.SelectSingleNode("Username");
-			if (text != null)
+			element = node.SelectSingleNode("Username");
+			if (element != null)
 			{
-				_username = text.FirstChild.Value;
+				_username = element.FirstChild.Value;
 			}
-			text = node.SelectSingleNode("Password");
-			if (text != null)
+			element = node.SelectSingleNode("Password");
+			if (element != null)
 			{
-				_password = text.FirstChild.Value;
+				_password = element.FirstChild.Value;
 			}
-            text = node.SelectSingleNode("SystemDatabase");
-            if (text != null)
+            element = node.SelectSingleNode("SystemDatabase");
+            if (element != null)
             {
-                _systemDatabase = text.FirstChild.Value;
+                _systemDatabase = element.FirstChild.Value;
             }
-			text = node.SelectSingleNode("DatabasePassword");
-			if (text != null)
+			element = node.SelectSingleNode("DatabasePassword");
+			if (element != null)
 			{
-				_databasePassword = text.FirstChild.Value;
+				_databasePassword = element.FirstChild.Value;
 			}
-			text = node.SelectSingleNode("Table");
-			if (text != null)
+			element = node.SelectSingleNode("Table");
+			if (element != null)
 			{
-				_table = text.FirstChild.Value;
+				_table = element.FirstChild.Value;
 			}
-			text = node.SelectSingleNode("RemoveExistingRows");
-			if (text != null)
+			element = node.SelectSingleNode("RemoveExistingRows");
+			if (element != null)
 			{
 				_removeExistingRows = true;
 			}

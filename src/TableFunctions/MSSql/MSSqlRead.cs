@@ -21,11 +21,11 @@ namespace Vallerio.DataSlave.TableFunctions.MSSql {
             string strIconName = "Vallerio.DataSlave.TableFunctions.MSSql.mssql_read" + (Runtime.IconCache.IsXPorLater ? "_xp" : "") + ".ico";
 
             Icon iconSmall = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(strIconName), 16, 16);
-            Icon iconLargest = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(strIconName), 
+            Icon iconMedium = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(strIconName), 
                 32, 32);
-            Icon iconLarger = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(strIconName), 48, 48);
+            Icon iconLarge = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(strIconName), 48, 48);
 
-            _iconIndex = Runtime.IconCache.AddIcons(iconSmall, iconLargest, iconLarger);
+            _iconIndex = Runtime.IconCache.AddIcons(iconSmall, iconMedium, iconLarge);
         }
 
         public Guid AddInGuid {
@@ -77,7 +77,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSSql {
 			bool retVal = false;
 			MSSqlReadPropertiesWizard propsWiz = new MSSqlReadPropertiesWizard();
             propsWiz.Text = Name + " Properties";
-			propsWiz.Properties = Properties.Clone() as Properties;
+			propsWiz.Properties = Properties.Clone();
 			if(propsWiz.ShowDialog() == DialogResult.OK) {
 				Properties = propsWiz.Properties as Vallerio.DataSlave.Mapping.Properties;
 				retVal = true;
@@ -100,7 +100,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSSql {
 
         public override bool BatchExecute(int batchSize, OutputStream output) {
 
-            bool brRes = true;
+            bool success = true;
 
             try {
 
@@ -189,7 +189,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSSql {
                 #endregion
 
             } catch (Exception ex) {
-                brRes = false;
+                success = false;
                 ErrorDescription = ex.Message.Replace("\r\n", " ");
             } finally {
                 // If batchSize divides the running total, the batch was full. For example, with a
@@ -204,7 +204,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSSql {
                 }
             }
 
-            return brRes;
+            return success;
         }
 
         /// <summary>

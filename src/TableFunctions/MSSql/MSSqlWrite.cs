@@ -93,7 +93,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSSql
 			bool result = false;
 			DataTable dt = null;
 			
-			if ( ((Parameter)Inputs[0]).Value != null ) dt = ((Parameter)Inputs[0]).Value as DataTable;
+			if ( Inputs[0].Value != null ) dt = Inputs[0].Value as DataTable;
 
 			using (MSSqlWritePropertiesWizard propDialog = new MSSqlWritePropertiesWizard(dt))
 			{
@@ -126,7 +126,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSSql
 
 			SqlConnection	sqlConn = null;
 			SqlTransaction	trans = null;
-			SqlCommand identityInsertssCmd = null;
+			SqlCommand identityInsertCmd = null;
 		    
 			try
 			{
@@ -154,13 +154,13 @@ namespace Vallerio.DataSlave.TableFunctions.MSSql
 				}
 
 				// Get the data
-				if ( ((Parameter)Inputs[0]).Value == null )
+				if ( Inputs[0].Value == null )
 				{
 					ErrorDescription = "No input records to write";		
 					return false;
 				}
 				
-				DataTable sourceRecords = ((Parameter)Inputs[0]).Value as DataTable;
+				DataTable sourceRecords = Inputs[0].Value as DataTable;
 			
 				SchemaTable sourceSchema = DataHelper.CreateSchema(sourceRecords);
 				SchemaTable destSchema = GetSchema();
@@ -197,15 +197,15 @@ namespace Vallerio.DataSlave.TableFunctions.MSSql
 				// block.
 				if(props.IdentityInserts)
 				{
-					identityInsertssCmd = new SqlCommand("SET IDENTITY_INSERT " + DataHelper.BracketName(props.Table) + " ON", sqlConn);
+					identityInsertCmd = new SqlCommand("SET IDENTITY_INSERT " + DataHelper.BracketName(props.Table) + " ON", sqlConn);
 					try
 					{
-						identityInsertssCmd.ExecuteNonQuery();
+						identityInsertCmd.ExecuteNonQuery();
 					}
 					catch
 					{
 						if (output != null) output.WriteLine("IDENTITY_INSERT command failed: Table does not have Identity column/s.");
-						identityInsertssCmd = null;
+						identityInsertCmd = null;
 					}
 				}
 				// The transaction covers the delete and every row, so RollbackOnError can undo the
@@ -214,7 +214,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSSql
 
 				// The table is emptied only on the first batch cycle, so later batches add to rows
 				// already written in this run.
-				if (props.RemoveExistingRows && (Parent as Map).BatchCycle == 1)
+				if (props.RemoveExistingRows && Parent.BatchCycle == 1)
 				{
 					SqlCommand del = new SqlCommand("DELETE FROM " + DataHelper.BracketName(props.Table), sqlConn);
 					del.Transaction = trans;
@@ -302,15 +302,15 @@ namespace Vallerio.DataSlave.TableFunctions.MSSql
 			}
 			finally
 			{
-				if (identityInsertssCmd != null)
+				if (identityInsertCmd != null)
 				{
 					// The same command object is reused to turn IDENTITY_INSERT OFF. Errors are
 					// swallowed so the connection still gets closed and the summary still gets
 					// written.
-					identityInsertssCmd.CommandText = "SET IDENTITY_INSERT " + DataHelper.BracketName(props.Table) + " OFF";
+					identityInsertCmd.CommandText = "SET IDENTITY_INSERT " + DataHelper.BracketName(props.Table) + " OFF";
 					try
 					{
-						identityInsertssCmd.ExecuteNonQuery();
+						identityInsertCmd.ExecuteNonQuery();
 					}
 					catch{}
 				}
@@ -334,21 +334,21 @@ namespace Vallerio.DataSlave.TableFunctions.MSSql
 		public override SchemaTable GetSchema()
 		{
 			MSSqlWriteProperties props = Properties as MSSqlWriteProperties;
-			SchemaTable sourceSchema = null;
+			SchemaTable destSchema = null;
 			SqlConnection	sqlConn = null;
 			try
 			{
 				sqlConn = new SqlConnection(Helper.GetConnectionString(props));
 				SqlCommand sqlDataRead = Helper.BuildSelectCommand(props.Table, QueryType.Default, sqlConn, props.CommandTimeout);
 				DataTable sampleRecords = Helper.GetPreviewRecords(sqlDataRead);
-				sourceSchema = DataHelper.CreateSchema(sampleRecords);
+				destSchema = DataHelper.CreateSchema(sampleRecords);
 			}
 			catch (Exception){}
 			finally
 			{			
 				if (sqlConn != null) sqlConn.Close();
 			}
-			return sourceSchema;
+			return destSchema;
 		}
 
 	

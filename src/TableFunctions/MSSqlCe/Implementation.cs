@@ -750,14 +750,14 @@ namespace Vallerio.DataSlave.TableFunctions.MSSqlCe
 				}
 
 				// Get the data to write
-				DataTable destData = this.Inputs[0].Value as DataTable;
-				if (destData == null)
+				DataTable sourceData = this.Inputs[0].Value as DataTable;
+				if (sourceData == null)
 				{
 					ErrorDescription = "Unable to open source Table";
 					return false;
 				}
 
-				SchemaTable srcSchema = DataHelper.CreateSchema(destData);
+				SchemaTable srcSchema = DataHelper.CreateSchema(sourceData);
 
 				// Make sure the specified table exists in the database
 				SchemaTable destSchema = GetSchema();
@@ -819,9 +819,9 @@ namespace Vallerio.DataSlave.TableFunctions.MSSqlCe
 
 				// The progress total is the input row count; stopping early leaves
 				// ObjectsProcessed below it.
-				this.BeginProcessing(destData.Rows.Count);
+				this.BeginProcessing(sourceData.Rows.Count);
 
-				foreach (DataRow sourceRow in destData.Rows)
+				foreach (DataRow sourceRow in sourceData.Rows)
 				{
 					if (this.StopProcessing) break;
 
@@ -836,10 +836,10 @@ namespace Vallerio.DataSlave.TableFunctions.MSSqlCe
 							cmdSelectSql.Parameters["@Param" + col.Ordinal].Value = sourceRow[col.Name];
 						}
 
-						object count = cmdSelectSql.ExecuteScalar();
+						object existingValue = cmdSelectSql.ExecuteScalar();
 						// Any non-null scalar means a row with these key values already exists, so
 						// the row is updated instead of inserted.
-						if (count != null)
+						if (existingValue != null)
 							fExists = true;
 					}
 

@@ -583,9 +583,9 @@ namespace Vallerio.DataSlave.TableFunctions.MSSqlCe
 							File.Delete(_sfdSaveAs.FileName);
 						}
 					}
-					catch (Exception ex2)
+					catch (Exception ex)
 					{
-						MessageBox.Show(this, "Failed to overwrite existing database: " + ex2.Message, "Create Database", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+						MessageBox.Show(this, "Failed to overwrite existing database: " + ex.Message, "Create Database", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 						return;
 					}
 					// A separate properties object is used, so the wizard's stored database path

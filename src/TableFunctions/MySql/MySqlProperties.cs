@@ -104,32 +104,32 @@ namespace Vallerio.DataSlave.TableFunctions.MySql {
 			// Empty or default values are left out of the XML, so loading falls back to the
 			// constructor defaults.
 			if (_server != null && _server != "") {
-				XmlNode odataSourceNode = node.OwnerDocument.CreateElement("Server");
-				odataSourceNode.AppendChild(node.OwnerDocument.CreateTextNode(_server));
-				node.AppendChild(odataSourceNode);
+				XmlNode serverNode = node.OwnerDocument.CreateElement("Server");
+				serverNode.AppendChild(node.OwnerDocument.CreateTextNode(_server));
+				node.AppendChild(serverNode);
 			}
 			// The port is saved only when it differs from 3306, the default set in the
 			// constructor.
 			if (_port != 3306) {
-				XmlNode odataPortNode = node.OwnerDocument.CreateElement("Port");
-				odataPortNode.AppendChild(node.OwnerDocument.CreateTextNode(_port.ToString()));
-				node.AppendChild(odataPortNode);
+				XmlNode portNode = node.OwnerDocument.CreateElement("Port");
+				portNode.AppendChild(node.OwnerDocument.CreateTextNode(_port.ToString()));
+				node.AppendChild(portNode);
 			}
 			if (_username != null && _username != "") {
-				XmlNode odataUsernameNode = node.OwnerDocument.CreateElement("Username");
-				odataUsernameNode.AppendChild(node.OwnerDocument.CreateTextNode(_username));
-				node.AppendChild(odataUsernameNode);
+				XmlNode usernameNode = node.OwnerDocument.CreateElement("Username");
+				usernameNode.AppendChild(node.OwnerDocument.CreateTextNode(_username));
+				node.AppendChild(usernameNode);
 			}
 			if (_password != null && _password != "") {
 				// The password is stored as plain text in the saved settings.
-				XmlNode odataPasswordNode = node.OwnerDocument.CreateElement("Password");
-				odataPasswordNode.AppendChild(node.OwnerDocument.CreateTextNode(_password));
-				node.AppendChild(odataPasswordNode);
+				XmlNode passwordNode = node.OwnerDocument.CreateElement("Password");
+				passwordNode.AppendChild(node.OwnerDocument.CreateTextNode(_password));
+				node.AppendChild(passwordNode);
 			}
 			if (_database != null && _database != "") {
-				XmlNode odataDatabaseNode = node.OwnerDocument.CreateElement("Database");
-				odataDatabaseNode.AppendChild(node.OwnerDocument.CreateTextNode(_database));
-				node.AppendChild(odataDatabaseNode);
+				XmlNode databaseNode = node.OwnerDocument.CreateElement("Database");
+				databaseNode.AppendChild(node.OwnerDocument.CreateTextNode(_database));
+				node.AppendChild(databaseNode);
 			}
 		}
 
@@ -137,28 +137,28 @@ namespace Vallerio.DataSlave.TableFunctions.MySql {
 		/// Load these properties from XmlNode
 		/// </summary>
 		public override void LoadFromXmlNode(XmlNode node) {
-			XmlNode odataSourceNode = node.SelectSingleNode("Server");
-			if (odataSourceNode != null) {
+			XmlNode serverNode = node.SelectSingleNode("Server");
+			if (serverNode != null) {
 				// An element is present only when it has a value, so it always has a text child
 				// here.
-				_server = odataSourceNode.FirstChild.Value;
+				_server = serverNode.FirstChild.Value;
 			}
-			XmlNode odataPortNode = node.SelectSingleNode("Port");
-			if (odataPortNode != null) {
+			XmlNode portNode = node.SelectSingleNode("Port");
+			if (portNode != null) {
 				// A non-numeric port value makes loading throw.
-				_port = Int32.Parse(odataPortNode.FirstChild.Value);
+				_port = Int32.Parse(portNode.FirstChild.Value);
 			}
-			XmlNode odataUsernameNode = node.SelectSingleNode("Username");
-			if (odataUsernameNode != null) {
-				_username = odataUsernameNode.FirstChild.Value;
+			XmlNode usernameNode = node.SelectSingleNode("Username");
+			if (usernameNode != null) {
+				_username = usernameNode.FirstChild.Value;
 			}
-			XmlNode odataPasswordNode = node.SelectSingleNode("Password");
-			if (odataPasswordNode != null) {
-				_password = odataPasswordNode.FirstChild.Value;
+			XmlNode passwordNode = node.SelectSingleNode("Password");
+			if (passwordNode != null) {
+				_password = passwordNode.FirstChild.Value;
 			}
-			XmlNode odataDatabaseNode = node.SelectSingleNode("Database");
-			if (odataDatabaseNode != null) {
-				_database = odataDatabaseNode.FirstChild.Value;
+			XmlNode databaseNode = node.SelectSingleNode("Database");
+			if (databaseNode != null) {
+				_database = databaseNode.FirstChild.Value;
 			}
 		}
 		#endregion

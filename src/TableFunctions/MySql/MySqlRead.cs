@@ -33,10 +33,10 @@ namespace Vallerio.DataSlave.TableFunctions.MySql
 		{ 
 			try
 			{
-				string smallIcon = "Vallerio.DataSlave.TableFunctions.MySql.mysql_read" + (Vallerio.DataSlave.Runtime.IconCache.IsXPorLater ? "_xp.ico" : ".ico");
-				Icon theSmallIcon = new Icon(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(smallIcon), 16, 16);
-				Icon theMidIcon = new Icon(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(smallIcon), 32, 32);
-				Icon theLargeIcon = new Icon(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(smallIcon), 48, 48);
+				string iconName = "Vallerio.DataSlave.TableFunctions.MySql.mysql_read" + (Vallerio.DataSlave.Runtime.IconCache.IsXPorLater ? "_xp.ico" : ".ico");
+				Icon theSmallIcon = new Icon(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(iconName), 16, 16);
+				Icon theMidIcon = new Icon(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(iconName), 32, 32);
+				Icon theLargeIcon = new Icon(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(iconName), 48, 48);
 
 				_iconIndex = Vallerio.DataSlave.Runtime.IconCache.AddIcons(theSmallIcon, theMidIcon, theLargeIcon);
 			}

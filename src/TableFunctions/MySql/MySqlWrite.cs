@@ -108,7 +108,7 @@ namespace Vallerio.DataSlave.TableFunctions.MySql {
 
 		public override bool Execute(OutputStream output) {
 			bool returnFlag = true;
-			int i = 0, updated = 0, removed = 0;
+			int inserted = 0, updated = 0, removed = 0;
 			MySqlWriteProperties props = Properties as MySqlWriteProperties;
 			MySqlConnection conn = null;
 			MySqlTransaction trans = null;
@@ -166,7 +166,7 @@ namespace Vallerio.DataSlave.TableFunctions.MySql {
 				trans = conn.BeginTransaction();
 
 				// Delete Existing Rows
-				if (props.RemoveExistingRows && (Parent as Map).BatchCycle == 1) {
+				if (props.RemoveExistingRows && Parent.BatchCycle == 1) {
 					// The table name is placed straight into the statement text, since identifiers
 					// cannot be passed as parameters.
 					MySqlCommand deleteCmd = new MySqlCommand("DELETE FROM " + props.Table, conn);
@@ -193,8 +193,8 @@ namespace Vallerio.DataSlave.TableFunctions.MySql {
 							selectCmd.Parameters["?Param" + col.Ordinal].Value = row[col.Name];
 						}
 						// Any non-null scalar is taken to mean the key already exists.
-						object count = selectCmd.ExecuteScalar();
-						if (count != null)
+						object existingValue = selectCmd.ExecuteScalar();
+						if (existingValue != null)
 							update = true;
 					}
 					if (update) {
@@ -209,7 +209,7 @@ namespace Vallerio.DataSlave.TableFunctions.MySql {
 							insertCmd.Parameters["?Param" + col.Ordinal].Value = row[col.Name];
 						}
 						insertCmd.ExecuteNonQuery();
-						i++;
+						inserted++;
 						UpdateProcessing();
 					}
 				}
@@ -227,7 +227,7 @@ namespace Vallerio.DataSlave.TableFunctions.MySql {
 						trans.Rollback();
 						ResetObjectsProcessed();
 						updated = 0;
-						i = 0;
+						inserted = 0;
 						removed = 0;
 					} else {
 						trans.Commit();
@@ -240,7 +240,7 @@ namespace Vallerio.DataSlave.TableFunctions.MySql {
 					conn.Close();
 				EndProcessing();
 				if (output != null)
-					output.WriteLine(ObjectsProcessed + " records Written. (" + removed + " deleted, " + updated + " updated, " + i + " inserted)");
+					output.WriteLine(ObjectsProcessed + " records Written. (" + removed + " deleted, " + updated + " updated, " + inserted + " inserted)");
 			}
 			return returnFlag;
 		}

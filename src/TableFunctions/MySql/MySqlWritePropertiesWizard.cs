@@ -652,8 +652,8 @@ namespace Vallerio.DataSlave.TableFunctions.MySql {
 			if (cboTable.Text != "") {
 				MySqlWriteProperties properties = this.Properties as MySqlWriteProperties;
 				global::MySql.Data.MySqlClient.MySqlConnection connection = new global::MySql.Data.MySqlClient.MySqlConnection(Helper.GetConnectionString(properties));
-				MySqlDDLManager dll = new MySqlDDLManager();
-				dest = dll.GetTableSchema(connection, cboTable.Text);
+				MySqlDDLManager ddl = new MySqlDDLManager();
+				dest = ddl.GetTableSchema(connection, cboTable.Text);
 			}
 			// The labels stay blank when either side has no columns or no table is selected.
 			if (source != null && dest != null && source.Columns.Count > 0 && dest.Columns.Count > 0) {

@@ -524,7 +524,7 @@ namespace Vallerio.DataSlave.TableFunctions.Odbc
 
 					if (errMsg != string.Empty)
 					{
-						System.Windows.Forms.MessageBox.Show((Form)this, errMsg, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+						System.Windows.Forms.MessageBox.Show(this, errMsg, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 						return false;
 					}
 					break;
@@ -539,7 +539,7 @@ namespace Vallerio.DataSlave.TableFunctions.Odbc
 					// non-empty text is one of the listed tables.
 					if(cboTable.Text == "")
 					{
-						System.Windows.Forms.MessageBox.Show((Form)this, "Invalid Destination Table. You must specify a Table where data is to be written.", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+						System.Windows.Forms.MessageBox.Show(this, "Invalid Destination Table. You must specify a Table where data is to be written.", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 						return false;
 					}
 					break;

@@ -27,10 +27,10 @@ namespace Vallerio.DataSlave.TableFunctions.OleDb
         /// </summary>
         static OleDbRead()
         {
-            string iconLarge = "Vallerio.DataSlave.TableFunctions.OleDb.oledb_read" + (IconCache.IsXPorLater ? "_xp.ico" : ".ico");
-            Icon iconSmall = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(iconLarge), 16, 16);
-            Icon largeIcon = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(iconLarge), 32, 32);
-            Icon xlargeIcon = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(iconLarge), 48, 48);
+            string resourceName = "Vallerio.DataSlave.TableFunctions.OleDb.oledb_read" + (IconCache.IsXPorLater ? "_xp.ico" : ".ico");
+            Icon iconSmall = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName), 16, 16);
+            Icon largeIcon = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName), 32, 32);
+            Icon xlargeIcon = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName), 48, 48);
             _iconIndex = IconCache.AddIcons(iconSmall, largeIcon, xlargeIcon);
         }
 

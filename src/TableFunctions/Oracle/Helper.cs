@@ -127,7 +127,7 @@ namespace Vallerio.DataSlave.TableFunctions.Oracle
 			OracleCommand cmd = new OracleCommand(sql, connection);
 			cmd.BindByName = true;
 			foreach (SchemaColumn column in parameters)
-				cmd.Parameters.Add("Param" + column.Ordinal, (object)DBNull.Value);
+				cmd.Parameters.Add("Param" + column.Ordinal, DBNull.Value);
 			return cmd;
 		}
 	}

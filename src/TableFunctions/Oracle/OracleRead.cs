@@ -203,7 +203,7 @@ namespace Vallerio.DataSlave.TableFunctions.Oracle
 				}
 
 				// We are done, lets assign the value
-				((FunctionOutput)this.Outputs[0]).Value = datatable;
+				this.Outputs[0].Value = datatable;
 			}
 			catch (Exception ex)
 			{

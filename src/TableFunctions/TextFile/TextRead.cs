@@ -35,11 +35,11 @@ namespace Vallerio.DataSlave.TableFunctions.TextFile
 
 		static TextRead()
 		{
-			String prefix = "Vallerio.DataSlave.TableFunctions.TextFile.text_read" + (Runtime.IconCache.IsXPorLater ? "_xp.ico" : ".ico");
+			String resourceName = "Vallerio.DataSlave.TableFunctions.TextFile.text_read" + (Runtime.IconCache.IsXPorLater ? "_xp.ico" : ".ico");
 
-			Icon small = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(prefix), 16, 16);
-			Icon medium = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(prefix), 32, 32);
-			Icon large = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(prefix), 48, 48);
+			Icon small = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName), 16, 16);
+			Icon medium = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName), 32, 32);
+			Icon large = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName), 48, 48);
 
 			_iconIndex = Runtime.IconCache.AddIcons(small, medium, large);
 		}

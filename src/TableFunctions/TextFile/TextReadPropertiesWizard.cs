@@ -751,7 +751,7 @@ namespace Vallerio.DataSlave.TableFunctions.TextFile
 				TextReadProperties sourceProperties = (this.Properties as TextReadProperties);
 				
 				//Setup Schema
-				if ((sourceProperties as TextReadProperties).FileType == FileTypes.Delimited)
+				if (sourceProperties.FileType == FileTypes.Delimited)
 					(this.Properties as TextReadProperties).Schema = Helper.GetSchemaDelimited(sourceProperties);
 				else
 					(this.Properties as TextReadProperties).Schema = Helper.GetSchemaFixed(sourceProperties);
@@ -921,12 +921,12 @@ namespace Vallerio.DataSlave.TableFunctions.TextFile
 			//Pass DataTable to DataGrid
 			if (this.PageNumber == 2)
 			{
-				this.grdPage2Preview.DataSource = (readTable.Outputs[0] as Parameter).Value;
+				this.grdPage2Preview.DataSource = readTable.Outputs[0].Value;
 				GridHelper.ApplyApplicationStyle(this.grdPage2Preview);
 			}
 			else if (this.PageNumber == 3)
 			{
-				this.grdPage3Preview.DataSource = (readTable.Outputs[0] as Parameter).Value;
+				this.grdPage3Preview.DataSource = readTable.Outputs[0].Value;
 				GridHelper.ApplyApplicationStyle(this.grdPage3Preview);
 			}
 
@@ -955,11 +955,11 @@ namespace Vallerio.DataSlave.TableFunctions.TextFile
 			// This is a separate properties object with a single string column "Line", so every
 			// raw line comes back whole for the ruler. The user's schema and format settings are
 			// left untouched.
-			TextReadProperties sourceProperties2 = new TextReadProperties();
-			sourceProperties2.Filename = (this.Properties as TextReadProperties).Filename;
-			sourceProperties2.FileType = FileTypes.Fixed;
-			sourceProperties2.Schema.Columns.Add(new SchemaColumn("Line",typeof(string)));
-			readTable.Properties = sourceProperties2;
+			TextReadProperties lineProperties = new TextReadProperties();
+			lineProperties.Filename = (this.Properties as TextReadProperties).Filename;
+			lineProperties.FileType = FileTypes.Fixed;
+			lineProperties.Schema.Columns.Add(new SchemaColumn("Line",typeof(string)));
+			readTable.Properties = lineProperties;
 
 			//Call BatchExecute to do the actual work
 			readTable.BatchStart(null);
@@ -967,7 +967,7 @@ namespace Vallerio.DataSlave.TableFunctions.TextFile
 			readTable.BatchExecute(50, null);
 			readTable.BatchEnd(null);
 
-			DataTable dataTable = (DataTable)(readTable.Outputs[0] as Parameter).Value;
+			DataTable dataTable = (DataTable)readTable.Outputs[0].Value;
 
 			//Get the string value
 			if (dataTable != null)

@@ -37,11 +37,11 @@ namespace Vallerio.DataSlave.TableFunctions.TextFile
 		{
 			// The resource name is made from the namespace, the base name and a suffix that
 			// depends on the OS version, so the embedded icon file has to keep matching that name.
-			String prefix = "Vallerio.DataSlave.TableFunctions.TextFile.text_write" + (Runtime.IconCache.IsXPorLater ? "_xp.ico" : ".ico");
+			String resourceName = "Vallerio.DataSlave.TableFunctions.TextFile.text_write" + (Runtime.IconCache.IsXPorLater ? "_xp.ico" : ".ico");
 			
-			Icon small = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(prefix), 16, 16);
-			Icon medium = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(prefix), 32, 32);
-			Icon large = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(prefix), 48, 48);
+			Icon small = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName), 16, 16);
+			Icon medium = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName), 32, 32);
+			Icon large = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName), 48, 48);
 		
 			_iconIndex = Runtime.IconCache.AddIcons(small, medium, large);
 		}
@@ -117,7 +117,7 @@ namespace Vallerio.DataSlave.TableFunctions.TextFile
 			// The wizard edits a copy, and the copy replaces the stored settings only when the
 			// user presses OK.
 			form.Properties = Properties.Clone();
-			form.Source = ((Parameter)Inputs[0]).Value;
+			form.Source = Inputs[0].Value;
 			if (form.ShowDialog() == DialogResult.OK)
 			{
 				Properties = form.Properties as Properties;
@@ -160,7 +160,7 @@ namespace Vallerio.DataSlave.TableFunctions.TextFile
 				else
 				{
 					UpdateSchema();
-					DataTable data = ((Parameter)Inputs[0]).Value as DataTable;
+					DataTable data = Inputs[0].Value as DataTable;
 					
 					BeginProcessing(data.Rows.Count);
 
@@ -249,13 +249,13 @@ namespace Vallerio.DataSlave.TableFunctions.TextFile
 			TextWriteProperties props = Properties as TextWriteProperties;
 
 			// If there are no inputs then clear the schema
-			if ((Inputs.Count == 0) || (((Parameter)Inputs[0]).Value == null))
+			if ((Inputs.Count == 0) || (Inputs[0].Value == null))
 			{
 				props.Schema.Columns.Clear();
 				return;
 			}
 
-			DataTable info = ((Parameter)Inputs[0]).Value as DataTable;
+			DataTable info = Inputs[0].Value as DataTable;
 
 			// If the number of columns in the properties schema matches the number of columns in the
 			// new schema, then don't alter the existing schema column sizes, but update names.

@@ -136,11 +136,11 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
                     this.BeginProcessing(this._rowsTotal);
                 }
                 // create a table to hold the data
-                DataTable _dataTable = DataHelper.CreateTable(_tableSchema, props.Table);
-                _dataTable.BeginLoadData();
+                DataTable dataTable = DataHelper.CreateTable(_tableSchema, props.Table);
+                dataTable.BeginLoadData();
                 OnExecutionStarted(_rowsTotal);
                 // read the data into the data table
-                while ((batchSize == 0 || _dataTable.Rows.Count < batchSize) && (this.ObjectsProcessed < _rowsTotal) && (this.StopProcessing == false))
+                while ((batchSize == 0 || dataTable.Rows.Count < batchSize) && (this.ObjectsProcessed < _rowsTotal) && (this.StopProcessing == false))
                 {
                     // Numbering starts at 1, since the counter is reset to 0 when the table opens.
                     _recordNumber++;
@@ -150,7 +150,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
                         this.BatchDataExhausted = true;
                         break;
                     }
-                    _dataTable.LoadDataRow(record, true);
+                    dataTable.LoadDataRow(record, true);
                     this.UpdateProcessing();
                 }
                 // ReadRecord takes the record number by ref and can move it past gaps, so this
@@ -164,13 +164,13 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
                 {
                     // A ConstraintException here leaves the offending rows marked with HasErrors.
                     // Each is reported, and the table is still passed to the output.
-                    _dataTable.EndLoadData();
+                    dataTable.EndLoadData();
                 }
                 catch (ConstraintException)
                 {
                     if (output != null)
                     {
-                        foreach (DataRow row in _dataTable.Rows)
+                        foreach (DataRow row in dataTable.Rows)
                         {
                             if (row.HasErrors)
                                 output.WriteLine(DataHelper.FormatRowError(row));
@@ -183,7 +183,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
                         output.WriteLine("Warning: " + e.Message.Replace("\r\n", " "));
                 }
                 // pass the data table to the outputs
-                this.Outputs[0].Value = _dataTable;
+                this.Outputs[0].Value = dataTable;
             }
             catch (Exception e)
             {

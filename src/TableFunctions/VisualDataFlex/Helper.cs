@@ -46,8 +46,8 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
 
                         // The date format and separator are read once, when the driver starts.
                         // PutDate and GetDate rely on these cached values.
-                        _dateFormat = APIDLL.dfAttributeGetNumeric(0, 0, 0, 4);
-                        _dateSeparator = (char)APIDLL.dfAttributeGetNumeric(0, 0, 0, 5);
+                        _dateFormat = APIDLL.dfAttributeGetNumeric(0, 0, 0, (int)APIDLL.Attributes.DF_DATE_FORMAT);
+                        _dateSeparator = (char)APIDLL.dfAttributeGetNumeric(0, 0, 0, (int)APIDLL.Attributes.DF_DATE_SEPARATOR);
                     }
                     else if (value == 0)
                     {
@@ -74,13 +74,13 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
         /// </summary>
         private static int GetFileNumber(string fileList, string tableName)
         {
-            APIDLL.dfAttributeSetString(0, 0, 0, 13, fileList);
+            APIDLL.dfAttributeSetString(0, 0, 0, (int)APIDLL.Attributes.DF_FILELIST_NAME, fileList);
 
             int hTable = 0;
-            while ((hTable = APIDLL.dfAttributeGetNumeric(hTable, 0, 0, 122)) > 0)
+            while ((hTable = APIDLL.dfAttributeGetNumeric(hTable, 0, 0, (int)APIDLL.Attributes.DF_FILE_NEXT_USED)) > 0)
             {
                 StringBuilder tn = new StringBuilder(255);
-                APIDLL.dfAttributeGetString(hTable, 0, 0, 119, tn, 255);
+                APIDLL.dfAttributeGetString(hTable, 0, 0, (int)APIDLL.Attributes.DF_FILE_DISPLAY_NAME, tn, 255);
 
                 if (tn.ToString().ToUpper() == tableName.ToUpper())
                 {
@@ -92,7 +92,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
 
         public static int OpenTable(string fileList, string tableName)
         {
-            APIDLL.dfAttributeSetString(0, 0, 0, 13, fileList);
+            APIDLL.dfAttributeSetString(0, 0, 0, (int)APIDLL.Attributes.DF_FILELIST_NAME, fileList);
 
             int hTable = GetFileNumber(fileList, tableName);
             if (hTable != 0)
@@ -102,7 +102,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
 
                 // The directory of the file list is set before the open, so the physical name is
                 // resolved relative to it.
-                APIDLL.dfAttributeSetString(0, 0, 0, 3, Path.GetDirectoryName(fileList));
+                APIDLL.dfAttributeSetString(0, 0, 0, (int)APIDLL.Attributes.DF_OPEN_PATH, Path.GetDirectoryName(fileList));
                 APIDLL.dfFileOpen(physicalName.ToString(), 0, ref hTable);
             }
             return hTable;
@@ -114,7 +114,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
         /// </summary>
         public static bool DeleteTable(string fileList, string tableName)
         {
-            APIDLL.dfAttributeSetString(0, 0, 0, 13, fileList);
+            APIDLL.dfAttributeSetString(0, 0, 0, (int)APIDLL.Attributes.DF_FILELIST_NAME, fileList);
 
             int hTable = Helper.OpenTable(fileList, tableName);
             if (hTable == 0)
@@ -153,7 +153,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
                 APIDLL.dfFieldPutBCD(hFile, 0, ref dfNbr);
                 APIDLL.dfRecordFind(hFile, 0, APIDLL.DFEqualityOperators.DF_GT);
 
-                if (!OperationWasSuccessful() || (APIDLL.dfAttributeGetNumeric(hFile, 0, 0, 101) == 0))
+                if (!OperationWasSuccessful() || (APIDLL.dfAttributeGetNumeric(hFile, 0, 0, (int)APIDLL.Attributes.DF_FILE_STATUS) == 0))
                 {
                     break;
                 }
@@ -175,8 +175,8 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
 
         public static bool CreateTable(string fileList, string tableName, DataTable schema)
         {
-            APIDLL.dfAttributeSetString(0, 0, 0, 13, fileList);
-            APIDLL.dfAttributeSetString(0, 0, 0, 3, Path.GetDirectoryName(fileList));
+            APIDLL.dfAttributeSetString(0, 0, 0, (int)APIDLL.Attributes.DF_FILELIST_NAME, fileList);
+            APIDLL.dfAttributeSetString(0, 0, 0, (int)APIDLL.Attributes.DF_OPEN_PATH, Path.GetDirectoryName(fileList));
 
             // The codeset currently set on the driver is copied onto the new table.
             int codesetId = APIDLL.dfAttributeGetNumeric(0, 0, 0, 123);
@@ -189,7 +189,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
             }
 
             APIDLL.dfAttributeSetNumeric(hTable, 0, 0, 108, codesetId);
-            APIDLL.dfAttributeSetString(hTable, 0, 0, 120, tableName);
+            APIDLL.dfAttributeSetString(hTable, 0, 0, (int)APIDLL.Attributes.DF_FILE_PHYSICAL_NAME, tableName);
 
             foreach (DataColumn column in schema.Columns)
             {
@@ -204,10 +204,10 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
                 bool isText = column.DataType == typeof(string);
                 bool isDate = column.DataType == typeof(DateTime);
                 bool isWhole = column.DataType == typeof(byte) || column.DataType == typeof(Int16) || column.DataType == typeof(Int32);
-                APIDLL.dfAttributeSetString(hTable, hField, 0, 207, column.ColumnName);
-                APIDLL.dfAttributeSetNumeric(hTable, hField, 0, 202, isText ? 0 : isDate ? 2 : 1);
-                APIDLL.dfAttributeSetNumeric(hTable, hField, 0, 203, isText ? (column.MaxLength > 0 ? column.MaxLength : 255) : isDate ? 10 : isWhole ? 9 : 14);
-                APIDLL.dfAttributeSetNumeric(hTable, hField, 0, 204, isText || isDate || isWhole ? 0 : 4);
+                APIDLL.dfAttributeSetString(hTable, hField, 0, (int)APIDLL.Attributes.DF_FIELD_NAME, column.ColumnName);
+                APIDLL.dfAttributeSetNumeric(hTable, hField, 0, (int)APIDLL.Attributes.DF_FIELD_TYPE, isText ? APIDLL.DF_ASCII : isDate ? APIDLL.DF_DATE : APIDLL.DF_BCD);
+                APIDLL.dfAttributeSetNumeric(hTable, hField, 0, (int)APIDLL.Attributes.DF_FIELD_LENGTH, isText ? (column.MaxLength > 0 ? column.MaxLength : 255) : isDate ? 10 : isWhole ? 9 : 14);
+                APIDLL.dfAttributeSetNumeric(hTable, hField, 0, (int)APIDLL.Attributes.DF_FIELD_PRECISION, isText || isDate || isWhole ? 0 : 4);
             }
 
             APIDLL.dfStructureEnd(hTable, 0, null, DataFlexCallback);
@@ -234,14 +234,14 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
 
         public static string[] GetAvailableTables(string fileList)
         {
-            APIDLL.dfAttributeSetString(0, 0, 0, 13, fileList);
+            APIDLL.dfAttributeSetString(0, 0, 0, (int)APIDLL.Attributes.DF_FILELIST_NAME, fileList);
 
             int hTable = 0;
             List<string> tableNames = new List<string>();
-            while ((hTable = APIDLL.dfAttributeGetNumeric(hTable, 0, 0, 122)) > 0)
+            while ((hTable = APIDLL.dfAttributeGetNumeric(hTable, 0, 0, (int)APIDLL.Attributes.DF_FILE_NEXT_USED)) > 0)
             {
                 StringBuilder tn = new StringBuilder(255);
-                APIDLL.dfAttributeGetString(hTable, 0, 0, 119, tn, 255);
+                APIDLL.dfAttributeGetString(hTable, 0, 0, (int)APIDLL.Attributes.DF_FILE_DISPLAY_NAME, tn, 255);
 
                 // Empty names and names starting with '@' are left out of the list.
                 if ((tn.Length > 0) && (tn[0] != '@'))
@@ -266,7 +266,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
             int hFile = OpenTable(fileList, tableName);
             if (hFile != 0)
             {
-                ret = APIDLL.dfAttributeGetNumeric(hFile, 0, 0, 110);
+                ret = APIDLL.dfAttributeGetNumeric(hFile, 0, 0, (int)APIDLL.Attributes.DF_FILE_LAST_INDEX_NUMBER);
                 ret++;
 
                 APIDLL.dfFileClose(hFile);
@@ -282,11 +282,11 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
             int hFile = OpenTable(fileList, tableName);
             if (hFile != 0)
             {
-                int numSeg = APIDLL.dfAttributeGetNumeric(hFile, indexNumber, 0, 301);
+                int numSeg = APIDLL.dfAttributeGetNumeric(hFile, indexNumber, 0, (int)APIDLL.Attributes.DF_INDEX_NUMBER_SEGMENTS);
 
                 for (int j = 1; j <= numSeg; j++)
                 {
-                    int fieldNumber = APIDLL.dfAttributeGetNumeric(hFile, indexNumber, j, 403);
+                    int fieldNumber = APIDLL.dfAttributeGetNumeric(hFile, indexNumber, j, (int)APIDLL.Attributes.DF_INDEX_SEGMENT_FIELD);
                     segmentFieldNumbers.Add(fieldNumber);
                 }
 
@@ -314,7 +314,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
                 return null;
             }
 
-            int fieldCount = APIDLL.dfAttributeGetNumeric(hTable, 0, 0, 111);
+            int fieldCount = APIDLL.dfAttributeGetNumeric(hTable, 0, 0, (int)APIDLL.Attributes.DF_FILE_NUMBER_FIELDS);
             SchemaTable st = new SchemaTable();
             st.TableName = tableName;
 
@@ -322,26 +322,26 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
             for (int i = 1; i <= fieldCount; i++)
             {
 
-                StringBuilder tn = new StringBuilder(255);
-                APIDLL.dfAttributeGetString(hTable, i, 0, 207, tn, 255);
+                StringBuilder fieldName = new StringBuilder(255);
+                APIDLL.dfAttributeGetString(hTable, i, 0, (int)APIDLL.Attributes.DF_FIELD_NAME, fieldName, 255);
 
                 // Fields with an empty name are skipped, which shifts the positions of the later
                 // columns.
-                if (tn.Length > 0)
+                if (fieldName.Length > 0)
                 {
-                    SchemaColumn column = new SchemaColumn(tn.ToString());
+                    SchemaColumn column = new SchemaColumn(fieldName.ToString());
 
-                    int length = APIDLL.dfAttributeGetNumeric(hTable, i, 0, 203);
-                    int dataType = APIDLL.dfAttributeGetNumeric(hTable, i, 0, 202);
+                    int length = APIDLL.dfAttributeGetNumeric(hTable, i, 0, (int)APIDLL.Attributes.DF_FIELD_LENGTH);
+                    int dataType = APIDLL.dfAttributeGetNumeric(hTable, i, 0, (int)APIDLL.Attributes.DF_FIELD_TYPE);
 
                     switch (dataType)
                     {
-                        case 0: // Alpha
+                        case APIDLL.DF_ASCII: // Alpha
                             column.DataType = typeof(string);
                             column.Length = length;
                             break;
-                        case 1: // Integer/BCD
-                            int decimals = APIDLL.dfAttributeGetNumeric(hTable, i, 0, 204);
+                        case APIDLL.DF_BCD: // Integer/BCD
+                            int decimals = APIDLL.dfAttributeGetNumeric(hTable, i, 0, (int)APIDLL.Attributes.DF_FIELD_PRECISION);
                             if (decimals == 0)
                             {
                                 // Integer types are chosen by digit count: length 2 gives byte, 4
@@ -369,20 +369,20 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
                                 column.DataType = typeof(double);
                             }
                             break;
-                        case 2: // Date
+                        case APIDLL.DF_DATE: // Date
                             column.DataType = typeof(DateTime);
                             column.Length = length;
                             break;
-                        case 5:
+                        case APIDLL.DF_TEXT:
                             column.DataType = typeof(string);
                             column.Length = length;
                             break;
-                        case 6: // BLOB
+                        case APIDLL.DF_BINARY: // BLOB
                             column.DataType = typeof(byte[]);
                             column.Length = length;
                             break;
                         // Type 3 adds the column without setting a data type here.
-                        case 3:
+                        case APIDLL.DF_OVERLAP:
                             break;
                         default:
                             // Inside the switch, continue moves to the next field, so columns of
@@ -451,7 +451,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
 
         public static int GetRecordCount(int hFile)
         {
-            return APIDLL.dfAttributeGetNumeric(hFile, 0, 0, 104);
+            return APIDLL.dfAttributeGetNumeric(hFile, 0, 0, (int)APIDLL.Attributes.DF_FILE_RECORDS_USED);
         }
 
         /// <summary>
@@ -594,7 +594,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
             APIDLL.dfFieldPutBCD(hFile, 0, ref bcd);
             APIDLL.dfRecordFind(hFile, 0, APIDLL.DFEqualityOperators.DF_GE);
 
-            if (APIDLL.dfAttributeGetNumeric(hFile, 0, 0, 101) == 0)
+            if (APIDLL.dfAttributeGetNumeric(hFile, 0, 0, (int)APIDLL.Attributes.DF_FILE_STATUS) == 0)
             {
                 return null;
             }
@@ -613,7 +613,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
                 switch (c.DataType.Name)
                 {
                     case "String":
-                        sb = new StringBuilder((int)c.Length);
+                        sb = new StringBuilder(c.Length);
                         APIDLL.dfFieldGetString(hFile, counter, sb, 0, c.Length);
                         // Values are trimmed, so trailing padding in fixed-length fields is
                         // removed.
@@ -621,7 +621,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
                         break;
 
                     case "DateTime":
-                        sb = new StringBuilder((int)c.Length);
+                        sb = new StringBuilder(c.Length);
                         APIDLL.dfFieldGetString(hFile, counter, sb, 0, c.Length);
                         ret[counter] = GetDate(sb.ToString());
                         break;
@@ -647,7 +647,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
                         break;
 
                     case "Byte[]":
-                        sb = new StringBuilder((int)c.Length);
+                        sb = new StringBuilder(c.Length);
                         APIDLL.dfFieldGetString(hFile, counter, sb, 0, c.Length);
                         ret[counter] = System.Text.Encoding.Default.GetBytes(sb.ToString());
                         break;
@@ -770,19 +770,19 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
 
             switch (_dateFormat)
             {
-                case 0:
+                case APIDLL.DF_DATE_USA:
                     first = d.Month.ToString("00");
                     second = d.Day.ToString("00");
                     third = d.Year.ToString("0000");
                     break;
 
-                case 1:
+                case APIDLL.DF_DATE_EUROPEAN:
                     first = d.Day.ToString("00");
                     second = d.Month.ToString("00");
                     third = d.Year.ToString("0000");
                     break;
 
-                case 2:
+                case APIDLL.DF_DATE_MILITARY:
                     first = d.Year.ToString("0000");
                     second = d.Month.ToString("00");
                     third = d.Day.ToString("00");
@@ -817,19 +817,19 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
                 year = 0; month = 0; day = 0;
                 switch (_dateFormat)
                 {
-                    case 0:
+                    case APIDLL.DF_DATE_USA:
                         month = int.Parse(segments[0]);
                         day = int.Parse(segments[1]);
                         year = int.Parse(segments[2]);
                         break;
 
-                    case 1:
+                    case APIDLL.DF_DATE_EUROPEAN:
                         day = int.Parse(segments[0]);
                         month = int.Parse(segments[1]);
                         year = int.Parse(segments[2]);
                         break;
 
-                    case 2:
+                    case APIDLL.DF_DATE_MILITARY:
                         year = int.Parse(segments[0]);
                         month = int.Parse(segments[1]);
                         day = int.Parse(segments[2]);

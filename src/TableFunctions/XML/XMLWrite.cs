@@ -121,7 +121,7 @@ namespace Vallerio.DataSlave.TableFunctions.XML
             wizard.Text = Name + " Properties";
             // The wizard edits a clone, so cancelling leaves the live properties untouched.
             wizard.Properties = Properties.Clone();
-            wizard.Source = (Inputs[0] as Parameter).Value;
+            wizard.Source = Inputs[0].Value;
 
             if (wizard.ShowDialog() == DialogResult.OK)
             {
@@ -155,7 +155,7 @@ namespace Vallerio.DataSlave.TableFunctions.XML
                     return false;
                 }
 
-                DataTable dt = (Inputs[0] as Parameter).Value as DataTable;
+                DataTable dt = Inputs[0].Value as DataTable;
 
                 BeginProcessing(dt.Rows.Count);
 

@@ -297,9 +297,7 @@ namespace Vallerio.DataSlave.TableFunctions.XML
         {
             XMLWriteProperties properties = (Properties as XMLWriteProperties);
 
-            int page = PageNumber;
-
-            switch (page)
+            switch (PageNumber)
             {
                 case 1:
                     {
@@ -339,9 +337,7 @@ namespace Vallerio.DataSlave.TableFunctions.XML
 
         protected override bool ValidatePage()
         {
-            int page = PageNumber;
-
-            switch (page)
+            switch (PageNumber)
             {
                 case 1:
                     {
@@ -363,9 +359,7 @@ namespace Vallerio.DataSlave.TableFunctions.XML
 
         protected override void ShowHelp()
         {
-            int page = PageNumber;
-
-            switch (page)
+            switch (PageNumber)
             {
                 case 1:
                     {

@@ -4,6 +4,7 @@ namespace Vallerio.DataSlave.TableFunctions.Validate.ValidateFunctions
     using System.Drawing;
     using System.Windows.Forms;
     using Vallerio.DataSlave.ActiveXScripting;
+    using Vallerio.DataSlave.Common;
     using Vallerio.DataSlave.Mapping;
     using static Vallerio.DataSlave.Runtime;
     using Vallerio.DataSlave.UI;
@@ -180,12 +181,12 @@ namespace Vallerio.DataSlave.TableFunctions.Validate.ValidateFunctions
 
                 if (retval == true)
                 {
-                    this.iliPreviewResult.ImageIndex = 42;
+                    this.iliPreviewResult.ImageIndex = (int)Icons.Pass;
                     this.lblPreviewResult.Text = "Column is Valid";
                 }
                 else
                 {
-                    this.iliPreviewResult.ImageIndex = 44;
+                    this.iliPreviewResult.ImageIndex = (int)Icons.Fail;
                     this.lblPreviewResult.Text = "Column is Invalid";
                 }
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using Vallerio.DataSlave.Common;
 using static Vallerio.DataSlave.Runtime;
 
 namespace Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions.Abbreviate
@@ -24,9 +25,9 @@ namespace Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions.Abbrevi
             // The item names "butNew", "butEdit" and "butRemove" are the keys RefreshMenu and the
             // mouse and key handlers use to look these buttons up. Renaming them breaks those
             // lookups.
-            ToolStripItem butNew = new ToolStripButton(string.Empty, IconCache.ImageList16x16.Images[2], new EventHandler(this.butNew_Click), "butNew");
-            ToolStripItem butEdit = new ToolStripButton(string.Empty, IconCache.ImageList16x16.Images[46], new EventHandler(this.butEdit_Click), "butEdit");
-            ToolStripItem butRemove = new ToolStripButton(string.Empty, IconCache.ImageList16x16.Images[12], new EventHandler(this.butRemove_Click), "butRemove");
+            ToolStripItem butNew = new ToolStripButton(string.Empty, IconCache.ImageList16x16.Images[(int)Icons.New], new EventHandler(this.butNew_Click), "butNew");
+            ToolStripItem butEdit = new ToolStripButton(string.Empty, IconCache.ImageList16x16.Images[(int)Icons.Edit], new EventHandler(this.butEdit_Click), "butEdit");
+            ToolStripItem butRemove = new ToolStripButton(string.Empty, IconCache.ImageList16x16.Images[(int)Icons.Delete], new EventHandler(this.butRemove_Click), "butRemove");
             butNew.ToolTipText = "Add a new group or abbreviation";
             butEdit.ToolTipText = "Edit selected group or abbreviation";
             butRemove.ToolTipText = "Delete selected group or abbreviation";
@@ -105,11 +106,11 @@ namespace Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions.Abbrevi
                         else
                         {
                             // check child nodes
-                            foreach (TreeNode abbrevationNode in groupNode.Nodes)
+                            foreach (TreeNode abbreviationNode in groupNode.Nodes)
                             {
-                                if (abbrevationNode.Checked)
+                                if (abbreviationNode.Checked)
                                 {
-                                    links.Add(new AbbreviationLink(string.Empty, (abbrevationNode.Tag as Abbreviation).Guid.ToString()));
+                                    links.Add(new AbbreviationLink(string.Empty, (abbreviationNode.Tag as Abbreviation).Guid.ToString()));
                                 }
                             }
                         }
@@ -231,9 +232,9 @@ namespace Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions.Abbrevi
             if (node.Parent != null)
             {
                 bool check = true;
-                foreach (TreeNode parentNode in node.Parent.Nodes)
+                foreach (TreeNode siblingNode in node.Parent.Nodes)
                 {
-                    if (!parentNode.Checked)
+                    if (!siblingNode.Checked)
                     {
                         check = false;
                         break;

@@ -1,6 +1,7 @@
 using System;
 using System.Resources;
 using System.Windows.Forms;
+using Vallerio.DataSlave.Common;
 using static Vallerio.DataSlave.Runtime;
 using Vallerio.DataSlave.TableFunctions.Transform.Dialogs;
 
@@ -32,9 +33,9 @@ namespace Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions.NameSpl
 
 			// The names "butNew", "butEdit" and "butRemove" are the keys used by the tsMenu.Items
 			// lookups below, so renaming one breaks those lookups.
-			ToolStripButton butNew = new ToolStripButton(string.Empty, IconCache.ImageList16x16.Images[2], new EventHandler(butNew_Click), "butNew");
-			ToolStripButton butEdit = new ToolStripButton(string.Empty, IconCache.ImageList16x16.Images[46], new EventHandler(butEdit_Click), "butEdit");
-			ToolStripButton butRemove = new ToolStripButton(string.Empty, IconCache.ImageList16x16.Images[12], new EventHandler(butRemove_Click), "butRemove");
+			ToolStripButton butNew = new ToolStripButton(string.Empty, IconCache.ImageList16x16.Images[(int)Icons.New], new EventHandler(butNew_Click), "butNew");
+			ToolStripButton butEdit = new ToolStripButton(string.Empty, IconCache.ImageList16x16.Images[(int)Icons.Edit], new EventHandler(butEdit_Click), "butEdit");
+			ToolStripButton butRemove = new ToolStripButton(string.Empty, IconCache.ImageList16x16.Images[(int)Icons.Delete], new EventHandler(butRemove_Click), "butRemove");
 
 			butNew.ToolTipText = "Add a new title, family name prefix or post nominal letters";
 			butEdit.ToolTipText = "Edit selected title, family name prefix or post nominal letters";

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Collections.Generic;
 
+using Vallerio.DataSlave.Common;
 using Vallerio.DataSlave.Schema;
 using static Vallerio.DataSlave.Runtime;
 
@@ -21,22 +22,22 @@ namespace Vallerio.DataSlave.UI.Controls {
         public ColumnSortEditor() {
             InitializeComponent();
             ToolStripItem buttonNew = new ToolStripButton(string.Empty,
-                                                          IconCache.ImageList16x16.Images[2],
+                                                          IconCache.ImageList16x16.Images[(int)Icons.New],
                                                           new EventHandler(butNew_Click),
                                                           "butNew");
             buttonNew.ToolTipText = "Add new column to the sort order.";
             ToolStripItem buttonRemove = new ToolStripButton(string.Empty,
-                                                          IconCache.ImageList16x16.Images[12],
+                                                          IconCache.ImageList16x16.Images[(int)Icons.Delete],
                                                           new EventHandler(butRemove_Click),
                                                           "butRemove");
             buttonRemove.ToolTipText = "Delete selected column";
             ToolStripItem buttonUp = new ToolStripButton(string.Empty,
-                                                          IconCache.ImageList16x16.Images[50],
+                                                          IconCache.ImageList16x16.Images[(int)Icons.ArrowUp],
                                                           new EventHandler(butUp_Click),
                                                           "butUp");
             buttonUp.ToolTipText = "Moves the selected column up.";
             ToolStripItem buttonDown = new ToolStripButton(string.Empty,
-                                                          IconCache.ImageList16x16.Images[51],
+                                                          IconCache.ImageList16x16.Images[(int)Icons.ArrowDown],
                                                           new EventHandler(butDown_Click),
                                                           "butDown");
             buttonDown.ToolTipText = "Moves the selected column down.";

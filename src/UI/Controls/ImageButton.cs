@@ -121,8 +121,7 @@ namespace Vallerio.DataSlave.UI.Controls
 				if (Image == null) return new Size(0, 0);
 				else
 				{
-					Size sz = Image.Size;
-					return new Size(sz.Width + 2, Image.Size.Height + 2);
+					return new Size(Image.Size.Width + 2, Image.Size.Height + 2);
 				}
 			}
 		}

@@ -181,7 +181,7 @@ namespace Vallerio.DataSlave.UI.Controls
 
 		public object GetInputValue(string name)
 		{
-			string tempString = "";
+			string valueText = "";
 			string type = "Null";
 			foreach (ListViewItem item in lvwPreview.Items)
 			{
@@ -190,29 +190,29 @@ namespace Vallerio.DataSlave.UI.Controls
 				if (item.Text == name && item.Tag.ToString() == "Input")
 				{
 					type = item.SubItems[1].Text;
-					tempString = item.SubItems[2].Text;
+					valueText = item.SubItems[2].Text;
 					break;
 				}
 			}
 
-			return CastValue(tempString, type);
+			return CastValue(valueText, type);
 		}
 
 		public object GetOutputValue(string name)
 		{
-			string tempString = "";
+			string valueText = "";
 			string type = "Null";
 			foreach (ListViewItem item in lvwPreview.Items)
 			{
 				if (item.Text == name && item.Tag.ToString() == "Output")
 				{
 					type = item.SubItems[1].Text;
-					tempString = item.SubItems[2].Text;
+					valueText = item.SubItems[2].Text;
 					break;
 				}
 			}
 
-			return CastValue(tempString, type);
+			return CastValue(valueText, type);
 		}
 
 		/// <summary>
@@ -417,7 +417,7 @@ namespace Vallerio.DataSlave.UI.Controls
 				else
 				{
 					// Changing input value
-					object newCastedValue = (object)CastValue(e.DisplayText, e.Item.SubItems[1].Text);
+					object newCastedValue = CastValue(e.DisplayText, e.Item.SubItems[1].Text);
 					// If the parsed value prints differently from what was typed, DisplayText is
 					// replaced by the value read back from the row.
 					string newStringValue = newCastedValue == null ? e.DisplayText : newCastedValue.ToString();

@@ -134,21 +134,21 @@ namespace Vallerio.DataSlave.UI.Controls
 
       // The add button
       tsbAdd = new ToolStripButton();
-      tsbAdd.ImageIndex = 2; // add
+      tsbAdd.ImageIndex = (int)Icons.New; // add
       tsbAdd.ToolTipText = "Add a new row";
       tsbRemove = new ToolStripButton();
-      tsbRemove.ImageIndex = 12; // remove
+      tsbRemove.ImageIndex = (int)Icons.Delete; // remove
       tsbRemove.ToolTipText = "Remove selected row";
-      ToolStripSeparator tsb1 = new ToolStripSeparator();
+      ToolStripSeparator separator = new ToolStripSeparator();
       tsbUp = new ToolStripButton();
-      tsbUp.ImageIndex = 50; // up
+      tsbUp.ImageIndex = (int)Icons.ArrowUp; // up
       tsbUp.ToolTipText = "Move selected row up one position";
       tsbDown = new ToolStripButton();
-      tsbDown.ImageIndex = 51; // down
+      tsbDown.ImageIndex = (int)Icons.ArrowDown; // down
       tsbDown.ToolTipText = "Move selected row down one position";
 
       tsToolbar.Items.AddRange(new ToolStripItem[] {
-                                                     tsbAdd,tsbRemove,tsb1,tsbUp,tsbDown
+                                                     tsbAdd,tsbRemove,separator,tsbUp,tsbDown
                                                    });
     }
 
@@ -400,8 +400,7 @@ namespace Vallerio.DataSlave.UI.Controls
         string item2 = cboItem2.Items[0].ToString();
         // AddItem only appends the pair, so the list row is added here to keep both at the same
         // index.
-        ListViewItem item = AddItem(item1, item2, true);
-        elvItems.Items.Add(item);
+        elvItems.Items.Add(AddItem(item1, item2, true));
       }
       else if (e.ClickedItem == tsbRemove)
       { // Remove the selected row(s)
@@ -467,8 +466,7 @@ namespace Vallerio.DataSlave.UI.Controls
       // New item to add to the collection
       if (addToItems)
       {
-        ItemPair newItem = new ItemPair(item1, item2);
-        _items.Add(newItem);
+        _items.Add(new ItemPair(item1, item2));
       }
 
       // The corresponding list view item

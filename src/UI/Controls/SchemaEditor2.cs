@@ -326,38 +326,38 @@ namespace Vallerio.DataSlave.UI.Controls
 			
 			// Create the toolbar buttons
 			btnAdd = new System.Windows.Forms.ToolStripButton();
-			btnAdd.ImageIndex = 2;
+			btnAdd.ImageIndex = (int)Icons.New;
 			btnAdd.ToolTipText = "Add a new column";
 			btnAdd.Click += new EventHandler(btnAdd_Click);
 			
 			btnRemove = new System.Windows.Forms.ToolStripButton();
-			btnRemove.ImageIndex = 12;
+			btnRemove.ImageIndex = (int)Icons.Delete;
 			btnRemove.ToolTipText = "Remove selected columns";
 			btnRemove.Click += new EventHandler(btnRemove_Click);
 			
 			btnUp = new System.Windows.Forms.ToolStripButton();
-			btnUp.ImageIndex = 50;
+			btnUp.ImageIndex = (int)Icons.ArrowUp;
 			btnUp.ToolTipText = "Move selected columns up one position";
 			btnUp.Click += new EventHandler(btnUp_Click);
 			
 			btnDown = new System.Windows.Forms.ToolStripButton();
-			btnDown.ImageIndex = 51;
+			btnDown.ImageIndex = (int)Icons.ArrowDown;
 			btnDown.ToolTipText = "Move selected columns down one position";
 			btnDown.Click += new EventHandler(btnDown_Click);
 			
 			btnIsKey = new System.Windows.Forms.ToolStripButton();
-			btnIsKey.ImageIndex = 32;
+			btnIsKey.ImageIndex = (int)Icons.Key;
 			btnIsKey.ToolTipText = "Toggle whether selected columns form the primary key";
 			btnIsKey.Click += new EventHandler(btnIsKey_Click);
 			
 			// Create additional buttons for load and save schema from disk
 			btnLoad = new System.Windows.Forms.ToolStripButton();
-			btnLoad.ImageIndex = 3;
+			btnLoad.ImageIndex = (int)Icons.Open;
 			btnLoad.ToolTipText = "Load schema from disk";
 			btnLoad.Click += new EventHandler(btnLoad_Click);
 			
 			btnSave = new System.Windows.Forms.ToolStripButton();
-			btnSave.ImageIndex = 4;
+			btnSave.ImageIndex = (int)Icons.Save;
 			btnSave.ToolTipText = "Save schema to disk";
 			btnSave.Click += new EventHandler(btnSave_Click);
 			
@@ -613,12 +613,12 @@ namespace Vallerio.DataSlave.UI.Controls
 					if (btnIsKey.Checked)
 					{	
 						_schema.Columns[item.Index].IsKey = true;
-						item.ImageIndex = 32;
+						item.ImageIndex = (int)Icons.Key;
 					}
 					else
 					{
 						_schema.Columns[item.Index].IsKey = false;
-						item.ImageIndex = 0;
+						item.ImageIndex = (int)Icons.Empty;
 					}
 				}
 			}
@@ -715,7 +715,7 @@ namespace Vallerio.DataSlave.UI.Controls
 			// This is required so that per-cell colours set by the Highlight methods are not
 			// overridden by the row's own style.
 			item.UseItemStyleForSubItems = false;
-			item.ImageIndex = (isKey) ? 32 : 0;
+			item.ImageIndex = (isKey) ? (int)Icons.Key : (int)Icons.Empty;
 			item.Text = name;
 			
 			//--- Add each of the subitems

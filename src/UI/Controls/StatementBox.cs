@@ -248,8 +248,7 @@ namespace Vallerio.DataSlave.UI.Controls
 			if(e.Item.Type == StatementItemType.Text)
 			{
 				// Text items get no click handler, so they never raise ItemClick.
-				StatementLabel label = new StatementLabel(e.Item);
-				newControl = label;
+				newControl = new StatementLabel(e.Item);
 			}
 			else if(e.Item.Type == StatementItemType.Link)
 			{

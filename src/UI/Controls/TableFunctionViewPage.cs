@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using System.Collections;
 
 using static Vallerio.DataSlave.Runtime;
+using Vallerio.DataSlave.Common;
 using Vallerio.DataSlave.Mapping;
 
 #endregion
@@ -108,8 +109,7 @@ namespace Vallerio.DataSlave.UI.Controls
                 butShowDispositions.ToolTipText = "Show record dispositions";
                 toolbar.Items.Add(butShowDispositions);
 
-                ToolStripSeparator sep = new ToolStripSeparator();
-                toolbar.Items.Add(sep);
+                toolbar.Items.Add(new ToolStripSeparator());
 
                 int i = 0;
 
@@ -157,19 +157,19 @@ namespace Vallerio.DataSlave.UI.Controls
             txtRow.Enter += new EventHandler(txtRow_Enter);
             txtRow.KeyPress += new KeyPressEventHandler(txtRow_KeyPress);
 
-            butFirst = new ToolStripButton("", IconCache.ImageList16x16.Images[37], new EventHandler(butFirst_Click));
+            butFirst = new ToolStripButton("", IconCache.ImageList16x16.Images[(int)Icons.RowFirst], new EventHandler(butFirst_Click));
             butFirst.ToolTipText = "Move to first record";
 
-            butPrevious = new ToolStripButton("", IconCache.ImageList16x16.Images[38], new EventHandler(butPrevious_Click));
+            butPrevious = new ToolStripButton("", IconCache.ImageList16x16.Images[(int)Icons.RowPrevious], new EventHandler(butPrevious_Click));
             butPrevious.ToolTipText = "Move to previous record";
 
-            butNext = new ToolStripButton("", IconCache.ImageList16x16.Images[39], new EventHandler(butNext_Click));
+            butNext = new ToolStripButton("", IconCache.ImageList16x16.Images[(int)Icons.RowNext], new EventHandler(butNext_Click));
             butNext.ToolTipText = "Move to next record";
 
-            butLast = new ToolStripButton("", IconCache.ImageList16x16.Images[40], new EventHandler(butLast_Click));
+            butLast = new ToolStripButton("", IconCache.ImageList16x16.Images[(int)Icons.RowLast], new EventHandler(butLast_Click));
             butLast.ToolTipText = "Move to last record";
 
-            butAutoSize = new ToolStripButton("Auto-Size", IconCache.ImageList16x16.Images[57], new EventHandler(butAutoSize_Click));
+            butAutoSize = new ToolStripButton("Auto-Size", IconCache.ImageList16x16.Images[(int)Icons.Resize], new EventHandler(butAutoSize_Click));
             butAutoSize.ToolTipText = "Automatically re-size the grid to show all data.";
 
             toolbar.Items.AddRange(

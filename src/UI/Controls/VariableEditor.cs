@@ -309,8 +309,7 @@ namespace Vallerio.DataSlave.UI.Controls
 			Variable variable = new Variable();
 			variable.Name = "NewVariable" + count;
 			_variables.Add(variable);
-			ListViewItem lviOutput = AddVariable(variable.Name,variable.Description,variable.Value.ToObject().GetType(),variable.Value.ToString());
-			this.elvVariables.Items.Add(lviOutput);
+			this.elvVariables.Items.Add(AddVariable(variable.Name,variable.Description,variable.Value.ToObject().GetType(),variable.Value.ToString()));
 			this.RefreshButtonStates();
 			this.OnVariablesChanged();
 		}

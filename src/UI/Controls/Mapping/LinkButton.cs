@@ -393,13 +393,13 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
         // set, + 4, + 16. With 50 px of text and a 16 px icon that is 90.
         int Height = (int)_iconSize + 8;
                       
-        SizeF n;
+        SizeF textSize;
         using (Graphics g = CreateGraphics())
         {
-          n = g.MeasureString(this.Text, this.Font);
+          textSize = g.MeasureString(this.Text, this.Font);
         }
   
-        Width += ((int)n.Width + 4);
+        Width += ((int)textSize.Width + 4);
         if (_iconIndex > -1)
           Width += (int)_iconSize;
         Width += 4;

@@ -215,8 +215,7 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
 				{
 					if(_container.Controls[f] is MoveResizeFrame)
 					{
-						Control ctl = _container.Controls[f];
-						ctl.Dispose();
+						_container.Controls[f].Dispose();
 					}
 				}
 			}

@@ -571,9 +571,9 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
 			{
                 // Only a change in the visible state triggers a relayout. Setting _expanded while
                 // pinned does not.
-                bool ex = Expanded;
+                bool wasExpanded = Expanded;
                 _expanded = value;
-                if (Expanded != ex)
+                if (Expanded != wasExpanded)
                     RefreshControl();
             }
 		}
@@ -593,10 +593,10 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
 			{
                 if (_function.Pinned != value)
                 {
-                    bool ex = Expanded;
+                    bool wasExpanded = Expanded;
                     _function.Pinned = value;
                     _titleControl.IsPinned = value;
-                    if (Expanded != ex)
+                    if (Expanded != wasExpanded)
                         RefreshControl();
                 }
             }
@@ -614,13 +614,13 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
                 if (_function == null)
                     return new Size();
 
-                var siz = new Size();
+                var size = new Size();
                 Size titleSize = _titleControl.PreferedSize;
-                siz.Height = titleSize.Height + (_inputControls.Count >= _outputControls.Count ? _inputControls.Count : _outputControls.Count) * ((int)_iconSize + 8);
+                size.Height = titleSize.Height + (_inputControls.Count >= _outputControls.Count ? _inputControls.Count : _outputControls.Count) * ((int)_iconSize + 8);
                 // An odd width is rounded up (121 becomes 122), so the two columns of width/2
                 // cover it with no gap.
-                siz.Width = titleSize.Width + (titleSize.Width % 2 == 0 ? 0 : 1);
-                return siz;
+                size.Width = titleSize.Width + (titleSize.Width % 2 == 0 ? 0 : 1);
+                return size;
             }
         }
         #endregion

@@ -111,7 +111,7 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping	{
 					_inputControl.MouseUp +=new MouseEventHandler(_inputControl_MouseUp);
 					this.Controls.Add(_inputControl);
 				}
-				_inputControl.DragData = (IDragData) _mapInput;
+				_inputControl.DragData = _mapInput;
 
 				// These handlers are attached to each new input and removed from the old one
 				// above.

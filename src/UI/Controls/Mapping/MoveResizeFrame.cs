@@ -306,20 +306,20 @@ namespace Vallerio.DataSlave.UI.Controls.Mapping
 
         protected override void OnResize(EventArgs e)
         {
-            Region nonBoundaryRegion = new Region(this.ClientRectangle);
-            Region boundaryRegion = new Region(new Rectangle(
+            Region ringRegion = new Region(this.ClientRectangle);
+            Region innerRegion = new Region(new Rectangle(
                 this.ClientRectangle.Left + _frameWidth,
                 this.ClientRectangle.Top + _frameWidth,
                 this.ClientRectangle.Right - 2*_frameWidth,
                 this.ClientRectangle.Bottom - 2*_frameWidth
                 ));
 
-            nonBoundaryRegion.Exclude(boundaryRegion);
+            ringRegion.Exclude(innerRegion);
 
             // The frame is clipped to a ring of FrameWidth pixels so that only the border takes
             // paint and mouse input, and clicks inside reach the framed control. With FrameWidth 4
             // and a 100x60 client area, the excluded inner rectangle is (4,4,92,52).
-            this.Region = nonBoundaryRegion;
+            this.Region = ringRegion;
 
             base.OnResize (e);
         }

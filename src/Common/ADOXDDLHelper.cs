@@ -214,7 +214,7 @@ namespace Vallerio.DataSlave.Common
 						// The key column takes the ADOX type of the column just added, so every
 						// key column must already be in table.Columns under the same name.
 						// Otherwise the lookup throws, and no table is created.
-						ADOX.DataTypeEnum columnType = ((ADOX.Column)table.Columns[columnKey.ColumnName]).Type;
+						ADOX.DataTypeEnum columnType = table.Columns[columnKey.ColumnName].Type;
 						primaryKey.Columns.Append(columnKey.ColumnName,columnType,0);
 					}
 					if(primaryKey.Columns.Count>0)

@@ -197,12 +197,12 @@ namespace Vallerio.DataSlave.DotNetScript
 			// Null values are skipped along with defaults, so a null string is never written.
 			if (value != null && value != defaultValue)			
 			{
-				XmlNode sbling =node.OwnerDocument.CreateElement(name);
+				XmlNode element =node.OwnerDocument.CreateElement(name);
 				if (cdata)
-					sbling.AppendChild(node.OwnerDocument.CreateCDataSection(value));
+					element.AppendChild(node.OwnerDocument.CreateCDataSection(value));
 				else
-					sbling.AppendChild(node.OwnerDocument.CreateTextNode(value));
-				node.AppendChild(sbling);
+					element.AppendChild(node.OwnerDocument.CreateTextNode(value));
+				node.AppendChild(element);
 			}
 		}
 
@@ -210,42 +210,42 @@ namespace Vallerio.DataSlave.DotNetScript
 		{
 			if (value != defaultValue)
 			{
-				XmlNode sbling =node.OwnerDocument.CreateElement(name);
-				sbling.AppendChild(node.OwnerDocument.CreateTextNode(value.ToString()));
-				node.AppendChild(sbling);
+				XmlNode element =node.OwnerDocument.CreateElement(name);
+				element.AppendChild(node.OwnerDocument.CreateTextNode(value.ToString()));
+				node.AppendChild(element);
 			}
 		}
 
 		private string LoadValueFromXmlNode(string name, XmlNode node, string defaultValue)
 		{
-			XmlNode sbling = null;
+			XmlNode element = null;
 			// Lets the caller pass either the element itself or its parent.
 			if (node.Name==name)
-				sbling = node;
+				element = node;
 			else
-				sbling=node.SelectSingleNode(name);
-			if (sbling == null)
+				element=node.SelectSingleNode(name);
+			if (element == null)
 				return defaultValue;
 			// An element with no child node, such as an empty element, makes FirstChild null here.
-			if (sbling.FirstChild == null)
+			if (element.FirstChild == null)
 				return string.Empty;
-			return sbling.FirstChild.Value;
+			return element.FirstChild.Value;
 		}
 
 		private bool LoadValueFromXmlNode(string name, XmlNode node, bool defaultValue)
 		{
-			XmlNode sbling = null;
+			XmlNode element = null;
 			if (node.Name==name)
-				sbling = node;
+				element = node;
 			else
-				sbling=node.SelectSingleNode(name);
-			if (sbling == null)
+				element=node.SelectSingleNode(name);
+			if (element == null)
 				return defaultValue;
 			// Text that is not "True" or "False" (case-insensitive) falls back to the default
 			// instead of failing the load.
 			try
 			{
-				return bool.Parse(sbling.FirstChild.Value);
+				return bool.Parse(element.FirstChild.Value);
 			}
 			catch
 			{

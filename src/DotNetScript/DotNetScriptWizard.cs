@@ -236,9 +236,9 @@ namespace Vallerio.DataSlave.DotNetScript
                     RefreshRequiredSignature();
                     // Only methods matching the required return type and parameters are offered as
                     // entry points.
-                    string[] mets = _script.FindEntryPoints(_signatureReturn, _signatureParameters);
+                    string[] entryPoints = _script.FindEntryPoints(_signatureReturn, _signatureParameters);
                     cboEntryPoint.Items.Clear();
-                    cboEntryPoint.Items.AddRange(mets);
+                    cboEntryPoint.Items.AddRange(entryPoints);
                     if (cboEntryPoint.Items.Contains(properties.EntryPoint))
                     {
                         cboEntryPoint.SelectedIndex = cboEntryPoint.Items.IndexOf(properties.EntryPoint);
@@ -444,13 +444,13 @@ namespace Vallerio.DataSlave.DotNetScript
         /// </summary>
         private void UpdateSourceFiles()
         {
-            string[] refs = new string[lstSourceFiles.Items.Count];
+            string[] sourceFiles = new string[lstSourceFiles.Items.Count];
             for (int index = 0; index < lstSourceFiles.Items.Count; index++)
             {
-                refs[index] = lstSourceFiles.Items[index].ToString();
+                sourceFiles[index] = lstSourceFiles.Items[index].ToString();
             }
             DotNetScriptProperties properties = Properties as DotNetScriptProperties;
-            properties.SourceFiles = refs;
+            properties.SourceFiles = sourceFiles;
             PageChanged();
         }
 

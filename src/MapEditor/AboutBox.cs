@@ -71,18 +71,18 @@ namespace Vallerio.DataSlave.MapEditor
 			lblCopyright.Text = AboutDialog.Copyright;
 
 			string licenseType = LicenseInformation.License.Type;
-			string productName = Runtime.Version;
+			string version = Runtime.Version;
 			if (LicenseInformation.License.IsTrial)
 			{
 				int trialDaysRemaining = LicenseInformation.License.TrialDaysRemaining;
 				// Singular and plural are chosen here: 14 gives "(14 days remaining)" and 1 gives
 				// "(1 day remaining)".
-				lblLicense.Text = productName + " " + licenseType + " (" + trialDaysRemaining + ( ( trialDaysRemaining == 1 ) ? " day" : " days" ) +" remaining)";
+				lblLicense.Text = version + " " + licenseType + " (" + trialDaysRemaining + ( ( trialDaysRemaining == 1 ) ? " day" : " days" ) +" remaining)";
 				lblLicense.ForeColor = System.Drawing.Color.Red;
 			}
 			else
 			{
-				lblLicense.Text = productName + " " + licenseType ;
+				lblLicense.Text = version + " " + licenseType ;
 				// Black must be set here because the designer sets this label's ForeColor to Red.
 				lblLicense.ForeColor = System.Drawing.Color.Black;
 			}

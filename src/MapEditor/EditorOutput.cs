@@ -59,8 +59,7 @@ namespace Vallerio.DataSlave.MapEditor
 		{
 			// Each line is handled separately. Blank or whitespace-only lines reach neither the
 			// window nor the log, and any '\r' from CRLF text stays on the line.
-			string[] s = line.Split('\n');
-			foreach (string ln in s)
+			foreach (string ln in line.Split('\n'))
 			{
 				line = ln;
 				if (line.Trim() != String.Empty)
@@ -116,20 +115,20 @@ namespace Vallerio.DataSlave.MapEditor
 						// Keeps the folder and extension of LogFilename: "C:\logs\run.txt" with
 						// map "orders.map" gives "C:\logs\orders.txt".
 						string fn = Path.GetFileNameWithoutExtension(mapFilename);
-						string ex = Path.GetExtension(_logFilename);
+						string extension = Path.GetExtension(_logFilename);
 						string dir = Path.GetDirectoryName(_logFilename);
-						_activeLogFilename = Path.Combine(dir, fn + ex);
+						_activeLogFilename = Path.Combine(dir, fn + extension);
 					}
 
 					if (_logAddTimestamp)
 					{
 						string dir = Path.GetDirectoryName(_activeLogFilename);
 						string fn = Path.GetFileNameWithoutExtension(_activeLogFilename);
-						string ex = Path.GetExtension(_activeLogFilename);
+						string extension = Path.GetExtension(_activeLogFilename);
 						// "orders.txt" becomes "orders_yyyyMMdd_HHmmss.txt", so runs more than a
 						// second apart get separate files.
 						fn = fn + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss");
-						_activeLogFilename = Path.Combine(dir, fn + ex);
+						_activeLogFilename = Path.Combine(dir, fn + extension);
 					}
 
 					if (!_logAppend)

@@ -91,8 +91,7 @@ namespace Vallerio.DataSlave.Scripting
       // Try and evaluate the expression:
       try
       {
-        object result = _scriptControl.Eval(expression);
-        return result;
+        return _scriptControl.Eval(expression);
       }
       catch
       {
@@ -109,8 +108,7 @@ namespace Vallerio.DataSlave.Scripting
       {
         // The arguments array is passed by reference, so values the script writes back appear in
         // the caller's array.
-        object result = _scriptControl.Run(entryPoint, ref arguments);
-        return result;
+        return _scriptControl.Run(entryPoint, ref arguments);
       }
       catch (Exception)
       {

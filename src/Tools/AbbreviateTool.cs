@@ -109,7 +109,7 @@ namespace Vallerio.DataSlave.Tools
 		{
 			get
 			{
-				return 46;
+				return (int)Icons.Edit;
 			}
 		}
 		#endregion

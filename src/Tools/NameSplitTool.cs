@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Vallerio.DataSlave.TableFunctions.Transform.TransformFunctions.NameSplit;
 using Vallerio.DataSlave.Extensibility;
 using Vallerio.DataSlave.Mapping;
+using Vallerio.DataSlave.Common;
 
 namespace Vallerio.DataSlave.Tools
 {
@@ -43,15 +44,15 @@ namespace Vallerio.DataSlave.Tools
 
 		public override int IconIndex
 		{
-			get{return 46;}
+			get{return (int)Icons.Edit;}
 		}
 
 		public override void Execute()
 		{
-			NameWordEditorDialog _dlg = new NameWordEditorDialog();
+			NameWordEditorDialog dlg = new NameWordEditorDialog();
 			// OK saves the edited definitions. Any other result reloads them, which drops changes
 			// the dialog made in memory.
-			if (_dlg.ShowDialog() == DialogResult.OK)
+			if (dlg.ShowDialog() == DialogResult.OK)
 			{
 				NameWordManager.Save();
 			}

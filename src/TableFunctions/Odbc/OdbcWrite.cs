@@ -200,7 +200,7 @@ namespace Vallerio.DataSlave.TableFunctions.Odbc
 				catch(Exception){}
 
 				//delete existing records if specified
-				if(properties.RemoveExistingRows && (this.Parent as Vallerio.DataSlave.Mapping.Map).BatchCycle == 1)
+				if(properties.RemoveExistingRows && this.Parent.BatchCycle == 1)
 				{
 					// Names that fail the safe-name check are bracketed so spaces or reserved
 					// words in the table name still form valid SQL.

@@ -142,7 +142,7 @@ namespace Vallerio.DataSlave.TableFunctions.OleDb
 				foreach(SchemaColumn column in schema.Columns)
 					bracketNames |= !DataHelper.IsSafeName(column.Name);
 
-				if(properties.RemoveExistingRows && (Parent as Map).BatchCycle == 1)
+				if(properties.RemoveExistingRows && Parent.BatchCycle == 1)
 				{
 					OleDbCommand remove = new OleDbCommand("DELETE FROM " + (bracketNames ? DataHelper.BracketName(properties.Table) : properties.Table), connection);
 					remove.Transaction = transaction;

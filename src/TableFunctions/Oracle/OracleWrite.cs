@@ -217,7 +217,7 @@ namespace Vallerio.DataSlave.TableFunctions.Oracle
 				// The table is emptied only on the first batch cycle, so later batches of the same
 				// run add to what earlier ones wrote. The delete runs inside the transaction, so a
 				// rollback also brings the deleted rows back.
-				if(props.RemoveExistingRows && (Parent as Vallerio.DataSlave.Mapping.Map).BatchCycle == 1)
+				if(props.RemoveExistingRows && Parent.BatchCycle == 1)
 				{
 					OracleCommand cmdDelete = new OracleCommand("DELETE FROM " + props.Table, cn);
 					deleted = cmdDelete.ExecuteNonQuery();

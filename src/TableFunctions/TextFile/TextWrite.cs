@@ -180,7 +180,7 @@ namespace Vallerio.DataSlave.TableFunctions.TextFile
 					{
 						// In a batched run every cycle after the first appends, so later cycles
 						// add to the file the first cycle wrote even when Append is off.
-						append = (Parent as Map).BatchCycle > 1;
+						append = Parent.BatchCycle > 1;
 					}
 
 					StreamWriter file = new StreamWriter(props.Filename, append, Helper.GetEncoding(props.Encoding));

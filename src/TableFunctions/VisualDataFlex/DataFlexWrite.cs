@@ -258,7 +258,7 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
 
                 // Delete existing records
                 // If this is a "Continous Batch Cycle", then don't delete anything!
-                if (myFlexProps.RemoveExistingRows && ((Map)this.Parent).BatchCycle == 1)
+                if (myFlexProps.RemoveExistingRows && this.Parent.BatchCycle == 1)
                 {
                     // Clearing happens only on the first batch cycle, so later cycles of a
                     // continuous batch add to the rows already written instead of wiping them.

@@ -165,7 +165,7 @@ namespace Vallerio.DataSlave.TableFunctions.XML
                 if (!append)
                 {
                     // look at map parent for batch cycle
-                    append = (Parent as Map).BatchCycle > 1;
+                    append = Parent.BatchCycle > 1;
                 }
 
                 XmlTextReader xmlReader = null;

@@ -196,6 +196,11 @@ namespace DataSlave.Tests
 			Assert.True(opened.Execute(new OutputStream()));
 			Assert.Equal(new[] { "John Smith", "Jon Smith" }, Rows(opened.Functions[2].Outputs[0].Value, "{0}"));
 			Assert.Equal(new[] { "Mary Jones", "Peter Brown" }, Rows(opened.Functions[2].Outputs[1].Value, "{1}"));
+
+			// Age against Age as well: every pair must match, so "Mary Jones" (age 3 against 9) is unique now.
+			((DeduplicationProperties)opened.Functions[2].Properties).Columns.Add(new Vallerio.DataSlave.Common.ItemPair("Age", "Age"));
+			Assert.True(opened.Execute(new OutputStream()));
+			Assert.Equal(new[] { "John Smith", "Jon Smith", "Mary Jones" }, Rows(opened.Functions[2].Outputs[0].Value, "{0}"));
 		}
 
 		[Fact]

@@ -244,9 +244,9 @@ namespace Vallerio.DataSlave.TableFunctions.Deduplication
 								// perform matching
 								string match1 = String.Empty;
 								string match2 = String.Empty;
-								// Column pairs are OR-ed: the first pair that reaches the
-								// threshold marks the whole reference row as a match, and the rest
-								// are not checked.
+								// Column pairs are AND-ed: every pair compared must reach the
+								// threshold, and the first pair below it ends the check with no
+								// match. A pair left out by the MatchNulls test is not compared.
 								for (int i = 0; i < properties.Columns.Count; i++)
 								{
 									// DBNull gives an empty string here, so it counts as empty in
@@ -262,11 +262,9 @@ namespace Vallerio.DataSlave.TableFunctions.Deduplication
 										// Convert.ToInt32 rounds to nearest with ties to even. A
 										// raw 0.746 becomes 74.6, then 75, and passes a threshold
 										// of 75. A raw 0.745 becomes 74.5, then 74, and fails it.
-										if (Convert.ToInt32(matchScore) >= properties.MatchScore)
-										{
-											matchFound = true;
+										matchFound = Convert.ToInt32(matchScore) >= properties.MatchScore;
+										if (!matchFound)
 											break;
-										}
 									}
 								}
 
@@ -274,8 +272,8 @@ namespace Vallerio.DataSlave.TableFunctions.Deduplication
 								if (matchFound)
 								{
 									// Every matching reference row adds a line, e.g. "Match:
-									// Smith,John (Score 92)". The score shown comes from the pair
-									// that triggered the match.
+									// Smith,John (Score 92)". The score shown comes from the last
+									// pair compared.
 									if (matchBuilder.Length > 0)
 										matchBuilder.Append(Environment.NewLine);
 

@@ -88,8 +88,13 @@ namespace DataSlave.Tests
 					((Button)find("butNext")).PerformClick();
 					((Button)find("butCreateTable")).PerformClick();
 					matches = find("lblMatches").Text;
+					// Created again over a table with a row: the overwrite accepted drops the old table.
+					Sql("INSERT INTO ITEMS (CODE) VALUES (1)", "SELECT 1");
+					((Button)find("butCreateTable")).PerformClick();
 					((Button)find("butNext")).PerformClick();
-				}, d => { ((NameDialog)d).ObjectName = "ITEMS"; d.DialogResult = DialogResult.OK; }, box => box.DialogResult = DialogResult.OK));
+				}, d => { ((NameDialog)d).ObjectName = "ITEMS"; d.DialogResult = DialogResult.OK; }, box => box.DialogResult = DialogResult.OK,
+					d => { ((NameDialog)d).ObjectName = "ITEMS"; d.BeginInvoke((Action)((NameDialog)d).AcceptButton.PerformClick); }, ask => ask.DialogResult = DialogResult.Yes, box => box.DialogResult = DialogResult.OK));
+				Assert.Equal("0", Sql("SELECT COUNT(*) FROM ITEMS").Single());
 				Assert.Equal("All source columns map to destination columns", matches);
 				Assert.Equal("ITEMS", ((OracleWriteProperties)wizard.Properties).Table);
 			}

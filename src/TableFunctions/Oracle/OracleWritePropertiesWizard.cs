@@ -598,6 +598,7 @@ namespace Vallerio.DataSlave.TableFunctions.Oracle
 			// This is the default name offered in the dialog, and it is kept for error messages if
 			// the dialog is not reached.
 			string tableName = "NewTable";
+			bool overwrite = false;
 
 			OracleWriteProperties props = this.Properties as OracleWriteProperties;
 			global::Oracle.DataAccess.Client.OracleConnection conn = new global::Oracle.DataAccess.Client.OracleConnection(Helper.GetConnectionString(props));
@@ -617,7 +618,7 @@ namespace Vallerio.DataSlave.TableFunctions.Oracle
 				if (dialog.ShowDialog() == DialogResult.OK) 
 				{
 					tableName = dialog.ObjectName;
-					bool overwrite = dialog.Overwrite;
+					overwrite = dialog.Overwrite;
 					dialog.Dispose();                
 				}
 				else 
@@ -627,6 +628,13 @@ namespace Vallerio.DataSlave.TableFunctions.Oracle
 				}
 	
 				OracleDDLManager ddlMgr = new OracleDDLManager();
+				// With overwrite chosen, the old table is dropped before the new one is created. If
+				// the drop fails, creation is not attempted.
+				if (overwrite && !ddlMgr.DeleteTable(conn, tableName))
+				{
+					MessageBox.Show(this, "Failed to overwrite existing table '" + tableName + "'\r\n\r\n" + ddlMgr.LastError, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+					return;
+				}
 				bool result = ddlMgr.CreateTable(conn, _source, tableName);
 
 				if (result)

@@ -123,6 +123,12 @@ namespace DataSlave.Tests
 				TestHome.OnShown("MessageBoxForm", d => d.DialogResult = DialogResult.OK);
 				Field<Button>(w, "butCreateTable").PerformClick();
 				matches = Field<Label>(w, "lblMatches").Text;
+				// Created again over a table with a row: the overwrite accepted drops the old table.
+				Sql("sales", "INSERT INTO items (code) VALUES (1)");
+				TestHome.OnShown("NameDialog", d => { ((NameDialog)d).ObjectName = "items"; d.BeginInvoke((Action)((NameDialog)d).AcceptButton.PerformClick); });
+				TestHome.OnShown("MessageBoxForm", ask => { ask.DialogResult = DialogResult.Yes; TestHome.OnShown("MessageBoxForm", d => d.DialogResult = DialogResult.OK); });
+				TestHome.OnShown("SQLDialog", d => d.DialogResult = DialogResult.OK);
+				Field<Button>(w, "butCreateTable").PerformClick();
 				TestHome.Next(w);
 			});
 			Assert.True(write.DisplayPropertyPage());
@@ -130,6 +136,7 @@ namespace DataSlave.Tests
 			Assert.Equal(new[] { "sales", "items", "120" }, new[] { p.Database, p.Table, p.CommandTimeout.ToString() });
 			Assert.Equal("All source columns map to destination columns", matches);
 			Assert.Equal("CREATE TABLE [items] ([code] INTEGER NOT NULL, [label] VARCHAR(30), PRIMARY KEY ([code]))", Sql("sales", "SELECT sql FROM sqlite_master WHERE name = 'items'"));
+			Assert.Equal("0", Sql("sales", "SELECT COUNT(*) FROM items"));
 		}
 
 		private T Props<T>(T props, Action<T> set) where T : MSSqlProperties

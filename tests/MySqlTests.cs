@@ -104,12 +104,19 @@ namespace DataSlave.Tests
 				TestHome.OnShown("MessageBoxForm", d => d.DialogResult = DialogResult.OK);
 				((Button)TestHome.Field(w, "butCreateTable")).PerformClick();
 				matches = ((Label)TestHome.Field(w, "lblMatches")).Text;
+				// Created again over a table with a row: the overwrite accepted drops the old table.
+				Sql("INSERT INTO " + name + " (id) VALUES (1)");
+				TestHome.OnShown("NameDialog", d => { ((NameDialog)d).ObjectName = name; d.BeginInvoke((Action)((NameDialog)d).AcceptButton.PerformClick); });
+				TestHome.OnShown("MessageBoxForm", ask => { ask.DialogResult = DialogResult.Yes; TestHome.OnShown("MessageBoxForm", d => d.DialogResult = DialogResult.OK); });
+				TestHome.OnShown("SQLDialog", drop => { drop.DialogResult = DialogResult.OK; TestHome.OnShown("SQLDialog", d => d.DialogResult = DialogResult.OK); });
+				((Button)TestHome.Field(w, "butCreateTable")).PerformClick();
 				TestHome.Next(w);
 			});
 			Assert.True(write.DisplayPropertyPage());
 			Assert.Equal(name, ((MySqlWriteProperties)write.Properties).Table);
 			Assert.Equal("All source columns map to destination columns", matches);
 			Assert.Equal("id int(11) PRI,name varchar(20) ,amount decimal(28,8) ", Scalar("SELECT GROUP_CONCAT(CONCAT_WS(' ', COLUMN_NAME, COLUMN_TYPE, COLUMN_KEY) ORDER BY ORDINAL_POSITION) FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = ?p0", name));
+			Assert.Equal("0", Scalar("SELECT COUNT(*) FROM " + name));
 		}
 
 		public void Dispose()

@@ -848,6 +848,7 @@ namespace Vallerio.DataSlave.TableFunctions.MSSql
 		private void butCreateTable_Click(object sender, System.EventArgs e)
 		{
 			string tableName = "NewTable";
+			bool overwrite = false;
 
 			MSSqlWriteProperties props = this.Properties as MSSqlWriteProperties;
 			SqlConnection cn = new SqlConnection(Helper.GetConnectionString(props));
@@ -867,12 +868,20 @@ namespace Vallerio.DataSlave.TableFunctions.MSSql
 					if (dlg.ShowDialog() == DialogResult.OK)
 					{
 						tableName = dlg.ObjectName;
+						overwrite = dlg.Overwrite;
 					}
 					else
 						return;
 				}
 
 				Vallerio.DataSlave.TableFunctions.MSSql.MSSqlDDLManager ddl = new Vallerio.DataSlave.TableFunctions.MSSql.MSSqlDDLManager();
+				// With overwrite chosen, the old table is dropped before the new one is created. If
+				// the drop fails, creation is not attempted.
+				if (overwrite && !ddl.DeleteTable(cn, tableName))
+				{
+					MessageBox.Show(this, "Failed to overwrite existing table '" + tableName + "'\r\n\r\n" + ddl.LastError, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+					return;
+				}
 				if (ddl.CreateTable(cn, _source, tableName))
 				{
 					MessageBox.Show(this, "Table " + tableName + " created successfully.", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Information);

@@ -42,6 +42,11 @@ namespace Vallerio.DataSlave.TableFunctions.MySql
 			return Run(connection, sb.ToString(0, sb.Length - 1) + Environment.NewLine + ")");
 		}
 
+		public bool DeleteTable(MySqlConnection connection, string tableName)
+		{
+			return Run(connection, "DROP TABLE " + Helper.QuoteName(tableName));
+		}
+
 		/// <summary>
 		/// The table's columns and keys, or null when it cannot be read.
 		/// </summary>

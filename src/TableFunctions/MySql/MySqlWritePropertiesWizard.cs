@@ -687,6 +687,7 @@ namespace Vallerio.DataSlave.TableFunctions.MySql {
 
 		private void butCreateTable_Click(object sender, System.EventArgs e) {
 			string newTableName = "NewTable";
+			bool overwrite = false;
 			MySqlWriteProperties properties = this.Properties as MySqlWriteProperties;
 			global::MySql.Data.MySqlClient.MySqlConnection connection = new global::MySql.Data.MySqlClient.MySqlConnection(Helper.GetConnectionString(properties));
 			try {
@@ -701,6 +702,7 @@ namespace Vallerio.DataSlave.TableFunctions.MySql {
 				d.AllowPeriods = true;
 				if (d.ShowDialog() == System.Windows.Forms.DialogResult.OK) {
 					newTableName = d.ObjectName;
+					overwrite = d.Overwrite;
 					d.Dispose();
 				}
 				else {
@@ -708,6 +710,12 @@ namespace Vallerio.DataSlave.TableFunctions.MySql {
 					return;
 				}
 				MySqlDDLManager ddl = new MySqlDDLManager();
+				// With overwrite chosen, the old table is dropped before the new one is created. If
+				// the drop fails, creation is not attempted.
+				if (overwrite && !ddl.DeleteTable(connection, newTableName)) {
+					System.Windows.Forms.MessageBox.Show(this, "Failed to overwrite existing table '" + newTableName + "'\r\n\r\n" + ddl.LastError, this.Text, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+					return;
+				}
 				// The created table's name may not appear in the list as typed, because listed
 				// names can be qualified as "prefix.name". The list is reloaded and searched for
 				// an entry that matches whole or by its last dot-separated part.

@@ -58,9 +58,12 @@ namespace DataSlave.Tests
 			string[] rows = { "Ann|01.05.1990", "Bob|", "Cy|31.12.2001" };
 			Assert.Equal(rows, Rows(properties.Filename));
 
+			// An attribute in the file appended to is kept.
+			File.WriteAllText(properties.Filename, File.ReadAllText(properties.Filename).Replace("<People>", "<People kind=\"staff\">"));
 			properties.Append = true;
 			Assert.True(map.Execute(new OutputStream()), map.ErrorDescription);
 			Assert.Equal(rows.Concat(rows), Rows(properties.Filename));
+			Assert.Contains("<People kind=\"staff\">", File.ReadAllText(properties.Filename));
 		}
 
 		[Fact]
@@ -96,6 +99,14 @@ namespace DataSlave.Tests
 			Map map = WriteMap(csv, new XMLWriteProperties { Filename = path });
 			Assert.False(map.Execute(new OutputStream()));
 			Assert.Contains("no-such-folder", map.ErrorDescription);
+
+			// Appending to a file cut short fails, and the files are closed for the next run, which writes anew.
+			XMLWriteProperties properties = new XMLWriteProperties { Filename = Path.ChangeExtension(csv, ".xml"), Append = true };
+			File.WriteAllText(properties.Filename, "<People><Person>");
+			Assert.False(WriteMap(csv, properties).Execute(new OutputStream()));
+			properties.Append = false;
+			map = WriteMap(csv, properties);
+			Assert.True(map.Execute(new OutputStream()), map.ErrorDescription);
 		}
 
 		[Fact]

@@ -141,6 +141,9 @@ namespace Vallerio.DataSlave.TableFunctions.XML
             // cast the properties
             XMLWriteProperties properties = Properties as XMLWriteProperties;
 
+            XmlTextReader xmlReader = null;
+            XmlTextWriter xmlWriter = null;
+
             try
             {
                 if (properties.Filename == "")
@@ -167,9 +170,6 @@ namespace Vallerio.DataSlave.TableFunctions.XML
                     // look at map parent for batch cycle
                     append = Parent.BatchCycle > 1;
                 }
-
-                XmlTextReader xmlReader = null;
-                XmlTextWriter xmlWriter = null;
 
                 FileInfo fi = null;
                 if (File.Exists(properties.Filename))
@@ -252,6 +252,9 @@ namespace Vallerio.DataSlave.TableFunctions.XML
 
                             case XmlNodeType.Element:
                                 xmlWriter.WriteStartElement(xmlReader.Prefix, xmlReader.LocalName, xmlReader.NamespaceURI);
+                                // Read yields no attribute nodes, so the element's attributes are
+                                // copied here; the reader is left on the element.
+                                xmlWriter.WriteAttributes(xmlReader, true);
                                 // Self-closing elements are closed at once, because no EndElement
                                 // node follows them; an empty root stays open for the new records.
                                 if (xmlReader.IsEmptyElement && rootName != null)
@@ -393,8 +396,10 @@ namespace Vallerio.DataSlave.TableFunctions.XML
             finally
             {
                 // Runs on success, on failure and on the early returns, so processing is always
-                // ended and the count of records written is always reported.
+                // ended, the files are closed and the count of records written is always reported.
                 EndProcessing();
+                if (xmlWriter != null) xmlWriter.Close();
+                if (xmlReader != null) xmlReader.Close();
 
                 if(output != null) output.WriteLine(ObjectsProcessed + " records written.");
             }

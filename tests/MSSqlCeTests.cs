@@ -32,10 +32,11 @@ namespace DataSlave.Tests
 			source.Columns.Add("id", typeof(int));
 			source.Columns.Add("name", typeof(string)).MaxLength = 20;
 			source.Columns.Add("tag", typeof(Guid));
+			source.Columns.Add("note", typeof(string));
 			source.PrimaryKey = new[] { source.Columns[0] };
 			foreach (string name in new[] { "Ann", "Bob", "Cid" })
 				source.Rows.Add(source.Rows.Count + 1, name, Guid.NewGuid());
-			string matches = null;
+			string matches = null, sql = null;
 			MSSqlWrite write = new MSSqlWrite();
 			Map map = TestSink.Chain(new TestSource(source), write);
 			write.Inputs[0].Value = source;
@@ -46,7 +47,7 @@ namespace DataSlave.Tests
 				Field<Button>(w, "_butCreate").PerformClick();
 				TestHome.Next(w);
 				TestHome.OnShown("NameDialog", d => { ((NameDialog)d).ObjectName = "people"; d.DialogResult = DialogResult.OK; });
-				TestHome.OnShown("SQLDialog", d => d.DialogResult = DialogResult.OK);
+				TestHome.OnShown("SQLDialog", d => { sql = ((SQLDialog)d).SQL; d.DialogResult = DialogResult.OK; });
 				TestHome.OnShown("MessageBoxForm", d => d.DialogResult = DialogResult.OK);
 				Field<Button>(w, "_butCreateTable").PerformClick();
 				matches = Field<Label>(w, "_lblMatches").Text;
@@ -54,6 +55,7 @@ namespace DataSlave.Tests
 			});
 			Assert.True(write.DisplayPropertyPage());
 			Assert.Equal("All source columns map to destination columns", matches);
+			Assert.Matches(@"\[note\]\s+NTEXT", sql);
 			Assert.Contains("3 records Written. (0 deleted, 0 updated, 3 inserted)", Run(map, true));
 
 			MSSqlCeRead read = new MSSqlCeRead { Properties = new MSSqlCeReadProperties { Database = _file, DatabasePassword = "secret", QueryType = QueryType.Table, Query = "people" } };

@@ -117,9 +117,9 @@ namespace Vallerio.DataSlave.TableFunctions.MSSqlCe
 					switch (column.DataType.Name)
 					{
 						case "String":
-							// MaxLength is -1 when a column has no limit, which also passes this
-							// test and gives NVARCHAR(-1).
-							if (column.MaxLength <= 255)
+							// MaxLength is -1 when a column has no limit, which gives NTEXT like a
+							// length over 255.
+							if (column.MaxLength > 0 && column.MaxLength <= 255)
 							{
 								sqlType = "NVARCHAR(" + column.MaxLength + ")";
 							}

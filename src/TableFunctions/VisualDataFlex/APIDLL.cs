@@ -598,8 +598,12 @@ namespace Vallerio.DataSlave.TableFunctions.VisualDataFlex
         [DllImport("apidll.dll")]
         internal static extern void dfStringToBCD(string lpszNumber, ref DFBCD_T BCDNumber);
 
+        /// <summary>
+        /// lpszNumber is written by native code. Give the StringBuilder a capacity of at least
+        /// iWidth characters.
+        /// </summary>
         [DllImport("apidll.dll")]
-        internal static extern void dfBCDToString(ref DFBCD_T BCDNumber, string lpszNumber, int iWidth, int iPrecision);
+        internal static extern void dfBCDToString(ref DFBCD_T BCDNumber, StringBuilder lpszNumber, int iWidth, int iPrecision);
 
     }
 }

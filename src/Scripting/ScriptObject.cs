@@ -4,16 +4,6 @@ using System.Windows.Forms;
 
 namespace Vallerio.DataSlave.Scripting
 {
-  /// <summary>
-  /// A collection of <see cref="DataSlave.Datautation.Scripting.ScriptObject">ScriptObject</see> objects.
-  /// This class extends the ArrayList class.
-	/// <seealso live="skip">DataSlave.Datautation.Scripting.ScriptEngine</seealso>
-	/// </summary>
-  public class ScriptObjects : ArrayList
-  {
-    
-  }
-
 	/// <summary>
 	/// A container class used to store information about an object that has been presented to
   /// the scripting engine.  When used in conjunction with the
